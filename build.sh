@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# Restores and builds every project in Coolendar2.sln, then runs every test assembly under Mono.
+# Exits non-zero when the build or any test fails.
+set -uo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build Coolendar2.slnx -c Release -nologo -clp:ErrorsOnly || exit 1
+packages="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+status=0 passed=0 failed=0
+for dll in tests/*/bin/Release/*.Tests.dll; do
+  [ -e "$dll" ] || continue
+  xml="$(mktemp)"
+  mono "$runner" "$dll" -noshadow -xml "$xml" || status=1
+  passed=$((passed + $(grep -o 'result="Pass"' "$xml" | wc -l)))
+  failed=$((failed + $(grep -o 'result="Fail"' "$xml" | wc -l)))
+  rm -f "$xml"
+done
+echo "$passed passed, $failed failed"
+[ "$failed" -eq 0 ] || status=1
+exit $status

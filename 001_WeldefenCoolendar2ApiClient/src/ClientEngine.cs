@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Weldefen.Coolendar2Api.Client.Works;
-using Weldefen.Coolendar2Api.Client.SessionWorkHandlers;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.CoolendarPublicApi.DataContracts;
@@ -55,7 +54,7 @@ namespace Weldefen.Coolendar2Api.Client {
             OnStateChanged(new StateChangedEventArgs(StateType.ConnectionRecovery, TagType.ConnectionRecoveryEnded, ConnectionRecoveryEndedTag.Instance));
             OnStateChanged(new StateChangedEventArgs(StateType.Action));
             OnStateChanged(new StateChangedEventArgs(StateType.BackgroundAction));
-            OnStateChanged(new StateChangedEventArgs(StateType.Identity, identityWhenSignedOut != null ? TagType.SignedOut : TagType.None, identityWhenSignedOut != null ? new SignedOutTag(identityWhenSignedOut) : null));
+            OnStateChanged(new StateChangedEventArgs(StateType.Identity, identityWhenSignedOut != null ? TagType.SignedOut : TagType.Null, identityWhenSignedOut != null ? new SignedOutTag(identityWhenSignedOut) : null));
         }
 
         private Session Session {

@@ -212,6 +212,12 @@ namespace Weldefen.Coolendar2Api.Client.Works {
     }
 
     /// <summary>
+    /// A session work that the Session hands on to its StreamingSession (uploads and downloads).
+    /// </summary>
+    internal interface IStreamingSessionWork : ISessionWork {
+    }
+
+    /// <summary>
     /// A work item run without a session. The flags choose which of the public or notice
     /// connections it needs.
     /// </summary>

@@ -7,7 +7,6 @@ using Weldefen.Coolendar2Api.Client.Caches;
 using Weldefen.Coolendar2Api.Client.Works;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.CoolendarCommonApi.DataContracts;
-using Weldefen.CoolendarCommonClientApi;
 
 namespace Weldefen.Coolendar2Api.Client
 {
@@ -59,8 +58,8 @@ namespace Weldefen.Coolendar2Api.Client
                 if (this.streamingSession == null) { return base.BackgroundActionState; }
                 // This session's own background state takes priority; the streaming session's
                 // foreground action state is reported next, then its background state.
-                if (base.BackgroundActionState != ActionState.None) { return base.BackgroundActionState; }
-                if (this.streamingSession.ActionState != ActionState.None) { return this.streamingSession.ActionState; }
+                if (base.BackgroundActionState != ActionState.Ready) { return base.BackgroundActionState; }
+                if (this.streamingSession.ActionState != ActionState.Ready) { return this.streamingSession.ActionState; }
                 return this.streamingSession.BackgroundActionState;
             }
             set

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using Weldefen.CoolendarCommonApi.Server;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api.DataContracts;
-using Weldefen.Coolendar2Api.Server;
-using Weldefen.CoolendarPublicApi.Server;
-using Weldefen.CoolendarCommonApi.Client;
 using Weldefen.Coolendar2Api.Client.Caches;
 
 namespace Weldefen.Coolendar2Api.Client

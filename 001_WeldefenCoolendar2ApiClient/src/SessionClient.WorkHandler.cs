@@ -2,12 +2,9 @@ using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.Client.Works;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.Coolendar2Api.Properties;
-using Weldefen.Coolendar2Api.ServiceContracts;
 using Weldefen.Coolendar2Api.WcfProxies;
-using Weldefen.Coolendar2Api.WebServiceContracts;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.CoolendarCommonApi.Security;
-using Weldefen.CoolendarCommonApi.ServiceContracts;
 
 using System;
 using System.Collections.Generic;
@@ -369,7 +366,7 @@ namespace Weldefen.Coolendar2Api.Client
                                 continue;
                             }
 
-                            var serviceUri = ClientExHelper.ValidateNNormalizeServiceUri(uri, KnownWcfServiceHost.CoreService);
+                            var serviceUri = ClientExHelper.ValidateNNormalizeServiceUri(uri, KnownWcfServiceHost.Core);
                             // OK or BadRequest from the service URI counts as reachable; the first
                             // address of this host that passes wins, in the caller's order.
                             if (!IsHttpStatusCodeReturnedInShortPeriod(serviceUri.OriginalString, 20000, HttpStatusCode.OK, HttpStatusCode.BadRequest))

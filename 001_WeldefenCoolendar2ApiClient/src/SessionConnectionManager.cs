@@ -138,7 +138,7 @@ namespace Weldefen.Coolendar2Api.Client
                             session.Enqueue(
                                 new RecoverConnectionWork(
                                     null,
-                                    needSynchronized: true));
+                                    true));
                         }
                     }
                 }

@@ -551,20 +551,20 @@ namespace Weldefen.Coolendar2Api.Client
                                                                                     isInProgress = false;
                                                                                 }
                                                                             },
-                                                                            faulting: true,
-                                                                            needSynchronized: false));
+                                                                            isBackground: true,
+                                                                            forceRefresh: false));
                                                                 },
-                                                                faulting: true,
-                                                                needSynchronized: false));
+                                                                isBackground: true,
+                                                                forceRefresh: false));
                                                     },
-                                                    faulting: true,
-                                                    needSynchronized: false));
+                                                    isBackground: true,
+                                                    forceRefresh: false));
                                         },
-                                        faulting: true,
-                                        needSynchronized: false));
+                                        isBackground: true,
+                                        forceRefresh: false));
                             },
-                            faulting: true,
-                            needSynchronized: false));
+                            isBackground: true,
+                            forceRefresh: false));
                 }
 
                 // The sweep runs on every pass, even while a fetch is still in progress.

@@ -54,7 +54,7 @@ namespace Weldefen.Coolendar2Api.Client
 					this.cacheManager.GetRealTopicCache.Add(filter, result);
 				}
 
-				work.InvokeCallback(new AsyncEndedEventArgs<IList<Topic>>(Result: result));
+				work.InvokeCallback(new AsyncEndedEventArgs<IList<Topic>>(null, result));
 			});
 		}
 
@@ -120,7 +120,7 @@ namespace Weldefen.Coolendar2Api.Client
 					item => this.session.Raise(new StateChangedEventArgs(StateType.Topic, TagType.TopicDeleted, new TopicDeletedTag(item, true)))
 				);
 
-				work.InvokeCallback(new AsyncEndedEventArgs<IList<Topic>>(Result: syncRealTopics));
+				work.InvokeCallback(new AsyncEndedEventArgs<IList<Topic>>(null, syncRealTopics));
 			});
 		}
 

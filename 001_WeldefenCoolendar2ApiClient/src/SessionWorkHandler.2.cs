@@ -8,7 +8,6 @@ using Weldefen.Coolendar2Api.Client.Caches;
 using Weldefen.CoolendarCommonApi;
 using Weldefen.CoolendarCommonApi.Collections;
 using Weldefen.CoolendarCommonApi.DataContracts;
-using Weldefen.CoolendarCommonClientApi;
 
 namespace Weldefen.Coolendar2Api.Client
 {

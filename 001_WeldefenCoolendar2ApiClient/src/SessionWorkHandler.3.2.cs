@@ -4,8 +4,6 @@ using System.Linq;
 using Weldefen.Coolendar2Api.Client.Caches;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.Client.Works;
-using Weldefen.Coolendar2Api.Client.Works.Contexts;
-using Weldefen.Coolendar2Api.Client.Works.Entities;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.CoolendarCommonApi.DataContracts;
 

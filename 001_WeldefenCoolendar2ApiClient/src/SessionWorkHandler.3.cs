@@ -195,10 +195,11 @@ namespace Weldefen.Coolendar2Api.Client
                         oldCalendarUserSettings,
                         (x, y) => x.CalendarKey == y.CalendarKey,
                         (x, y) => x.Equals(y),
-                        add: item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarUserSettingChanged,
+                        item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarUserSettingChanged,
                             new CalendarUserSettingChangedTag(item /*a new one*/, true))),
-                        change: item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarUserSettingChanged,
-                            new CalendarUserSettingChangedTag(item /*a new one*/, true)))
+                        item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarUserSettingChanged,
+                            new CalendarUserSettingChangedTag(item /*a new one*/, true))),
+                        null
                     );
     
                     #endregion

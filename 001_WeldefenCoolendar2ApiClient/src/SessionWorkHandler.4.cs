@@ -436,6 +436,7 @@ namespace Weldefen.Coolendar2Api.Client
                                });
         }
 
+#if ALTERNATIVE_REAL_SCHEDULE_HANDLERS // an older variant of the handlers built in SessionWorkHandler.9.cs; out of the build
         public void DoWork(GetRealScheduleExWork work)
         {
             if (work == null)
@@ -640,6 +641,8 @@ namespace Weldefen.Coolendar2Api.Client
                                    work.InvokeCallback(new AsyncEndedEventArgs<IList<Schedule>>(null, result));
                                });
         }
+
+#endif
 
         public void DoWork(GetTaskCountExWork work)
         {

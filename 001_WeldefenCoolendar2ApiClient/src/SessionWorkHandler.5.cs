@@ -19,7 +19,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
                 {
                     if (work.Filter == null) throw new ArgumentNullException("GetTaskCountWork.Filter");
 
@@ -58,7 +58,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
                 {
                     if (work.Filter == null) throw new ArgumentNullException("GetTaskWork.Filter");
 
@@ -119,7 +119,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
             {
                 SetWorkActionState(work.IsBackground, ActionState.GetTask);
 
@@ -146,7 +146,7 @@ namespace Weldefen.Coolendar2Api.Client
 
                     retVal = base.DoWebServiceFunc(
                         () => this.GetCoreClientEx(work).GetTask(
-                            new TaskFilter(isIncludeAttendee: true)
+                            new TaskFilter(true)
                             {
                                 StartDate = syncPeriodOffset.StartDate,
                                 EndDate = syncPeriodOffset.EndDate,
@@ -175,9 +175,9 @@ namespace Weldefen.Coolendar2Api.Client
                         prev,
                         (x, y) => x.Key == y.Key,
                         (x, y) => x.Equals(y),
-                        item => this.session.Raise(new StateChangedEventArgs(StateType.Task, TagType.TaskAdded, new TaskAddedTag(item, isInSyncPeriod: true))),
-                        item => this.session.Raise(new StateChangedEventArgs(StateType.Task, TagType.TaskChanged, new TaskChangedTag(item, isInSyncPeriod: true))),
-                        item => this.session.Raise(new StateChangedEventArgs(StateType.Task, TagType.TaskDeleted, new TaskDeletedTag(item.Key, isInSyncPeriod: true))));
+                        item => this.session.Raise(new StateChangedEventArgs(StateType.Task, TagType.TaskAdded, new TaskAddedTag(item, isSync: true))),
+                        item => this.session.Raise(new StateChangedEventArgs(StateType.Task, TagType.TaskChanged, new TaskChangedTag(item, isSync: true))),
+                        item => this.session.Raise(new StateChangedEventArgs(StateType.Task, TagType.TaskDeleted, new TaskDeletedTag(item.Key, isSync: true))));
                 }
 
                 work.InvokeCallback(new AsyncEndedEventArgs<IList<Task>>(null, retVal));
@@ -192,7 +192,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
                 {
                     if (work.TaskKeys == null) throw new ArgumentNullException("GetTaskByKeyWork.TaskKeys");
                     
@@ -265,7 +265,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
                 {
                     if (work.Tasks == null) throw new ArgumentNullException("AddTaskWork.Tasks");
 
@@ -333,7 +333,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
                 {
                     if (work.Tasks == null) throw new ArgumentNullException("EditTaskWork.Tasks");
 
@@ -400,7 +400,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, delegate()
+            this.DoWorkAction(work, delegate()
             {
                 if (work.TaskKeys == null) throw new ArgumentNullException("DeleteTaskWork.TaskKeys");
 
@@ -450,7 +450,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
                 {
                     if (work.Filter == null) throw new ArgumentNullException("GetFolderCountExWork.Filter");
 
@@ -502,7 +502,7 @@ namespace Weldefen.Coolendar2Api.Client
         {
             if (work == null) throw new ArgumentNullException("work");
 
-            base.DoWorkAction(work, () =>
+            this.DoWorkAction(work, () =>
             {
                 if (work.Filter == null) throw new ArgumentNullException("GetFolderExWork.Filter");
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldefen.Coolendar2Api.Client.Caches;
-using Weldefen.Coolendar2Api.Client.Services;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.Client.Works;
 using Weldefen.Coolendar2Api.DataContracts;

@@ -136,7 +136,7 @@ namespace Weldefen.Coolendar2Api.Client
 					);
 				}
 
-				work.InvokeCallback(new AsyncEndedEventArgs<IList<FileLink>>(Result: syncFileLinks));
+				work.InvokeCallback(new AsyncEndedEventArgs<IList<FileLink>>(null, syncFileLinks));
 			});
 		}
 
@@ -152,7 +152,7 @@ namespace Weldefen.Coolendar2Api.Client
 			{
 				if ((object)work.FileLinks == null) throw new ArgumentNullException("AddFileLinkWork.FileLinks");
 				// An empty input completes at once with an empty result and makes no service call.
-				if (work.FileLinks.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<IList<int>>(Result: Collections.EmptyArray<int>.Value)); return; }
+				if (work.FileLinks.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<IList<int>>(null, Collections.EmptyArray<int>.Value)); return; }
 
 				SetWorkActionState(work.IsBackground, ActionState.AddFileLink);
 
@@ -201,7 +201,7 @@ namespace Weldefen.Coolendar2Api.Client
 			{
 				if ((object)work.FileLinkKeys == null) throw new ArgumentNullException("DeleteFileLinkWork.FileLinkKeys");
 				// An empty input returns a count of 0 without calling the service.
-				if (work.FileLinkKeys.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<int>(Result: 0)); return; }
+				if (work.FileLinkKeys.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<int>(null, 0)); return; }
 
 				SetWorkActionState(work.IsBackground, ActionState.DeleteFileLink);
 
@@ -229,7 +229,7 @@ namespace Weldefen.Coolendar2Api.Client
 					this.session.Raise(new StateChangedEventArgs(StateType.File, TagType.FileLinkDeleted, new FileLinkDeletedTag(fileLinkKey, false)));
 				}
 
-				work.InvokeCallback(new AsyncEndedEventArgs<int>(Result: result));
+				work.InvokeCallback(new AsyncEndedEventArgs<int>(null, result));
 			});
 		}
 
@@ -244,7 +244,7 @@ namespace Weldefen.Coolendar2Api.Client
 			DoWorkAction(work, delegate()
 			{
 				if ((object)work.FileLinkTargets == null) throw new ArgumentNullException("DeleteFileLinkByTargetWork.FileLinkTargets");
-				if (work.FileLinkTargets.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<int>(Result: 0)); return; }
+				if (work.FileLinkTargets.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<int>(null, 0)); return; }
 
 				SetWorkActionState(work.IsBackground, ActionState.DeleteFileLink);
 
@@ -268,7 +268,7 @@ namespace Weldefen.Coolendar2Api.Client
 					this.session.Raise(new StateChangedEventArgs(StateType.File, TagType.FileLinkDeletedByTarget, new FileLinkDeletedByTargetTag(fileLinkTarget)));
 				}
 
-				work.InvokeCallback(new AsyncEndedEventArgs<int>(Result: result));
+				work.InvokeCallback(new AsyncEndedEventArgs<int>(null, result));
 			});
 		}
 
@@ -283,7 +283,7 @@ namespace Weldefen.Coolendar2Api.Client
 			DoWorkAction(work, delegate()
 			{
 				if ((object)work.FileInfoKeys == null) throw new ArgumentNullException("DeleteFileLinkByFileInfoKeyWork.FileInfoKeys");
-				if (work.FileInfoKeys.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<int>(Result: 0)); return; }
+				if (work.FileInfoKeys.Any() == false) { work.InvokeCallback(new AsyncEndedEventArgs<int>(null, 0)); return; }
 
 				SetWorkActionState(work.IsBackground, ActionState.DeleteFileLink);
 
@@ -299,7 +299,7 @@ namespace Weldefen.Coolendar2Api.Client
 					this.session.Raise(new StateChangedEventArgs(StateType.File, TagType.FileLinkDeletedByFileInfoKey, new FileLinkDeletedByFileInfoKeyTag(fileInfoKey)));
 				}
 
-				work.InvokeCallback(new AsyncEndedEventArgs<int>(Result: result));
+				work.InvokeCallback(new AsyncEndedEventArgs<int>(null, result));
 			});
 		}
 

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Weldefen.Coolendar2Api.Client.Caches;
-using Weldefen.Coolendar2Api.Client.Server;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.Client.Works;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.CoolendarCommonApi.DataContracts;
-using Weldefen.CoolendarCommonApi.Exceptions;
 
 namespace Weldefen.Coolendar2Api.Client
 {
@@ -17,9 +15,11 @@ namespace Weldefen.Coolendar2Api.Client
 		///////////////////////////////////////////////////////////////////
 		// Calendar
 
-		void GetRealScheduleEx( GetRealScheduleExWork work )
+		public void DoWork( GetRealScheduleExWork work )
 		{
-			using ( ActionScope actionScope = this.BeginActionScope() )
+			if ( work == null ) throw new ArgumentNullException( "work" );
+
+			this.DoWorkAction( work, delegate
 			{
 				// A null Filter is rejected before the action state is set, so no state change is
 				// recorded for an invalid request.
@@ -71,12 +71,14 @@ namespace Weldefen.Coolendar2Api.Client
 				// The callback receives a null error and the list, whether it came from the cache
 				// or the server.
 				work.InvokeCallback( new AsyncEndedEventArgs<IList<Schedule>>( null, scheduleList ) );
-			}
+			} );
 		}
 
-		void GetRealSchedule( GetRealScheduleWork work )
+		public void DoWork( GetRealScheduleWork work )
 		{
-			using ( ActionScope actionScope = this.BeginActionScope() )
+			if ( work == null ) throw new ArgumentNullException( "work" );
+
+			this.DoWorkAction( work, delegate
 			{
 				if ( work.Filter == null ) throw new ArgumentNullException( "GetRealScheduleWork.Filter" );
 
@@ -111,15 +113,17 @@ namespace Weldefen.Coolendar2Api.Client
 				}
 
 				work.InvokeCallback( new AsyncEndedEventArgs<IList<Schedule>>( null, scheduleList ) );
-			}
+			} );
 		}
 
 		/// <summary>
 		/// 비공개
 		/// </summary>
-		void GetSyncRealSchedule( GetSyncRealScheduleWork work )
+		public void DoWork( GetSyncRealScheduleWork work )
 		{
-			using ( ActionScope actionScope = this.BeginActionScope() )
+			if ( work == null ) throw new ArgumentNullException( "work" );
+
+			this.DoWorkAction( work, delegate
 			{
 				Exception exception = null;
 
@@ -219,7 +223,7 @@ namespace Weldefen.Coolendar2Api.Client
 				}
 
 				work.InvokeCallback( new AsyncEndedEventArgs<IList<Schedule>>( null, scheduleList ) );
-			}
+			} );
 		}
 	}
 }

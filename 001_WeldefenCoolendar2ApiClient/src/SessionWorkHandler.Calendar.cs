@@ -5,8 +5,6 @@ namespace Weldefen.Coolendar2Api.Client
     using System.Linq;
     using Collections = Weldefen.CoolendarCommonApi.Collections;
     using Common = Weldefen.CoolendarCommonApi.DataContracts;
-    using Tags = Weldefen.Coolendar2Api.Client.Tags;
-    using Works = Weldefen.Coolendar2Api.Client.Works;
 
     partial class SessionWorkHandler : WorkHandler
     {
@@ -265,7 +263,7 @@ namespace Weldefen.Coolendar2Api.Client
                     // Key; a matching key with Equals false counts as changed. Events carry true,
                     // marking them as sync-detected rather than caused by a local add, edit or
                     // delete.
-                    this.FindDifference(calendars, oldCalendars, (x, y) => x.Key == y.Key, (x, y) => x.Equals(y),
+                    FindDifference(calendars, oldCalendars, (x, y) => x.Key == y.Key, (x, y) => x.Equals(y),
                         item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarAdded, new Tags.CalendarAddedTag(item, true))),
                         item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarChanged, new Tags.CalendarChangedTag(item, true))),
                         item => this.session.Raise(new StateChangedEventArgs(StateType.Calendar, TagType.CalendarDeleted, new Tags.CalendarDeletedTag(item.Key, true))));

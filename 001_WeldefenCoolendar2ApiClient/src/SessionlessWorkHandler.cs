@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Threading;
 using System.ServiceModel;
@@ -111,6 +112,16 @@ namespace Weldefen.Coolendar2Api.Client
             }
         }
 
+        /// <summary>
+        /// The services' fixed addresses, or, when the appSettings key
+        /// CoolendarSessionlessServicesBaseAddress is set (e.g. "http://127.0.0.1:8790/"), that base
+        /// address followed by "public/core.svc" or "notice/core.svc".
+        /// </summary>
+        private static string GetSessionlessServiceAddress(string name) {
+            string baseAddress = ConfigurationManager.AppSettings["CoolendarSessionlessServicesBaseAddress"];
+            return string.IsNullOrEmpty(baseAddress) ? "http://" + name + ".calendar.example/core.svc" : baseAddress.TrimEnd('/') + "/" + name + "/core.svc";
+        }
+
         public bool IsConnectedToCoolendarPublic {
             get { return this.publicCoreClientEx != null; }
         }
@@ -134,7 +145,7 @@ namespace Weldefen.Coolendar2Api.Client
                             // stays false.
                             this.DoWebServiceAction(
                                 delegate {
-                                    this.publicCoreClientEx = new PublicCoreClientEx("http://public.calendar.example/core.svc");
+                                    this.publicCoreClientEx = new PublicCoreClientEx(GetSessionlessServiceAddress("public"));
                                     this.publicCoreClientEx.SetPreferredCulture(this.preferredCultureProvider.ActualPreferredCulture);
                                 },
                                 6000
@@ -174,7 +185,7 @@ namespace Weldefen.Coolendar2Api.Client
                         try {
                             this.DoWebServiceAction(
                                 delegate {
-                                    this.noticeCoreClientEx = new NoticeCoreClientEx("http://notice.calendar.example/core.svc");
+                                    this.noticeCoreClientEx = new NoticeCoreClientEx(GetSessionlessServiceAddress("notice"));
                                     this.noticeCoreClientEx.SetPreferredCulture(this.preferredCultureProvider.ActualPreferredCulture);
                                 },
                                 6000

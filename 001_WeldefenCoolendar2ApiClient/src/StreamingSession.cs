@@ -92,7 +92,7 @@ namespace Weldefen.Coolendar2Api.Client
         // default host's file name for the file-storage one; the match is done on a lowercased
         // copy, so the returned URI is lowercased even where no swap happens.
         var fileServiceUriString = this.Identity.ServiceUri.ToString().ToLower().Replace(
-          KnownWcfServiceHostHelper.ConvertToFileName(KnownWcfServiceHost.Default).ToLower(),
+          KnownWcfServiceHostHelper.ConvertToFileName(KnownWcfServiceHost.Core).ToLower(),
           KnownWcfServiceHostHelper.ConvertToFileName(KnownWcfServiceHost.FileStorage));
 
         var streamingSessionWorkHandlerType = typeof(StreamingSessionWorkHandler);

@@ -422,7 +422,7 @@ namespace Weldefen.Coolendar2Api.Client
 
 							try
 							{
-								var file = new FileInfo(work.FilePath);
+								var file = new System.IO.FileInfo(work.FilePath);
 								// Only an empty file is removed on failure; a partial file is kept
 								// so a later continued download can append to it.
 								if (file.Length == 0)

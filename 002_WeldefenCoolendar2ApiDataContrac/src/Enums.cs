@@ -35,6 +35,11 @@ namespace Weldefen.Coolendar2Api.DataContracts
     public enum ScheduleSearchTargets : uint
     {
         /// <summary>
+        /// No target is chosen.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
         /// The names of schedules must contain a search word.
         /// </summary>
         Name = 0x1,
@@ -73,6 +78,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// This target set contains the Id and, Name.
         /// </summary>
         All = 0xFFFFFFFF,
+        /// <summary>
+        /// The name UserId callers use for Id.
+        /// </summary>
+        UserId = Id,
     }
     #endregion
 
@@ -90,6 +99,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The key of calendars
         /// </summary>
         Key,
+        /// <summary>
+        /// The name CalendarKey callers use for Key.
+        /// </summary>
+        CalendarKey = Key,
     }
 
     /// <summary>
@@ -135,6 +148,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// True if default schedule is important; false, otherwise.
         /// </summary>
         DefaultIsImportant,
+        /// <summary>
+        /// The name ScheduleKey callers use for Key.
+        /// </summary>
+        ScheduleKey = Key,
     }
 
     /// <summary>
@@ -170,6 +187,14 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// Type of interval
         /// </summary>
         IntervalType,
+        /// <summary>
+        /// The name ScheduleKey callers use for Key.
+        /// </summary>
+        ScheduleKey = Key,
+        /// <summary>
+        /// The name Infinity callers use for IsInfinite.
+        /// </summary>
+        Infinity = IsInfinite,
     }
 
     /// <summary>
@@ -200,6 +225,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The due date of task
         /// </summary>
         DueDate,
+        /// <summary>
+        /// The name TaskKey callers use for Key.
+        /// </summary>
+        TaskKey = Key,
     }
 
     /// <summary>
@@ -220,6 +249,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The name of folders
         /// </summary>
         Name,
+        /// <summary>
+        /// The name FolderKey callers use for Key.
+        /// </summary>
+        FolderKey = Key,
     }
 
     /// <summary>
@@ -236,6 +269,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The name of files
         /// </summary>
         Name,
+        /// <summary>
+        /// The name FileInfoKey callers use for Key.
+        /// </summary>
+        FileInfoKey = Key,
     }
 
     /// <summary>
@@ -286,6 +323,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The names of users
         /// </summary>
         Name,
+        /// <summary>
+        /// The name UserId callers use for Id.
+        /// </summary>
+        UserId = Id,
     }
     #endregion
 
@@ -362,6 +403,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
         Schedule,
         Task,
         Folder,
+        /// <summary>
+        /// The name RepeatedSchedule callers use for Schedule.
+        /// </summary>
+        RepeatedSchedule = Schedule,
     }
 
     /// <summary>
@@ -420,6 +465,11 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// set.
         /// </summary>
         All = 0xFFFFFFFF,
+        /// <summary>
+        /// 1 &lt;&lt; (int)TopicType.Normal and 1 &lt;&lt; (int)TopicType.ElledorSchedule.
+        /// </summary>
+        SpecialDay = 0x00000040,
+        ElledorSchedule = 0x00000080,
     }
 
     /// <summary>
@@ -440,6 +490,12 @@ namespace Weldefen.Coolendar2Api.DataContracts
         Resource,
 
         Custom,
+        /// <summary>
+        /// Added after Custom so the values above keep their numbers: Normal is 6 and
+        /// ElledorSchedule 7, matching TopicTypes.SpecialDay and TopicTypes.ElledorSchedule.
+        /// </summary>
+        Normal,
+        ElledorSchedule,
     }
 
 
@@ -504,6 +560,14 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// <summary>
         /// The file component
         /// </summary>
-        FileStorage
+        FileStorage,
+        /// <summary>
+        /// The name Default callers use for Core.
+        /// </summary>
+        Default = Core,
+        /// <summary>
+        /// The name CoreService callers use for Core.
+        /// </summary>
+        CoreService = Core,
     }
 }

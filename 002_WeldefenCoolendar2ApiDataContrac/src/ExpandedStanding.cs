@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Input;
-using System.Windows.Media.Animation;
 
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api.DataContracts.Data;

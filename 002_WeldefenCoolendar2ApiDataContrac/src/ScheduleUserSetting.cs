@@ -1,10 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api.DataContracts.Properties;

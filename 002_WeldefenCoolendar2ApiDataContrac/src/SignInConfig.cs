@@ -1,11 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
-using System.Windows.Shapes;
 
 using Weldefen.Coolendar2Api.DataContracts.Properties;
 

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows;
 
 using Weldefen.CoolendarCommonApi;
 using Weldefen.CoolendarCommonApi.DataContracts;

@@ -1304,7 +1304,7 @@ WHERE
                         var dtDate = dt.Date;
                         result.Add(new Topic(true)
                         {
-                            Type = TopicType.Normal,
+                            Type = TopicType.Birthday,
                             UserKeys = new int[] { userKey },
                             StartDate = dtDate,
                             EndDate = dtDate.AddDays(1),
@@ -1338,7 +1338,7 @@ WHERE
 
             var topics = new List<Topic>();
 
-            if (filter.Types == null || filter.Types.Value.HasFlag(TopicTypes.SpecialDay))
+            if (filter.Types == null || filter.Types.Value.HasFlag(TopicTypes.Birthday))
             {
                 foreach (var birthdayTopic in GetBirthdayTopic(filter.StartDate, filter.EndDate))
                 {

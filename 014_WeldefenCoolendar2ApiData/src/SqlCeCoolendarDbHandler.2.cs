@@ -94,7 +94,7 @@ namespace Weldefen.Coolendar2Api.Data
 				while (reader.Read()) {
 					// Authority is stored as a single character code. .Value assumes every stored
 					// code converts back to a CalendarAuthority.
-					items.Add(new RawCalendarSharedGroup(isReadOnlyValue:true) {
+					items.Add(new RawCalendarSharedGroup(true) {
 						CalendarKey = reader.GetInt32(0),
 						GroupKey = reader.GetInt32(1),
 						Authority = CalendarAuthorityHelper.ConvertFrom(reader.GetString(2)).Value,
@@ -187,7 +187,7 @@ namespace Weldefen.Coolendar2Api.Data
 			using (IDataReader reader = command.ExecuteReader()) {
 				List<RawCalendarSharedUser> items = new List<RawCalendarSharedUser>();
 				while (reader.Read()) {
-					items.Add(new RawCalendarSharedUser(isReadOnlyValue:true) {
+					items.Add(new RawCalendarSharedUser(true) {
 						CalendarKey = reader.GetInt32(0),
 						UserKey = reader.GetInt32(1),
 						Authority = CalendarAuthorityHelper.ConvertFrom(reader.GetString(2)).Value,
@@ -561,7 +561,7 @@ namespace Weldefen.Coolendar2Api.Data
 						break;
 					}
 
-					items.Add(new RawSchedule(isReadOnlyValue:true) {
+					items.Add(new RawSchedule(true) {
 						StartDate = new DateTimeOffset(reader.GetDateTime(0)),
 						EndDate = new DateTimeOffset(reader.GetDateTime(1)),
 						Key = reader.GetInt32(2),

@@ -18,7 +18,6 @@ namespace Weldefen.Coolendar2Api.Data
         /// range, the two-pass fetch returns rows matching the where clause built with true,
         /// followed by rows matching it built with false.
         /// </summary>
-        public abstract IList<RawSchedule> GetSchedule(ScheduleFilter filter, ScheduleSecurityFilter securityFilter = null, Range range = null, Sort<ScheduleSortTarget> sort = null);
 
         /// <summary>
         /// Pages by asking for TOP (Index + Count) rows, then letting the reader skip Index of them
@@ -33,7 +32,7 @@ namespace Weldefen.Coolendar2Api.Data
     SELECT {0} s.StartDate, s.EndDate, s.ScheduleKey, s.Name, s.Description,
                 s.OwnerKey, s.IsAllDay, s.IsAnniversary, s.IsHoliday, s.DefaultIsImportant, s.CreateDate
         FROM CL2_Schedules s
-", range == null ? "" : ((SqlServerNCeDbHandler)this).ToTopExpression(range.Index + range.Count));
+", range == null ? "" : ToTopExpression(range.Index + range.Count));
 
             // Sorting or paging needs a single query with one ORDER BY, so both cases skip the
             // two-pass fetch below.
@@ -49,7 +48,7 @@ namespace Weldefen.Coolendar2Api.Data
                 {
                     switch (sort.Target)
                     {
-                        case ScheduleSortTarget.ScheduleKey:
+                        case ScheduleSortTarget.Key:
                             builder.Append("s.ScheduleKey ");
                             builder.Append(ToSqlKeyword(sort.Direction));
                             break;
@@ -147,7 +146,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case ScheduleSortTarget.ScheduleKey:
+                    case ScheduleSortTarget.Key:
                         builder.Append("s.ScheduleKey ");
                         builder.Append(ToSqlKeyword(sort.Direction));
                         break;
@@ -247,7 +246,7 @@ namespace Weldefen.Coolendar2Api.Data
                 {
                     switch (sort.Target)
                     {
-                        case ScheduleSortTarget.ScheduleKey:
+                        case ScheduleSortTarget.Key:
                             builder.Append("s.ScheduleKey ");
                             builder.Append(ToSqlKeyword(sort.Direction));
                             break;

@@ -11,9 +11,8 @@ using Weldefen.Coolendar2Api.DataContracts;
 
 namespace Weldefen.Coolendar2Api.Data
 {
-    public abstract class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolendarDbHandler
+    public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolendarDbHandler
     {
-        public abstract IList<RawScheduleRepeat> GetScheduleRepeat(ScheduleRepeatFilter filter, ScheduleSecurityFilter securityFilter = null, Weldefen.CoolendarCommonApi.DataContracts.Range range = null, Sort<ScheduleRepeatSortTarget> sort = null);
         
         /// <summary>
         /// Builds the FROM-join and WHERE part shared by the count query and every paging variant,
@@ -322,7 +321,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case ScheduleRepeatSortTarget.ScheduleKey:
+                    case ScheduleRepeatSortTarget.Key:
                     {
                         sqlBuilder.Append("r.ScheduleKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
@@ -397,7 +396,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case ScheduleRepeatSortTarget.ScheduleKey:
+                    case ScheduleRepeatSortTarget.Key:
                     {
                         sqlBuilder.Append("r.ScheduleKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
@@ -477,7 +476,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case ScheduleRepeatSortTarget.ScheduleKey:
+                    case ScheduleRepeatSortTarget.Key:
                     {
                         sqlBuilder.Append("r.ScheduleKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));

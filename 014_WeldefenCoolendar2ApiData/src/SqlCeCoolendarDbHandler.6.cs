@@ -14,9 +14,7 @@ namespace Weldefen.Coolendar2Api.Data
     /// </summary>
     public abstract partial class SqlCeCoolendarDbHandler : CoolendarCommonApi.Data.SqlCeDbHandler, ICoolendarDbHandler
     {
-        public abstract IList<RawTask> GetTask(TaskFilter filter, TaskSecurityFilter securityFilter = null, Range range = null, Sort<TaskSortTarget> sort = null);
 
-        public abstract IList<RawFolder> GetFolder(FolderFilter filter, FolderSecurityFilter securityFilter = null, Range range = null, Sort<FolderSortTarget> sort = null);
 
 
         #region GetTask (common)
@@ -88,7 +86,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case TaskSortTarget.TaskKey:
+                    case TaskSortTarget.Key:
                         sqlBuilder.Append("TaskKey ");
                         sqlBuilder.Append(CoolendarCommonApi.Data.DbHandler.ToSqlKeyword(sort.Direction));
                         break;
@@ -152,7 +150,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case TaskSortTarget.TaskKey:
+                    case TaskSortTarget.Key:
                         sqlBuilder.Append("TaskKey ");
                         sqlBuilder.Append(CoolendarCommonApi.Data.DbHandler.ToSqlKeyword(sort.Direction));
                         break;
@@ -222,7 +220,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case TaskSortTarget.TaskKey:
+                    case TaskSortTarget.Key:
                         sqlBuilder.Append("TaskKey ");
                         sqlBuilder.Append(CoolendarCommonApi.Data.DbHandler.ToSqlKeyword(sort.Direction));
                         break;
@@ -568,7 +566,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case FolderSortTarget.FolderKey:
+                    case FolderSortTarget.Key:
                         sqlBuilder.Append("f.FolderKey ");
                         sqlBuilder.Append(CoolendarCommonApi.Data.DbHandler.ToSqlKeyword(sort.Direction));
                         break;
@@ -611,7 +609,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case FolderSortTarget.FolderKey:
+                    case FolderSortTarget.Key:
                         sqlBuilder.Append("f.FolderKey ");
                         sqlBuilder.Append(CoolendarCommonApi.Data.DbHandler.ToSqlKeyword(sort.Direction));
                         break;
@@ -662,7 +660,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case FolderSortTarget.FolderKey:
+                    case FolderSortTarget.Key:
                         sqlBuilder.Append("f.FolderKey ");
                         sqlBuilder.Append(CoolendarCommonApi.Data.DbHandler.ToSqlKeyword(sort.Direction));
                         break;

@@ -5,9 +5,6 @@ using System.Linq;
 using System.Text;
 using Weldefen.CoolendarCommonApi;
 using Weldefen.CoolendarCommonApi.Data;
-using Weldefen.CoolendarCommonDataContracts;
-using Weldefen.CoolendarCommonDataContracts.Paging;
-using Weldefen.CoolendarCommonDataContracts.Resource;
 using Weldefen.Coolendar2Api.DataContracts;
 
 namespace Weldefen.Coolendar2Api.Data

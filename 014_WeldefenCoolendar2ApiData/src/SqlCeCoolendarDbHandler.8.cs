@@ -18,15 +18,6 @@ namespace Weldefen.Coolendar2Api.Data
     {
 
         #region File
-        /// <summary>
-        /// 기존 파일 정보를 조회합니다.
-        /// </summary>
-        /// <param name="filter"> 조회 조건</param>
-        /// <param name="securityFilter">조회 범위</param>
-        /// <param name="range">조회 갯수</param>
-        /// <param name="sort">정렬 기준</param>
-        /// <returns></returns>
-        abstract public IList<Weldefen.Coolendar2Api.DataContracts.FileInfo> GetFileInfo(Weldefen.Coolendar2Api.DataContracts.FileInfoFilter filter, Weldefen.Coolendar2Api.DataContracts.FileInfoSecurityFilter securityFilter = null, Weldefen.CoolendarCommonApi.DataContracts.Range range = null, Weldefen.CoolendarCommonApi.DataContracts.Sort<Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget> sort = null);
 
         /// <summary>
         /// 조회를 위한 Wherer 절을 샐성합니다. 
@@ -86,7 +77,7 @@ namespace Weldefen.Coolendar2Api.Data
                 // 이벤트 파일
                 if (securityFilter.GroupKeys != null || securityFilter.UserKey != null)
                 {
-                    // Schedule links are visible through groups shared on the calendar the link
+                    // Calendar links are visible through groups shared on the calendar the link
                     // points to, through the link owner, through the calendar owner, or through a
                     // user share of that calendar. Each is an OR inside the same EXISTS.
                     sqlBuilder.AppendFormat(@"
@@ -101,7 +92,7 @@ namespace Weldefen.Coolendar2Api.Data
                             AND
                             (
                                 1 <> 1
-", ToTopExpression(1),FileLinkTargetTypeHelper.ConvertToString(Weldefen.Coolendar2Api.DataContracts.FileLinkTargetType.Schedule));
+", ToTopExpression(1),FileLinkTargetTypeHelper.ConvertToString(Weldefen.Coolendar2Api.DataContracts.FileLinkTargetType.Calendar));
 
                     // Group keys are spliced into the SQL text as an IN list, not passed as
                     // parameters. An empty list here would produce IN (), so callers should pass
@@ -154,7 +145,7 @@ namespace Weldefen.Coolendar2Api.Data
 
                 // 반복 이벤트 파일
                 {
-                    // The repeated-schedule rule is the only one with no guard, so it is always
+                    // The schedule rule is the only one with no guard, so it is always
                     // added once the security block is open. With only calendar keys set, calendar
                     // membership is the only way to see these files.
                     sqlBuilder.AppendFormat(@"
@@ -169,9 +160,9 @@ namespace Weldefen.Coolendar2Api.Data
                             AND
                             (
                                 1 <> 1
-", ToTopExpression(1), FileLinkTargetTypeHelper.ConvertToString(Weldefen.Coolendar2Api.DataContracts.FileLinkTargetType.RepeatedSchedule));
+", ToTopExpression(1), FileLinkTargetTypeHelper.ConvertToString(Weldefen.Coolendar2Api.DataContracts.FileLinkTargetType.Schedule));
 
-                    // Calendar keys are checked only against repeated schedules. Links of the
+                    // Calendar keys are checked only against schedules. Links of the
                     // other target types never look at them.
                     if (securityFilter.CalendarKeys != null)
                     {
@@ -535,7 +526,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget.FileInfoKey:
+                    case Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget.Key:
                         sqlBuilder.Append("f.FileInfoKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         break;
@@ -586,7 +577,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget.FileInfoKey:
+                    case Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget.Key:
                         sqlBuilder.Append("f.FileInfoKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         break;
@@ -641,7 +632,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget.FileInfoKey:
+                    case Weldefen.Coolendar2Api.DataContracts.FileInfoSortTarget.Key:
                         sqlBuilder.Append("f.FileInfoKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         break;

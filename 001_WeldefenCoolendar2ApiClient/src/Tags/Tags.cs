@@ -50,6 +50,30 @@ namespace Weldefen.Coolendar2Api.Client.Tags
     }
 
     /// <summary>
+    /// The connection is made again; the tag carries nothing.
+    /// </summary>
+    public sealed class ConnectionRecoveryEndedTag : Tag
+    {
+        internal static readonly ConnectionRecoveryEndedTag Instance = new ConnectionRecoveryEndedTag();
+
+        private ConnectionRecoveryEndedTag()
+        {
+        }
+    }
+
+    /// <summary>
+    /// ClientEngine.PreferredCulture changed; the tag carries nothing.
+    /// </summary>
+    public sealed class PreferredCultureChangedTag : Tag
+    {
+        internal static readonly PreferredCultureChangedTag Instance = new PreferredCultureChangedTag();
+
+        private PreferredCultureChangedTag()
+        {
+        }
+    }
+
+    /// <summary>
     /// Raises ArgumentNullException for a null identity, so consumers can rely on Identity being
     /// set.
     /// </summary>
@@ -137,43 +161,43 @@ namespace Weldefen.Coolendar2Api.Client.Tags
 
     public class ScheduleChangedTag : ChangedTag<Schedule>
     {
-        internal ScheduleChangedTag(Schedule target, bool isSync) : base(target) { this.IsSync = isSync; }
+        internal ScheduleChangedTag(Schedule target, bool isSync = false) : base(target) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 
     public class ScheduleUserSettingChangedTag : ChangedTag<ScheduleUserSetting>
     {
-        internal ScheduleUserSettingChangedTag(ScheduleUserSetting target, bool isSync) : base(target) { this.IsSync = isSync; }
+        internal ScheduleUserSettingChangedTag(ScheduleUserSetting target, bool isSync = false) : base(target) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 
     public class TaskChangedTag : ChangedTag<Task>
     {
-        internal TaskChangedTag(Task target, bool isSync) : base(target) { this.IsSync = isSync; }
+        internal TaskChangedTag(Task target, bool isSync = false) : base(target) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 
     public class TaskDeletedTag : DeletedTag<int>
     {
-        internal TaskDeletedTag(int key, bool isSync) : base(key) { this.IsSync = isSync; }
+        internal TaskDeletedTag(int key, bool isSync = false) : base(key) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 
     public class TaskAddedTag : AddedTag<Task>
     {
-        internal TaskAddedTag(Task target, bool isSync) : base(target) { this.IsSync = isSync; }
+        internal TaskAddedTag(Task target, bool isSync = false) : base(target) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 
     public class ScheduleDeletedTag : DeletedTag<int>
     {
-        internal ScheduleDeletedTag(int key, bool isSync) : base(key) { this.IsSync = isSync; }
+        internal ScheduleDeletedTag(int key, bool isSync = false) : base(key) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 
     public class ScheduleAddedTag : AddedTag<Schedule>
     {
-        internal ScheduleAddedTag(Schedule target, bool isSync) : base(target) { this.IsSync = isSync; }
+        internal ScheduleAddedTag(Schedule target, bool isSync = false) : base(target) { this.IsSync = isSync; }
         public bool IsSync { get; private set; }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using Weldefen.Coolendar2Api.ServiceModel;
 namespace Weldefen.Coolendar2Api.Client.Works
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Weldefen.Coolendar2Api.Client.Properties;
 using Weldefen.Coolendar2Api.Properties;
 using Weldefen.CoolendarCommonApi.DataContracts;
 

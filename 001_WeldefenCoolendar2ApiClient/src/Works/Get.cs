@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Weldefen.CoolendarCommonApi.ServiceModel;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.CoolendarNoticeApi.DataContracts;
-using Weldefen.Coolendar2Api.ServiceModel;
 using Weldefen.CoolendarPublicApi.DataContracts;
 
 namespace Weldefen.Coolendar2Api.Client.Works

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Weldefen.Coolendar2Api.Client.Properties;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.Coolendar2Api.Properties;
 using Weldefen.CoolendarCommonApi.DataContracts;

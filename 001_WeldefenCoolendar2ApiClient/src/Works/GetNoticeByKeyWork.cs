@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Weldefen.Coolendar2Api.Client.Properties;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.CoolendarNoticeApi.DataContracts;
-using Weldefen.CoolendarNoticeApi.Properties;
 
 namespace Weldefen.Coolendar2Api.Client.Works
 {

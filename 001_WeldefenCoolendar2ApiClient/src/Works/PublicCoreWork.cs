@@ -1,6 +1,4 @@
 using System;
-using Weldefen.Coolendar2Api.ServiceModel;
-using Weldefen.CoolendarPublicApi.ServiceModel;
 
 namespace Weldefen.Coolendar2Api.Client.Works
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Weldefen.CoolendarCommonClientApi;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.Coolendar2Api.Properties;

@@ -45,7 +45,7 @@ namespace Weldefen.Coolendar2Api.Data
 				throw new ArgumentNullException( "dbHandlerBasePath" );
 
 			if( Path.IsPathRooted( dbHandlerBasePath ) == false )
-				dbHandlerBasePath = Path.Combine( Path.GetDirectoryName( Assembly.GetExecutingAssembly().CodeBase.Substring( "file:///".Length ) ), dbHandlerBasePath );
+				dbHandlerBasePath = Path.Combine( Path.GetDirectoryName( new Uri( Assembly.GetExecutingAssembly().CodeBase ).LocalPath ), dbHandlerBasePath );
 
 			if( Directory.Exists( dbHandlerBasePath ) == false )
 				throw new InvalidOperationException( string.Format( "The DbHandler Base Path '{0}' does not exist.", Path.GetFullPath( dbHandlerBasePath ) ) );

@@ -303,6 +303,15 @@ namespace Weldefen.Coolendar2Api.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The Coolendar 2 server is not licensed..
+        /// </summary>
+        internal static string FaultCodeHelper_S_NotLicensed {
+            get {
+                return ResourceManager.GetString("FaultCodeHelper_S_NotLicensed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The file bytes does not exist for the file key..
         /// </summary>
         internal static string FileStorage_S_FileDoesNotExist {

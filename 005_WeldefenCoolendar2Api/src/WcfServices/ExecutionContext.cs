@@ -109,7 +109,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                         File.Delete(tmpPath);
                     }
                     catch (Exception err) {
-                        throw new Exception(string.Format(Weldefen.Coolendar2Api.Properties.Resources.ExecutionContext_S_NoWritePermissionInFilesFolderByTheCause, err.Message));
+                        throw new Exception(string.Format(Weldefen.Coolendar2Api.Properties.Resources.ExecutionContext_S_NoWritePermissionInFilesFolderByTheCause, ExecutionContext.UploadedFilesFolderPath, err.Message));
                     }
                 }
 

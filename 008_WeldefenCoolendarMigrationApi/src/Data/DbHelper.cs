@@ -362,7 +362,7 @@ namespace Weldefen.CoolendarMigrationApi.Data
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
-        public static Color? ConvertFromColorString(string color)
+        public static Color? ConvertFromColorString(this string color)
         {
             if (color == null)
                 return null;
@@ -377,7 +377,7 @@ namespace Weldefen.CoolendarMigrationApi.Data
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
-        public static string ConvertToString(Color? color)
+        public static string ConvertToString(this Color? color)
         {
             if (color == null)
                 return null;
@@ -829,7 +829,7 @@ namespace Weldefen.CoolendarMigrationApi.Data
         /// </summary>
         /// <param name="dbms"></param>
         /// <param name="connectionString"></param>
-        public static void CreateCoolendarDb(this SupportedDbms dbms, string connectionString, Version version, bool isElledor)
+        public static void CreateCoolendarDb(this SupportedDbms dbms, string connectionString, Version version, bool isElledor = false)
         {
             if (connectionString == null)
                 throw new ArgumentNullException("connectionString");

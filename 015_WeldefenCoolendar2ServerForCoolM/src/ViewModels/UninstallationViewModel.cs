@@ -141,7 +141,7 @@ namespace Weldefen.Coolendar2ServerForCoolMessenger.Uninstaller.ViewModels
 		{
 			if (!isDeleteDataUninstallation) return;
 
-			this.SetProgressTextNSleep(Properties.Resources.UninstallationViewModel_S_DeletingDataFolder);
+			this.SetProgressTextNSleep(string.Format(Properties.Resources.UninstallationViewModel_S_DeletingDataFolder, installedServerInfo.GetDataFolderPath()));
 
 			try
 			{

@@ -5,8 +5,6 @@ using System.Data.SqlServerCe;
 using System.Globalization;
 using Weldefen.CoolendarMigrationApi.DataContracts;
 using Weldefen.CoolendarMigrationApi.DataContracts.Coolendar2;
-using Weldefen.CoolendarMigrationApi.Filters;
-using Weldefen.CoolendarMigrationApi.Resources.Strings;
 
 #endregion
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using Weldefen.CoolendarMigrationApi.DataContracts;
 using Weldefen.CoolendarMigrationApi.DataContracts.Coolendar2;
 using FileInfo = Weldefen.CoolendarMigrationApi.DataContracts.Coolendar2.FileInfo;
 using ServerConfig = Weldefen.CoolendarMigrationApi.DataContracts.ServerConfig;

@@ -19,5 +19,13 @@ namespace Weldefen.Coolendar2InstallerApi.ViewModels
         /// Closing is allowed
         /// </summary>
         Allowed = 2,
+
+        // The names the installer (012) and the uninstaller (015) use for the same three modes.
+        NormalCancellable = Prompt,
+        Impossible = NotAllowed,
+        AllowedToClose = Allowed,
+        CanClose = Prompt,
+        CanNotClose = NotAllowed,
+        Constrainted = Allowed,
     }
 }

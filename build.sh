@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Restores and builds every project in Coolendar2.sln, then runs every test assembly under Mono.
+# Restores and builds every project in Coolendar2.slnx, then runs every test project of the solution under Mono.
 # Exits non-zero when the build or any test fails.
 set -uo pipefail
 cd "$(dirname "$0")"
@@ -8,8 +8,9 @@ dotnet build Coolendar2.slnx -c Release -nologo -clp:ErrorsOnly || exit 1
 packages="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 status=0 passed=0 failed=0
-for dll in tests/*/bin/Release/*.Tests.dll; do
-  [ -e "$dll" ] || continue
+for project in $(grep -o 'tests/[^"]*\.Tests\.csproj' Coolendar2.slnx); do
+  name="$(basename "$project" .csproj)"
+  dll="$(dirname "$project")/bin/Release/$name.dll"
   xml="$(mktemp)"
   mono "$runner" "$dll" -noshadow -xml "$xml" || status=1
   passed=$((passed + $(grep -o 'result="Pass"' "$xml" | wc -l)))

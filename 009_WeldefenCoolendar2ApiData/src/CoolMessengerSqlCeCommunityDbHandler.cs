@@ -1237,9 +1237,9 @@ WHERE
                     sqlBuilder.Append(@"
         AND
         (
-            SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 4, 4) >= @StartDate
+            SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) >= @StartDate
             OR
-            SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 4, 4) < @EndDate
+            SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) < @EndDate
         )
 ");
                     command.Parameters.Add(CreateParameter(command, "@StartDate", DbType.String, calmdownStartDate.Value.ToString("MMdd")));
@@ -1248,11 +1248,11 @@ WHERE
                 else
                 {
                     sqlBuilder.Append(@"
-        AND SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 4, 4) >= @StartDate
+        AND SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) >= @StartDate
 ");
                     command.Parameters.Add(CreateParameter(command, "@StartDate", DbType.String, calmdownStartDate.Value.ToString("MMdd")));
                     sqlBuilder.Append(@"
-        AND SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 4, 4) < @EndDate
+        AND SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) < @EndDate
 ");
                     command.Parameters.Add(CreateParameter(command, "@EndDate", DbType.String, endDate.Value.ToString("MMdd")));
                 }

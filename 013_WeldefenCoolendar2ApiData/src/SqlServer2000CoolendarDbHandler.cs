@@ -2,17 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using Weldefen.CoolendarCommonApi;
-using Weldefen.CoolendarCommonApi.Contracts;
-using Weldefen.CoolendarCommonApi.ComponentModel;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api;
-using Weldefen.Coolendar2Api.Contracts;
-using Weldefen.Coolendar2Api.ComponentModel;
 using Weldefen.Coolendar2Api.DataContracts;
 using System.Transactions;
 
 namespace Weldefen.Coolendar2Api.Data
 {
+    [CoolendarDbHandlerFactory("SqlServer2000")]
+    public class SqlServer2000CoolendarDbHandlerFactory
+        : CoolendarDbHandlerFactory<SqlServer2000CoolendarDbHandler>
+    {
+    }
     /// <summary>
     /// <see cref="SqlServer2000CoolendarDbHandler"/>는 Microsoft SQL Server 2000 Database에 접근하는 역할을 한다.
     /// </summary>

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using Weldefen.CoolendarCommonApi;
-using Weldefen.CoolendarCommonApi.Contracts;
-using Weldefen.CoolendarCommonApi.ComponentModel;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.Coolendar2Api;
-using Weldefen.Coolendar2Api.Contracts;
-using Weldefen.Coolendar2Api.ComponentModel;
 using Weldefen.Coolendar2Api.DataContracts;
 using System.Transactions;
 

@@ -137,7 +137,8 @@ namespace Migration.Tests
             var backupFile = Path.Combine(folder, "backup.gz");
             SupportedDbms.SqlCe.BackupCoolendarDb(source, backupFile);
 
-            Assert.Throws<InvalidOperationException>(() => SupportedDbms.SqlCe.RestoreCoolendarDb(source, backupFile));
+            var exception = Assert.Throws<InvalidOperationException>(() => SupportedDbms.SqlCe.RestoreCoolendarDb(source, backupFile));
+            Assert.Equal("CoolendarDb is installed with the connection string = " + source, exception.Message);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Xunit;
+using RepeatRule = Weldefen.CoolendarCommonApi.DataContracts.Repeat;
 
 namespace Repeat.Tests
 {
@@ -11,13 +12,13 @@ namespace Repeat.Tests
     {
         static DateTime D(int year, int month, int day, int hour = 9) { return new DateTime(year, month, day, hour, 0, 0); }
 
-        static Weldefen.CoolendarCommonApi.DataContracts.Repeat Rule(RepeatIntervalType type, RepeatIntervalSubtype? subtype = null, string mask = null, int interval = 1)
+        static RepeatRule Rule(RepeatIntervalType type, RepeatIntervalSubtype? subtype = null, string mask = null, int interval = 1)
         {
-            return new Weldefen.CoolendarCommonApi.DataContracts.Repeat(true) { IntervalType = type, IntervalSubtype = subtype, IntervalDayOfWeeks = mask, Interval = interval };
+            return new RepeatRule(true) { IntervalType = type, IntervalSubtype = subtype, IntervalDayOfWeeks = mask, Interval = interval };
         }
 
         /// <summary>One-hour occurrences from start, no repeat end, over [from, to).</summary>
-        static DateTime[] Starts(Weldefen.CoolendarCommonApi.DataContracts.Repeat repeat, DateTime start, DateTime from, DateTime to)
+        static DateTime[] Starts(RepeatRule repeat, DateTime start, DateTime from, DateTime to)
         {
             return repeat.Expand(start, start.AddHours(1), null, from, to).Select(p => p.StartDate.Value).ToArray();
         }
@@ -31,10 +32,10 @@ namespace Repeat.Tests
             {
                 StartDate = new DateTimeOffset(D(2024, 1, 3)),
                 EndDate = new DateTimeOffset(D(2024, 1, 3, 10)),
-                Repeat = new Weldefen.CoolendarCommonApi.DataContracts.Repeat(true)
+                Repeat = new RepeatRule(true)
                 {
                     IntervalType = RepeatIntervalType.Week,
-                    IntervalDayOfWeeks = Weldefen.CoolendarCommonApi.DataContracts.Repeat.GetIntervalDayOfWeeks(DayOfWeek.Monday, DayOfWeek.Wednesday),
+                    IntervalDayOfWeeks = RepeatRule.GetIntervalDayOfWeeks(DayOfWeek.Monday, DayOfWeek.Wednesday),
                     EndDate = new DateTimeOffset(D(2024, 1, 22)),
                     ExceptionPositions = new List<int> { 1 },
                 },
@@ -59,8 +60,8 @@ namespace Repeat.Tests
             repeat.EndDate = new DateTimeOffset(D(2024, 3, 1));
             repeat.ExceptionPositions = new[] { 4, 2 };
 
-            var copy = new Weldefen.CoolendarCommonApi.DataContracts.Repeat(repeat);
-            var parsed = DataContractBase.Parse<Weldefen.CoolendarCommonApi.DataContracts.Repeat>(repeat.Serialize());
+            var copy = new RepeatRule(repeat);
+            var parsed = DataContractBase.Parse<RepeatRule>(repeat.Serialize());
 
             Assert.True(DataContractBase.Equals(repeat, copy));
             Assert.NotSame(repeat.ExceptionPositions, copy.ExceptionPositions);
@@ -197,7 +198,7 @@ namespace Repeat.Tests
         [Fact]
         public void ValidationRefusesMismatchedIntervalFields()
         {
-            Action<RepeatIntervalType, RepeatIntervalSubtype?, string> check = Weldefen.CoolendarCommonApi.DataContracts.Repeat.ValidateIntervalType;
+            Action<RepeatIntervalType, RepeatIntervalSubtype?, string> check = RepeatRule.ValidateIntervalType;
             check(RepeatIntervalType.Week, null, "0100000");
             check(RepeatIntervalType.Month, RepeatIntervalSubtype.LastDay, null);
             check(RepeatIntervalType.Year, RepeatIntervalSubtype.LastDayInYear, null);
@@ -213,7 +214,7 @@ namespace Repeat.Tests
             Assert.Throws<ArgumentException>(() => check(RepeatIntervalType.Month, RepeatIntervalSubtype.Dates, null));
             Assert.Throws<ArgumentException>(() => check(RepeatIntervalType.Year, null, null));
             Assert.Throws<ArgumentException>(() => check(RepeatIntervalType.Year, RepeatIntervalSubtype.DayOfWeeks, null));
-            Assert.Throws<ArgumentException>(() => Weldefen.CoolendarCommonApi.DataContracts.Repeat.ValidateInterval(0));
+            Assert.Throws<ArgumentException>(() => RepeatRule.ValidateInterval(0));
 
             var repeat = Rule(RepeatIntervalType.Date, RepeatIntervalSubtype.LastDay, "0100000");
             repeat.ExceptionPositions = new[] { 2, -1, 2 };

@@ -1,9 +1,12 @@
 namespace Weldefen.Coolendar2Api.WcfServices {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.Configuration;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
     using System.ServiceModel.Description;
+    using System.ServiceModel.Dispatcher;
     using Weldefen.Coolendar2Api.DataContracts;
     using Weldefen.Coolendar2Api.Properties;
 
@@ -22,6 +25,37 @@ namespace Weldefen.Coolendar2Api.WcfServices {
             : base(serviceType, baseAddresses) {
             if (Description.Behaviors.Find<ServiceMetadataBehavior>() == null) {
                 Description.Behaviors.Add(new ServiceMetadataBehavior());
+            }
+            Description.Behaviors.Add(new FaultPassingBehavior());
+        }
+
+        /// <summary>
+        /// FaultException (with its reason and code) reaches the caller as it is. .NET does this by
+        /// itself; Mono's dispatcher passes only typed faults and hides the rest behind an internal
+        /// error, which would hide the not-licensed and fatal-error codes from the client.
+        /// </summary>
+        private class FaultPassingBehavior : IServiceBehavior, IErrorHandler {
+            public void AddBindingParameters(ServiceDescription serviceDescription, System.ServiceModel.ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters) {
+            }
+
+            public void ApplyDispatchBehavior(ServiceDescription serviceDescription, System.ServiceModel.ServiceHostBase serviceHostBase) {
+                foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers) {
+                    dispatcher.ErrorHandlers.Add(this);
+                }
+            }
+
+            public void Validate(ServiceDescription serviceDescription, System.ServiceModel.ServiceHostBase serviceHostBase) {
+            }
+
+            public bool HandleError(Exception error) {
+                return false;
+            }
+
+            public void ProvideFault(Exception error, MessageVersion version, ref Message fault) {
+                var faultException = error as FaultException;
+                if (faultException != null && fault == null) {
+                    fault = Message.CreateMessage(version, faultException.CreateMessageFault(), faultException.Action ?? @"http://schemas.microsoft.com/net/2005/12/windowscommunicationfoundation/dispatcher/fault");
+                }
             }
         }
 

@@ -108,7 +108,7 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
             var result = new List<Period>();
             var duration = localEnd - localStart;
             int position = 0;
-            foreach (var start in EnumerateStartDates(localStart))
+            foreach (var start in EnumerateStartDates(localStart, duration))
             {
                 // An occurrence starting after the window ends cannot overlap it; one starting
                 // exactly at its end still can when it lasts no time.
@@ -144,7 +144,7 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
             var duration = localEnd - localStart;
             int position = 0;
             int next = 0;
-            foreach (var start in EnumerateStartDates(localStart))
+            foreach (var start in EnumerateStartDates(localStart, duration))
             {
                 if (position == positions[next])
                 {
@@ -166,7 +166,7 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
             if (period == null || period.StartDate == null) { return -1; }
             var duration = localEnd - localStart;
             int position = 0;
-            foreach (var start in EnumerateStartDates(localStart))
+            foreach (var start in EnumerateStartDates(localStart, duration))
             {
                 if ((localRepeatEnd.HasValue && start >= localRepeatEnd.Value) || start > period.StartDate.Value) { break; }
                 if (start == period.StartDate.Value && start + duration == period.EndDate) { return position; }
@@ -178,9 +178,10 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
         /// <summary>
         /// The start of every occurrence, from localStart on, without end and without exceptions.
         /// The k-th period (day, week, month or year, stepping by Interval) yields its matching
-        /// days at the time of day of localStart. The sequence stops where dates run out.
+        /// days at the time of day of localStart. The sequence stops where dates run out, that is
+        /// before the first occurrence whose end (start + duration) is past DateTime.MaxValue.
         /// </summary>
-        IEnumerable<DateTime> EnumerateStartDates(DateTime localStart)
+        IEnumerable<DateTime> EnumerateStartDates(DateTime localStart, TimeSpan duration)
         {
             // An Interval below 1 fails ValidateInterval; it is taken as 1 here so that an
             // unvalidated repeat cannot step in place.
@@ -191,6 +192,7 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
                 try
                 {
                     dates = GetDates(localStart, (int)Math.Min(k, int.MaxValue));
+                    if (dates.Count > 0) { dates.Last().Add(duration); }
                 }
                 catch (ArgumentOutOfRangeException)
                 {

@@ -1,7 +1,6 @@
 namespace Weldefen.Coolendar2Api.Client
 {
 	using Caches;
-	using CoolendarCommonApi.Caches;
 	using CoolendarCommonApi.Collections;
 	using DataContracts;
 	using Weldefen.CoolendarCommonApi.DataContracts;

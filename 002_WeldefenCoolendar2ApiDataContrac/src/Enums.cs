@@ -403,10 +403,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         Schedule,
         Task,
         Folder,
-        /// <summary>
-        /// The name RepeatedSchedule callers use for Schedule.
-        /// </summary>
-        RepeatedSchedule = Schedule,
     }
 
     /// <summary>

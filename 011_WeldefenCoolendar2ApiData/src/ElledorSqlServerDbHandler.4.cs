@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using Weldefen.CoolendarCommonApi.Data;
 using Weldefen.CoolendarCommonApi.DataContracts;
-using Weldefen.CoolendarCommonApi.Utilities;
 using Weldefen.Coolendar2Api.DataContracts;
-using Weldefen.Coolendar2Api.Utilities;
 using Weldefen.Coolendar2Api.WcfServices;
 
 
@@ -142,7 +141,7 @@ namespace Weldefen.Coolendar2Api.Data
                         continue;
                     }
 
-                    topic = new Topic(generatedWithInitManually: true)
+                    topic = new Topic(true)
                     {
                         Type = reader.GetInt32(3) == 3 ?
                             TopicType.Leave : TopicType.BusinessTrip,
@@ -178,7 +177,7 @@ namespace Weldefen.Coolendar2Api.Data
                 (index, key) => { topics[index].UserKeys = new[] { key }; });
 
             // 중복 되는 사원의 Topic 을 제거한다.
-            this.MergeDuplicatedTopics(topics,
+            MergeDuplicatedTopics(topics,
                 (left, right) =>
                     left.Type == right.Type && left.StartDate == right.StartDate && left.EndDate == right.EndDate &&
                     left.Name == right.Name);
@@ -519,7 +518,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 while (reader.Read())
                 {
-                    var topic = new Topic(generatedWithInitManually: true)
+                    var topic = new Topic(true)
                     {
                         Type = TopicType.ElledorSchedule,
                         // K_MemberID인 reader.GetGuid(0)와 UserKey인 reader.GetInt32(1) 중 하나는 항상 값이 존재한다.
@@ -690,7 +689,7 @@ namespace Weldefen.Coolendar2Api.Data
 
                 while (reader.Read())
                 {
-                    realReturn.Add(new NameValue(generatedWithInitManually: true)
+                    realReturn.Add(new NameValue(true)
                     {
                         Name = reader.GetString(0),
                         Value = reader.GetString(1)

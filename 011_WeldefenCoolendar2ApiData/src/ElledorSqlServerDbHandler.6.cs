@@ -438,21 +438,21 @@ namespace Weldefen.Coolendar2Api.Data
 
             if (searchWords != null)
             {
-                base.BeginSearchConditionsForQuery(sqlBuilder, command, searchWords);
+                BeginSearchConditionsForQuery(sqlBuilder, command, searchWords);
 
                 // If SearchTargets has neither the Name flag nor the Description flag, only the
                 // Begin and End parts are written for the words.
                 if (filter.SearchTargets.HasFlag(ScheduleSearchTargets.Name))
                 {
-                    base.AddSearchConditionsForQuery(sqlBuilder, searchWords, "s.Name");
+                    AddSearchConditionsForQuery(sqlBuilder, searchWords, "s.Name");
                 }
 
                 if (filter.SearchTargets.HasFlag(ScheduleSearchTargets.Description))
                 {
-                    base.AddSearchConditionsForQuery(sqlBuilder, searchWords, "s.Description");
+                    AddSearchConditionsForQuery(sqlBuilder, searchWords, "s.Description");
                 }
 
-                base.EndSearchConditionsForQuery(sqlBuilder);
+                EndSearchConditionsForQuery(sqlBuilder);
             }
         }
 

@@ -37,7 +37,7 @@ namespace Weldefen.Coolendar2Api.Data
             commandText.AppendFormat(@"
     SELECT {0} f.ParentKey, f.FolderKey, f.OwnerKey, f.Name, f.Description, f.CreateDate
         FROM CL2_Folders f
-", (range is null) ? "" : ((ApiSqlServerNCeDbHandler)this).ToTopExpression(range.Index + range.Count));
+", (range is null) ? "" : ToTopExpression(range.Index + range.Count));
 
             AppendGetFolderGetFolderCountWhere(command, commandText, filter, securityFilter);
 

@@ -7,7 +7,6 @@ using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.Coolendar2Api.Data.Properties;
@@ -377,17 +376,6 @@ namespace Weldefen.Coolendar2Api.Data
 "
                 );
         }
-        #endregion
-        #region Abstract method
-        public abstract IList<Group> GetGroup(GroupFilter filter, Range range = null, Sort<GroupSortTarget> sort = null);
-        public abstract IList<Rank> GetRank(RankFilter filter, Range range = null, Sort<RankSortTarget> sort = null);
-        public abstract IList<User> GetUser(UserFilter filter, Range range = null, Sort<UserSortTarget> sort = null);
-        public abstract IList<RawCalendar> GetCalendar(CalendarFilter filter, CalendarSecurityFilter securityFilter = null, Range range = null, Sort<CalendarSortTarget> sort = null);
-        public abstract IList<RawSchedule> GetSchedule(ScheduleFilter filter, ScheduleSecurityFilter securityFilter = null, Range range = null, Sort<ScheduleSortTarget> sort = null);
-        public abstract IList<RawScheduleRepeat> GetScheduleRepeat(ScheduleRepeatFilter filter, ScheduleSecurityFilter securityFilter = null, Range range = null, Sort<ScheduleRepeatSortTarget> sort = null);
-        public abstract IList<RawTask> GetTask(TaskFilter filter, TaskSecurityFilter securityFilter = null, Range range = null, Sort<TaskSortTarget> sort = null);
-        public abstract IList<RawFolder> GetFolder(FolderFilter filter, FolderSecurityFilter securityFilter = null, Range range = null, Sort<FolderSortTarget> sort = null);
-        public abstract IList<FileInfo> GetFileInfo(FileInfoFilter filter, FileInfoSecurityFilter securityFilter = null, Range range = null, Sort<FileInfoSortTarget> sort = null);
         #endregion
         #region Commmunity related
         #region Group

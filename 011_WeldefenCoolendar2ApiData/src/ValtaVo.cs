@@ -3,13 +3,6 @@ using System.Data.Common;
 
 using Weldefen.Coolendar2Api;
 using Weldefen.Coolendar2Api.Data;
-using Weldefen.Coolendar2Api.Platform;
-using Weldefen.Coolendar2Api.Platform.Security;
-using Weldefen.CoolendarCommonServerApi.Data;
-using Weldefen.CoolendarCommonServerApi.Platform;
-
-using Weldefen.CoolendarCommonDataContracts;
-using Weldefen.Coolendar2DataContracts;
 
 namespace Weldefen.Coolendar2Api.Data
 {

@@ -105,9 +105,9 @@ namespace Client.Tests
         [Fact]
         public void A_search_through_the_cache_answers_the_same()
         {
-            var filter = new NoticeFilter(true) { SearchWords = "SERVER" };
+            var filter = new NoticeFilter(true) { SearchWords = "server maintenance" };
             var first = Wait.Success(Wait.For<System.Collections.Generic.IList<Notice>>(cb => engine.GetNoticeAsync(filter, null, null, cb)));
-            var cached = Wait.Success(Wait.For<System.Collections.Generic.IList<Notice>>(cb => engine.GetNoticeAsync(new NoticeFilter(true) { SearchWords = "  server " }, null, null, cb)));
+            var cached = Wait.Success(Wait.For<System.Collections.Generic.IList<Notice>>(cb => engine.GetNoticeAsync(new NoticeFilter(true) { SearchWords = "  server   maintenance " }, null, null, cb)));
             Assert.Equal(new[] { 1 }, first.Select(p => p.Key));
             Assert.Same(first.Single(), cached.Single());
         }

@@ -69,6 +69,16 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>Changes the community database as the messenger server would.</summary>
+        public static void ExecuteCommunity(string sql, params object[] values)
+        {
+            using (var connection = new SqlCeConnection(ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"].ConnectionString))
+            {
+                connection.Open();
+                Execute(connection, sql, values);
+            }
+        }
+
         private static void Execute(IDbConnection connection, string sql, params object[] values)
         {
             using (var command = connection.CreateCommand())
@@ -98,13 +108,15 @@ namespace Server.Tests
             return new ChannelFactory<ICore>(binding, new EndpointAddress(Address + "/Core.svc")).CreateChannel();
         }
 
-        /// <summary>A FileStorage channel with the client's binding (001 ClientExHelper.CreateFileStorageBinding).</summary>
+        /// <summary>
+        /// A FileStorage channel with the client's binding (001 ClientExHelper.CreateFileStorageBinding),
+        /// text-encoded as the host is under Mono (Mono's WCF can not read MTOM).
+        /// </summary>
         public static IFileStorage FileStorage()
         {
             var binding = new BasicHttpBinding
             {
                 AllowCookies = true,
-                MessageEncoding = WSMessageEncoding.Mtom,
                 TransferMode = TransferMode.Streamed,
                 MaxReceivedMessageSize = 2147483648L,
                 MaxBufferSize = 4194304,

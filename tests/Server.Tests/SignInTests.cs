@@ -1,4 +1,7 @@
+using System;
+using System.Security.Cryptography;
 using System.ServiceModel;
+using System.Text;
 using Weldefen.Coolendar2Api.WcfServices;
 using Weldefen.CoolendarCommonApi.Security;
 using Xunit;
@@ -16,8 +19,37 @@ namespace Server.Tests
             var result = core.SignIn("alice", "pw", false);
             Assert.Equal(ServerFixture.Alice, result.User.Key);
             Assert.False(string.IsNullOrEmpty(result.Ticket));
+            core.SetPreferredCulture("fr-FR");
             Assert.Equal("Test server", core.GetMetadata().ServerName);
             Assert.Equal(1, core.GetGroupByKey(new[] { ServerFixture.Sales }).Count);
+        }
+
+        [Fact]
+        public void GetMetadata_WithoutSignIn_GivesTheSettingsAndTheDatabaseVersion()
+        {
+            var metadata = ServerFixture.Core().GetMetadata();
+            Assert.Equal("2.0.1", metadata.Version);
+            Assert.True(metadata.IsBirthdayTopicSupported);
+            Assert.Equal(1073741824, metadata.MaxReceivedFileSize);
+        }
+
+        [Fact]
+        public void SignIn_WhenTheCommunityHashesPasswords_HashesThePlainPassword()
+        {
+            var hash = Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("pw")));
+            ServerFixture.ExecuteCommunity("UPDATE CD_Server SET CryptType = 1");
+            ServerFixture.ExecuteCommunity("UPDATE CD_Member SET Passwd = @p0 WHERE K_MemberID = @p1", hash, ServerFixture.Bob);
+            try
+            {
+                var core = ServerFixture.Core();
+                Assert.Equal(1, core.GetCryptType());
+                Assert.Equal(ServerFixture.Bob, core.SignIn("bob", "pw", false).User.Key);
+            }
+            finally
+            {
+                ServerFixture.ExecuteCommunity("UPDATE CD_Server SET CryptType = 0");
+                ServerFixture.ExecuteCommunity("UPDATE CD_Member SET Passwd = 'pw' WHERE K_MemberID = @p0", ServerFixture.Bob);
+            }
         }
 
         [Fact]

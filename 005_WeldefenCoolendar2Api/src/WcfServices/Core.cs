@@ -609,7 +609,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         /// <summary>
-        /// 指定した名前すべてを返す（無い名前は値が null）
+        /// 指定した名前のうち値のあるものを返す（無い名前は返さない：クライアントは空の結果を既定値とする）
         /// </summary>
         public IList<NameValue> GetServerUserConfigByKey(IList<string> names) {
             return Run(delegate(DbManager dbMgr) {
@@ -617,7 +617,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                     throw new FaultException(Resources.S_TheNameContainsNull);
                 }
                 var configs = dbMgr.Coolendar.GetServerUserConfig(new[] { UserKey }, names);
-                return names.Select(name => ToNameValue(configs.FirstOrDefault(p => p.Name == name) ?? new NameValue { Name = name })).ToArray();
+                return configs.Select(ToNameValue).ToArray();
             });
         }
 

@@ -28,11 +28,17 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }//New
 
         /// <summary>
+        /// Mono's WCF can not read MTOM messages (the MIME header parse fails on the listener
+        /// thread and ends the process), so under Mono the messages are text; streaming is kept.
+        /// </summary>
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
         /// BasicHttpBindingを生成する（クライアントと同じ MTOM、ストリーミング）
         /// </summary>
         private static BasicHttpBinding CreateBasicHttpBinding(bool isSecure) {
             var bind = new BasicHttpBinding() {
-                MessageEncoding = WSMessageEncoding.Mtom,
+                MessageEncoding = IsMono ? WSMessageEncoding.Text : WSMessageEncoding.Mtom,
                 TransferMode = TransferMode.Streamed,
                 SendTimeout = TimeSpan.FromDays(7),
                 ReceiveTimeout = TimeSpan.FromDays(7),

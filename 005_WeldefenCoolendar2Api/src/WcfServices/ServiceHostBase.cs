@@ -54,7 +54,9 @@ namespace Weldefen.Coolendar2Api.WcfServices {
             public void ProvideFault(Exception error, MessageVersion version, ref Message fault) {
                 var faultException = error as FaultException;
                 if (faultException != null && fault == null) {
-                    fault = Message.CreateMessage(version, faultException.CreateMessageFault(), faultException.Action ?? @"http://schemas.microsoft.com/net/2005/12/windowscommunicationfoundation/dispatcher/fault");
+                    // A fault made from a reason only gets .NET's default code "Sender" (Mono leaves it blank).
+                    var code = string.IsNullOrEmpty(faultException.Code.Name) ? new FaultCode(@"Sender") : faultException.Code;
+                    fault = Message.CreateMessage(version, MessageFault.CreateFault(code, faultException.Reason), faultException.Action ?? @"http://schemas.microsoft.com/net/2005/12/windowscommunicationfoundation/dispatcher/fault");
                 }
             }
         }

@@ -33,6 +33,12 @@ namespace Weldefen.Coolendar2Api.WcfProxies {
             return binding;
         }
 
+        /// <summary>
+        /// Mono's WCF can not read MTOM, so under Mono the server's FileStorage endpoint takes text
+        /// messages (005 FileStorageServiceHost); the client then sends text too.
+        /// </summary>
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+
         public static Binding CreateFileStorageBinding(Uri serviceUri) {
             if (serviceUri == null)
                 throw new ArgumentNullException("serviceUri");
@@ -46,7 +52,7 @@ namespace Weldefen.Coolendar2Api.WcfProxies {
                 SendTimeout            = TimeSpan.FromDays(7),
                 UseDefaultWebProxy     = false,
                 AllowCookies           = true,
-                MessageEncoding        = WSMessageEncoding.Mtom,
+                MessageEncoding        = IsMono ? WSMessageEncoding.Text : WSMessageEncoding.Mtom,
                 TransferMode           = TransferMode.Streamed,
                 MaxReceivedMessageSize = 2147483648L, // 2G
                 MaxBufferPoolSize      = 4194304 * 2,

@@ -71,11 +71,12 @@ EOF
   rm -rf CoolMessenger
   mkdir data
   if ! { mcs -nologo -out:prepare.exe -r:System.Configuration.dll -r:"$root/$mig/Weldefen.CoolendarMigrationApi.dll" \
-           -r:System.Data.SqlServerCe.dll prepare.cs &&
+           -r:System.Data.dll -r:System.Data.SqlServerCe.dll prepare.cs &&
          MONO_PATH="$root/$mig" mono prepare.exe "$root/stubs/CommunityDb/CoolMessengerCommunityDb.sql"; }; then
     rm -rf data CoolMessenger
     exit 1
   fi
+  rm -f prepare.cs prepare.exe
 fi
 
 address="$(sed -n 's/.*key="Coolendar2Address_Http" value="\([^"]*\)".*/\1/p' Coolendar2WinServiceForCoolMessenger.exe.config)"

@@ -127,7 +127,7 @@ namespace Client.Tests
         public List<T> Tags<T>(TagType tagType)
         {
             lock (events)
-                return events.FindAll(p => p.TagType == tagType).ConvertAll(p => (T)p.Tag);
+                return events.FindAll(p => p.TagType == tagType && p.Tag is T).ConvertAll(p => (T)p.Tag);
         }
 
         /// <summary>Waits for a state event with the tag type that matches.</summary>

@@ -24,7 +24,7 @@ namespace Client.Tests
                 Assert.True(client.Engine.ConnectionInfo.IsConnected);
                 Assert.Equal(F.Alice, client.WaitTag<SignedInTag>(TagType.SignedIn).Identity.Key);
 
-                Assert.True(Wait.For(cb => client.Engine.SignOutAsync(cb)).IsSuccess);
+                Wait.Success(Wait.For(cb => client.Engine.SignOutAsync(cb)));
                 Assert.Equal(F.Alice, client.WaitTag<SignedOutTag>(TagType.SignedOut).Identity.Key);
                 Assert.Null(client.Engine.GetIdentity());
                 Assert.IsType<NotAuthenticatedException>(Wait.For<CoreMetadata>(cb => client.Engine.GetMetadataAsync(cb)).Error);
@@ -41,7 +41,7 @@ namespace Client.Tests
                 Assert.Null(client.Engine.GetIdentity());
 
                 var ticket = Wait.Success(Wait.For<string>(cb => client.Engine.SignInAsync(F.Address, "bob", "pw", true, cb)));
-                Assert.True(Wait.For(cb => client.Engine.SignOutAsync(cb)).IsSuccess);
+                Wait.Success(Wait.For(cb => client.Engine.SignOutAsync(cb)));
                 Assert.True(Wait.Until(() => client.Engine.GetIdentity() == null));
                 Wait.Success(Wait.For<string>(cb => client.Engine.SignInAsync(F.Address, ticket, false, cb)));
                 Assert.Equal(F.Bob, client.Engine.GetIdentity().Key);
@@ -66,32 +66,32 @@ namespace Client.Tests
             {
                 var engine = client.Engine;
                 var remind = new RemindConfig(Wait.Success(Wait.For<RemindConfig>(cb => engine.GetRemindConfigAsync(cb)))) { IsTaskIgnored = true };
-                Assert.True(Wait.For(cb => engine.SetRemindConfigAsync(remind, cb)).IsSuccess);
-                Assert.True(client.WaitTag<RemindConfigChangedTag>(TagType.RemindConfigChanged).Target.IsTaskIgnored);
+                Wait.Success(Wait.For(cb => engine.SetRemindConfigAsync(remind, cb)));
+                client.WaitTag<RemindConfigChangedTag>(TagType.RemindConfigChanged, p => p.Target.IsTaskIgnored);
 
                 var sync = new SyncConfig(Wait.Success(Wait.For<SyncConfig>(cb => engine.GetSyncConfigAsync(cb)))) { IntervalMilliseconds = 300000 };
-                Assert.True(Wait.For(cb => engine.SetSyncConfigAsync(sync, cb)).IsSuccess);
-                client.WaitTag<SyncConfigChangedTag>(TagType.SyncConfigChanged);
+                Wait.Success(Wait.For(cb => engine.SetSyncConfigAsync(sync, cb)));
+                client.WaitTag<SyncConfigChangedTag>(TagType.SyncConfigChanged, p => p.Target.IntervalMilliseconds == 300000);
 
                 var display = new DataDisplayConfig(Wait.Success(Wait.For<DataDisplayConfig>(cb => engine.GetDataDisplayConfigAsync(cb)))) { DayCountBeforeBaseDate = 3 };
-                Assert.True(Wait.For(cb => engine.SetDataDisplayConfigAsync(display, cb)).IsSuccess);
-                client.WaitTag<DataDisplayConfigChangedTag>(TagType.DataDisplayConfigChanged);
+                Wait.Success(Wait.For(cb => engine.SetDataDisplayConfigAsync(display, cb)));
+                client.WaitTag<DataDisplayConfigChangedTag>(TagType.DataDisplayConfigChanged, p => p.Target.DayCountBeforeBaseDate == 3);
 
                 var color = new DefaultColorConfig(Wait.Success(Wait.For<DefaultColorConfig>(cb => engine.GetDefaultColorConfigAsync(cb)))) { TaskColor = Color.FromArgb(255, 1, 2, 3) };
-                Assert.True(Wait.For(cb => engine.SetDefaultColorConfigAsync(color, cb)).IsSuccess);
-                client.WaitTag<DefaultColorConfigChangedTag>(TagType.DefaultColorConfigChanged);
+                Wait.Success(Wait.For(cb => engine.SetDefaultColorConfigAsync(color, cb)));
+                client.WaitTag<DefaultColorConfigChangedTag>(TagType.DefaultColorConfigChanged, p => p.Target.TaskColor == color.TaskColor);
 
                 var publicSchedule = new PublicScheduleConfig(Wait.Success(Wait.For<PublicScheduleConfig>(cb => engine.GetPublicScheduleConfigAsync(cb)))) { IsSearchEnabled = true };
-                Assert.True(Wait.For(cb => engine.SetPublicScheduleConfigAsync(publicSchedule, cb)).IsSuccess);
-                client.WaitTag<PublicScheduleConfigChangedTag>(TagType.PublicScheduleConfigChanged);
+                Wait.Success(Wait.For(cb => engine.SetPublicScheduleConfigAsync(publicSchedule, cb)));
+                client.WaitTag<PublicScheduleConfigChangedTag>(TagType.PublicScheduleConfigChanged, p => p.Target.IsSearchEnabled);
 
                 var editor = new ScheduleEditorConfig(Wait.Success(Wait.For<ScheduleEditorConfig>(cb => engine.GetScheduleEditorConfigAsync(cb)))) { LastInsertedCalendarKeys = new[] { 7 } };
-                Assert.True(Wait.For(cb => engine.SetScheduleEditorConfigAsync(editor, cb)).IsSuccess);
+                Wait.Success(Wait.For(cb => engine.SetScheduleEditorConfigAsync(editor, cb)));
 
                 // Signing in made the personal calendar and saved that in the initialization config.
                 var initialization = Wait.Success(Wait.For<InitializationConfig>(cb => engine.GetInitializationConfigAsync(cb)));
                 Assert.True(initialization.IsMyScheduleCalendarInitialized);
-                Assert.True(Wait.For(cb => engine.SetInitializationConfigAsync(new InitializationConfig(initialization), cb)).IsSuccess);
+                Wait.Success(Wait.For(cb => engine.SetInitializationConfigAsync(new InitializationConfig(initialization), cb)));
             }
 
             // Another session reads them from the server.

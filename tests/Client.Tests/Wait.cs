@@ -3,6 +3,9 @@ using System.Threading;
 using Weldefen.Coolendar2Api.Client;
 using Xunit;
 
+// The engines' connects have short time limits (6 s to the stand-ins); the collections run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Client.Tests
 {
     /// <summary>
@@ -40,6 +43,11 @@ namespace Client.Tests
                 Thread.Sleep(50);
             }
             return true;
+        }
+
+        public static void Success(AsyncEndedEventArgs e)
+        {
+            Assert.True(e.IsSuccess, e.Error == null ? null : e.Error.ToString());
         }
 
         public static T Success<T>(AsyncEndedEventArgs<T> e)

@@ -36,6 +36,21 @@ namespace Server.Tests
         }
 
         [Fact]
+        public void GetCalendarEx_WithTheCallersOwnSecurityFilter_StillGivesOnlyReadableCalendars()
+        {
+            var alice = F.SignedIn("alice");
+            var shared = AddCalendar(alice, F.Alice, "Ex shared", new CalendarSharedGroup { GroupKey = F.Dev, Authority = CalendarAuthority.Read });
+            var personal = AddCalendar(alice, F.Alice, "Ex personal");
+            var aliceFilter = new CalendarSecurityFilter { UserKey = F.Alice };
+            var bob = F.SignedIn("bob");
+            var keys = bob.GetCalendarEx(new CalendarFilter(), aliceFilter).Select(p => p.Key).ToList();
+            Assert.Contains(shared, keys);
+            Assert.DoesNotContain(personal, keys);
+            Assert.Equal(keys.Count, bob.GetCalendarCountEx(new CalendarFilter(), aliceFilter));
+            Assert.Contains(personal, F.SignedIn("admin").GetCalendarEx(new CalendarFilter(), aliceFilter).Select(p => p.Key));
+        }
+
+        [Fact]
         public void EditAndDeleteCalendar_OfAnotherUser_AreRefusedAsFaults()
         {
             var alice = F.SignedIn("alice");
@@ -59,11 +74,18 @@ namespace Server.Tests
         {
             var alice = F.SignedIn("alice");
             var key = AddCalendar(alice, F.Alice, "Shared", new CalendarSharedGroup { GroupKey = F.Dev, Authority = CalendarAuthority.Read });
+            var other = AddCalendar(alice, F.Alice, "Other", new CalendarSharedGroup { GroupKey = F.Dev, Authority = CalendarAuthority.Read });
             var bob = F.SignedIn("bob");
-            bob.SetCalendarUserSetting(new[] { new CalendarUserSetting { CalendarKey = key, Color = Color.FromArgb(255, 1, 2, 3), IsInUse = false } });
-            var setting = bob.GetCalendarUserSetting(new[] { key }).Single();
-            Assert.Equal(Color.FromArgb(255, 1, 2, 3), setting.Color);
-            Assert.False(setting.IsInUse);
+            bob.SetCalendarUserSetting(new[]
+            {
+                new CalendarUserSetting { CalendarKey = key, Color = Color.FromArgb(255, 1, 2, 3), IsInUse = false },
+                new CalendarUserSetting { CalendarKey = other, IsImportant = true, IsInUse = true },
+            });
+            var settings = bob.GetCalendarUserSetting(new[] { key, other, 9999 });
+            Assert.Equal(Color.FromArgb(255, 1, 2, 3), settings[0].Color);
+            Assert.False(settings[0].IsInUse);
+            Assert.True(settings[1].IsImportant);
+            Assert.Equal(9999, settings[2].CalendarKey);
             Assert.Null(alice.GetCalendarUserSetting(new[] { key }).Single().Color);
             Assert.Throws<FaultException>(() => bob.SetCalendarUserSetting(new[] { new CalendarUserSetting { CalendarKey = 9999, IsInUse = true } }));
         }

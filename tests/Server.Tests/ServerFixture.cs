@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.ServiceModel;
+using System.Threading;
 using System.Xml;
 using Weldefen.Coolendar2Api.WcfServices;
 using Weldefen.CoolendarMigrationApi.Data;
@@ -35,10 +36,28 @@ namespace Server.Tests
             SupportedDbms.SqlCe.CreateCoolendarDb(ConfigurationManager.ConnectionStrings["Coolendar2CoolendarDb"].ConnectionString, new Version(2, 0, 1));
             CreateCommunityDb(ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"].ConnectionString);
 
+            // Opened on a thread of their own, as the service's start does: Mono's ServiceHost.Open
+            // leaves an ambient transaction on the opening thread, which would swallow the tests'
+            // own writes to the community database.
             coreHost = new CoreServiceHost();
-            coreHost.Open();
             fileStorageHost = new FileStorageServiceHost();
-            fileStorageHost.Open();
+            Exception error = null;
+            var opening = new Thread(() =>
+            {
+                try
+                {
+                    coreHost.Open();
+                    fileStorageHost.Open();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            opening.Start();
+            opening.Join();
+            if (error != null)
+                throw error;
         }
 
         public void Dispose()

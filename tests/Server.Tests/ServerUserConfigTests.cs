@@ -14,12 +14,12 @@ namespace Server.Tests
         {
             var bob = F.SignedIn("bob");
             bob.SetServerUserConfig(new[] { new NameValue { Name = "Coolendar RemindConfig", Value = "a" } });
-            bob.SetServerUserConfig(new[] { new NameValue { Name = "Coolendar RemindConfig", Value = "b" } });
-            var configs = bob.GetServerUserConfigByKey(new[] { "Coolendar RemindConfig", "Coolendar Missing" });
-            Assert.Equal(new[] { "b" }, configs.Select(p => p.Value));
+            bob.SetServerUserConfig(new[] { new NameValue { Name = "Coolendar RemindConfig", Value = "b" }, new NameValue { Name = "Coolendar SyncConfig", Value = "c" } });
+            var configs = bob.GetServerUserConfigByKey(new[] { "Coolendar Missing", "Coolendar RemindConfig", "Coolendar SyncConfig" });
+            Assert.Equal(new[] { "b", "c" }, configs.Select(p => p.Value));
             Assert.Equal("b", bob.GetServerUserConfig().Single(p => p.Name == "Coolendar RemindConfig").Value);
             Assert.DoesNotContain(F.SignedIn("alice").GetServerUserConfig(), p => p.Name == "Coolendar RemindConfig");
-            Assert.Equal(1, bob.DeleteServerUserConfig(new[] { "Coolendar RemindConfig", "Coolendar Missing" }));
+            Assert.Equal(2, bob.DeleteServerUserConfig(new[] { "Coolendar RemindConfig", "Coolendar Missing", "Coolendar SyncConfig" }));
             Assert.Empty(bob.GetServerUserConfig());
         }
     }

@@ -89,6 +89,22 @@ namespace Server.Tests
         }
 
         [Fact]
+        public void AFatalErrorOfTheService_ReachesTheCallerAsTheFatalErrorFault()
+        {
+            ExecutionContext.FatalErrorMessage = "The files folder is not writable.";
+            try
+            {
+                var fault = Assert.Throws<FaultException>(() => ServerFixture.Core().GetPublicKey());
+                Assert.True(fault.Code.IsFatalError());
+                Assert.Equal("The files folder is not writable.", fault.Message);
+            }
+            finally
+            {
+                ExecutionContext.FatalErrorMessage = null;
+            }
+        }
+
+        [Fact]
         public void CreateTicket_WithTheServersKeys_GivesATicketThatSignsIn_AndAnUnknownUserGivesEmpty()
         {
             var core = ServerFixture.Core();

@@ -1,8 +1,9 @@
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
-using Weldefen.Coolendar2Api.WcfServices;
+using ExecutionContext = Weldefen.Coolendar2Api.WcfServices.ExecutionContext;
 using Weldefen.Coolendar2WinServiceForCoolMessenger;
 using Xunit;
 
@@ -41,6 +42,13 @@ namespace Service.Tests
             }
         }
 
+        /// <summary>The SOAP 1.1 fault code, or the whole response when it is no fault.</summary>
+        private static string FaultCode(string response)
+        {
+            var match = Regex.Match(response, "<faultcode>(.*)</faultcode>");
+            return match.Success ? match.Groups[1].Value : response;
+        }
+
         [Fact]
         public void StartOpensCoreAndFileStorageBehindTheLicenceAndStopClosesThem()
         {
@@ -52,8 +60,8 @@ namespace Service.Tests
                 // The service's licence loop finds no licence on this machine.
                 for (var i = 0; i < 100 && ExecutionContext.IsLicensed; i++)
                     Thread.Sleep(100);
-                Assert.Contains("Coolendar2WebServiceNotLicensed", Call("Core.svc", "ICore", "GetMetadata"));
-                Assert.Contains("Coolendar2WebServiceNotLicensed", Call("FileStorage.svc", "IServiceBase", "GetPublicKey"));
+                Assert.Equal("Coolendar2WebServiceNotLicensed", FaultCode(Call("Core.svc", "ICore", "GetMetadata")));
+                Assert.Equal("Coolendar2WebServiceNotLicensed", FaultCode(Call("FileStorage.svc", "IServiceBase", "GetPublicKey")));
             }
             finally
             {

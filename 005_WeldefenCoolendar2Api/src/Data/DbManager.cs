@@ -52,6 +52,14 @@ namespace Weldefen.Coolendar2Api.Data
 			coolendarDbHandler = null;
 		}
 
+		/// <summary>
+		/// The handlers write keys into IN (...), which must not be empty (DbHandler.ToInExpression).
+		/// </summary>
+		private static IList<T> GetByKeys<T>( IList<int> keys, Func<IList<int>, IList<T>> get )
+		{
+			return keys.Any() ? get( keys ) : EmptyArray<T>.Value;
+		}
+
 		#region Community
 		/// <summary>
 		/// The groups the user stands in, with all their ancestors.
@@ -78,7 +86,7 @@ namespace Weldefen.Coolendar2Api.Data
 		#region Calendar
 		public IList<Calendar> GetCalendar( IList<int> calendarKeys )
 		{
-			return ToCalendar( Coolendar.GetCalendar( calendarKeys ) );
+			return ToCalendar( GetByKeys( calendarKeys, Coolendar.GetCalendar ) );
 		}
 
 		public IList<Calendar> GetCalendar( CalendarFilter filter, CalendarSecurityFilter securityFilter, Cmn.Range range = null, Cmn.Sort<CalendarSortTarget> sort = null )
@@ -133,6 +141,8 @@ namespace Weldefen.Coolendar2Api.Data
 		/// </summary>
 		public int DeleteCalendar( IList<int> calendarKeys )
 		{
+			if( !calendarKeys.Any() )
+				return 0;
 			Coolendar.DeleteCalendarUserSetting( calendarKeys );
 			Coolendar.DeleteCalendarSharedGroup( calendarKeys );
 			Coolendar.DeleteCalendarSharedUser( calendarKeys );
@@ -145,7 +155,7 @@ namespace Weldefen.Coolendar2Api.Data
 		#region Schedule
 		public IList<Schedule> GetSchedule( IList<int> scheduleKeys )
 		{
-			return ToSchedule( Coolendar.GetSchedule( scheduleKeys ) );
+			return ToSchedule( GetByKeys( scheduleKeys, Coolendar.GetSchedule ) );
 		}
 
 		public IList<Schedule> GetSchedule( ScheduleFilter filter, ScheduleSecurityFilter securityFilter, Cmn.Range range = null, Cmn.Sort<ScheduleSortTarget> sort = null )
@@ -232,6 +242,8 @@ namespace Weldefen.Coolendar2Api.Data
 		/// </summary>
 		public int DeleteSchedule( IList<int> scheduleKeys )
 		{
+			if( !scheduleKeys.Any() )
+				return 0;
 			DeleteScheduleChildren( scheduleKeys );
 			Coolendar.DeleteScheduleUserSetting( scheduleKeys );
 			DeleteTargetFileLink( FileLinkTargetType.Schedule, scheduleKeys );
@@ -242,7 +254,7 @@ namespace Weldefen.Coolendar2Api.Data
 		#region Task
 		public IList<Task> GetTask( IList<int> taskKeys )
 		{
-			return ToTask( Coolendar.GetTask( taskKeys ) );
+			return ToTask( GetByKeys( taskKeys, Coolendar.GetTask ) );
 		}
 
 		public IList<Task> GetTask( TaskFilter filter, TaskSecurityFilter securityFilter, Cmn.Range range = null, Cmn.Sort<TaskSortTarget> sort = null )
@@ -272,6 +284,8 @@ namespace Weldefen.Coolendar2Api.Data
 
 		public int DeleteTask( IList<int> taskKeys )
 		{
+			if( !taskKeys.Any() )
+				return 0;
 			DeleteTargetFileLink( FileLinkTargetType.Task, taskKeys );
 			return Coolendar.DeleteTask( taskKeys );
 		}
@@ -280,7 +294,7 @@ namespace Weldefen.Coolendar2Api.Data
 		#region Folder
 		public IList<Folder> GetFolder( IList<int> folderKeys )
 		{
-			return ToFolder( Coolendar.GetFolder( folderKeys ) );
+			return ToFolder( GetByKeys( folderKeys, Coolendar.GetFolder ) );
 		}
 
 		public IList<Folder> GetFolder( FolderFilter filter, FolderSecurityFilter securityFilter, Cmn.Range range = null, Cmn.Sort<FolderSortTarget> sort = null )
@@ -332,6 +346,8 @@ namespace Weldefen.Coolendar2Api.Data
 
 		public int DeleteFolder( IList<int> folderKeys )
 		{
+			if( !folderKeys.Any() )
+				return 0;
 			Coolendar.DeleteFolderSharedGroup( folderKeys );
 			Coolendar.DeleteFolderSharedUser( folderKeys );
 			DeleteTargetFileLink( FileLinkTargetType.Folder, folderKeys );
@@ -347,7 +363,7 @@ namespace Weldefen.Coolendar2Api.Data
 
 		public IList<FileInfo> GetFileInfo( IList<int> fileInfoKeys )
 		{
-			return Coolendar.GetFileInfo( fileInfoKeys );
+			return GetByKeys( fileInfoKeys, Coolendar.GetFileInfo );
 		}
 
 		public void EditFileInfo( FileInfo fileInfo )
@@ -362,7 +378,7 @@ namespace Weldefen.Coolendar2Api.Data
 
 		public IList<FileLink> GetFileLink( IList<int> fileInfoKeys )
 		{
-			return Coolendar.GetFileLink( fileInfoKeys );
+			return GetByKeys( fileInfoKeys, Coolendar.GetFileLink );
 		}
 
 		private void DeleteTargetFileLink( FileLinkTargetType targetType, IList<int> targetKeys )

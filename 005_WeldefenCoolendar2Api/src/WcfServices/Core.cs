@@ -51,8 +51,16 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         #region SecurityFilter
+        /// <summary>
+        /// A security filter ORs its key sets; an empty set is left out (null), as the handlers can
+        /// not write an empty IN (...).
+        /// </summary>
+        private static IList<int> NullIfEmpty(IList<int> keys) {
+            return keys.Any() ? keys : null;
+        }
+
         private IList<int> GetRelatedGroupKeys(DbManager dbMgr) {
-            return dbMgr.GetRelatedGroup(UserKey).Select(p => p.Key).ToArray();
+            return NullIfEmpty(dbMgr.GetRelatedGroup(UserKey).Select(p => p.Key).ToArray());
         }
 
         /// <summary>
@@ -60,7 +68,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         /// </summary>
         private IList<int> GetReadableCalendarKeys(DbManager dbMgr) {
             var calendars = dbMgr.GetCalendar(new CalendarFilter(), CreateCalendarSecurityFilter(dbMgr));
-            return Authorizer.GetViewableCalendar(dbMgr, UserKey, IsAdmin, calendars, CalendarAuthority.Read).Select(p => p.Key).ToArray();
+            return NullIfEmpty(Authorizer.GetViewableCalendar(dbMgr, UserKey, IsAdmin, calendars, CalendarAuthority.Read).Select(p => p.Key).ToArray());
         }
 
         private CalendarSecurityFilter CreateCalendarSecurityFilter(DbManager dbMgr) {
@@ -124,7 +132,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<Group> GetGroupByKey(IList<int> groupKeys) {
-            return Run(dbMgr => dbMgr.Community.GetGroup(groupKeys));
+            return Run(dbMgr => groupKeys.Any() ? dbMgr.Community.GetGroup(groupKeys) : EmptyArray<Group>.Value);
         }
 
         /// <summary>
@@ -160,7 +168,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<Rank> GetRankByKey(IList<int> rankKeys) {
-            return Run(dbMgr => dbMgr.Community.GetRank(rankKeys));
+            return Run(dbMgr => rankKeys.Any() ? dbMgr.Community.GetRank(rankKeys) : EmptyArray<Rank>.Value);
         }
 
         public IList<RankPath> GetRankPath(IList<int> rankKeys) {
@@ -179,11 +187,11 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<User> GetUserByKey(IList<int> userKeys) {
-            return Run(dbMgr => dbMgr.Community.GetUser(userKeys));
+            return Run(dbMgr => userKeys.Any() ? dbMgr.Community.GetUser(userKeys) : EmptyArray<User>.Value);
         }
 
         public IList<UserStanding> GetUserStanding(IList<int> userKeys) {
-            return Run(dbMgr => dbMgr.Community.GetUserStanding(userKeys).GroupBy(p => p.UserKey).Select(p => new UserStanding {
+            return Run(dbMgr => (userKeys.Any() ? dbMgr.Community.GetUserStanding(userKeys) : EmptyArray<RawUserStanding>.Value).GroupBy(p => p.UserKey).Select(p => new UserStanding {
                 UserKey = p.Key,
                 Standings = p.Select(q => new Standing { GroupKey = q.GroupKey, RankKey = q.RankKey, Priority = q.Priority }).ToArray(),
             }).ToArray());
@@ -268,9 +276,12 @@ namespace Weldefen.Coolendar2Api.WcfServices {
             });
         }
 
+        /// <summary>
+        /// 要求したキーすべてを返す（設定が無いキーは既定値）。ハンドラーはキーと利用者を添字で組にする。
+        /// </summary>
         public IList<CalendarUserSetting> GetCalendarUserSetting(IList<int> calendarKeys) {
             return Run(delegate(DbManager dbMgr) {
-                var settings = dbMgr.Coolendar.GetCalendarUserSetting(calendarKeys, new[] { UserKey }).ToDictionary(p => p.CalendarKey);
+                var settings = dbMgr.Coolendar.GetCalendarUserSetting(calendarKeys, calendarKeys.Select(p => UserKey).ToArray()).ToDictionary(p => p.CalendarKey);
                 return calendarKeys.Select(key => {
                     RawCalendarUserSetting setting;
                     return settings.TryGetValue(key, out setting)
@@ -340,7 +351,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
 
         public IList<ScheduleUserSetting> GetScheduleUserSetting(IList<int> scheduleKeys) {
             return Run(delegate(DbManager dbMgr) {
-                var settings = dbMgr.Coolendar.GetScheduleUserSetting(scheduleKeys, new[] { UserKey }).ToDictionary(p => p.ScheduleKey);
+                var settings = dbMgr.Coolendar.GetScheduleUserSetting(scheduleKeys, scheduleKeys.Select(p => UserKey).ToArray()).ToDictionary(p => p.ScheduleKey);
                 return scheduleKeys.Select(key => {
                     RawScheduleUserSetting setting;
                     return settings.TryGetValue(key, out setting)
@@ -561,7 +572,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<FileLink> GetFileLinkByFileInfoKey(IList<int> fileInfoKeys) {
-            return Run(dbMgr => dbMgr.Coolendar.GetFileLink(fileInfoKeys));
+            return Run(dbMgr => dbMgr.GetFileLink(fileInfoKeys));
         }
 
         /// <summary>
@@ -595,7 +606,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public int DeleteFileLinkByFileInfoKey(IList<int> fileInfoKeys) {
-            return Run(dbMgr => DeleteFileLink(dbMgr, dbMgr.Coolendar.GetFileLink(fileInfoKeys)));
+            return Run(dbMgr => DeleteFileLink(dbMgr, dbMgr.GetFileLink(fileInfoKeys)));
         }
         #endregion
 
@@ -616,7 +627,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 if (names.Contains(null)) {
                     throw new FaultException(Resources.S_TheNameContainsNull);
                 }
-                var configs = dbMgr.Coolendar.GetServerUserConfig(new[] { UserKey }, names);
+                var configs = dbMgr.Coolendar.GetServerUserConfig(names.Select(p => UserKey).ToArray(), names);
                 return configs.Select(ToNameValue).ToArray();
             });
         }

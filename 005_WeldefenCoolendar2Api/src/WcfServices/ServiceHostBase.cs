@@ -56,7 +56,11 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 if (faultException != null && fault == null) {
                     // A fault made from a reason only gets .NET's default code "Sender" (Mono leaves it blank).
                     var code = string.IsNullOrEmpty(faultException.Code.Name) ? new FaultCode(@"Sender") : faultException.Code;
-                    fault = Message.CreateMessage(version, MessageFault.CreateFault(code, faultException.Reason), faultException.Action ?? @"http://schemas.microsoft.com/net/2005/12/windowscommunicationfoundation/dispatcher/fault");
+                    // SOAP 1.1 has no subcodes: like .NET, the subcode (Coolendar2WebServiceNotLicensed...) is the fault code.
+                    if (version.Envelope == EnvelopeVersion.Soap11 && code.SubCode != null) {
+                        code = code.SubCode;
+                    }
+                    fault = Message.CreateMessage(version, MessageFault.CreateFault(code, faultException.Reason), string.IsNullOrEmpty(faultException.Action) ? @"http://schemas.microsoft.com/net/2005/12/windowscommunicationfoundation/dispatcher/fault" : faultException.Action);
                 }
             }
         }

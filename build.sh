@@ -4,6 +4,9 @@
 set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+if ! command -v mono >/dev/null || ! command -v mono-service >/dev/null; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null
+fi
 dotnet build Coolendar2.slnx -c Release -nologo -clp:ErrorsOnly || exit 1
 packages="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"

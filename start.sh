@@ -6,6 +6,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+if ! command -v mono >/dev/null || ! command -v mono-service >/dev/null; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null
+fi
 root="$PWD"
 run="$root/.run"
 app=006_WeldefenCoolendar2WinServiceForC/bin/Release
@@ -48,7 +51,6 @@ static class Prepare
     {
         var connectionStrings = ConfigurationManager.OpenExeConfiguration(Path.GetFullPath("Coolendar2WinServiceForCoolMessenger.exe")).ConnectionStrings.ConnectionStrings;
         var coolendarDb = connectionStrings["Coolendar2CoolendarDb"].ConnectionString;
-        SupportedDbms.SqlCe.EnsureFileDbFile(coolendarDb);
         SupportedDbms.SqlCe.CreateCoolendarDb(coolendarDb, new System.Version(2, 0, 1), false);
 
         var communityDb = connectionStrings["Coolendar2CommunityDb"].ConnectionString;

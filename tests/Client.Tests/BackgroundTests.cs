@@ -57,6 +57,7 @@ namespace Client.Tests
                 Wait.Success(Wait.For<int>(cb => other.Engine.DeleteCalendarAsync(new[] { key }, cb)));
                 Wait.Success(Wait.For<IList<Calendar>>(cb => client.Engine.GetSyncCalendarAsync(cb, true)));
                 Assert.True(client.WaitTag<CalendarDeletedTag>(TagType.CalendarDeleted, p => p.Key == key).IsSync);
+                Wait.Success(Wait.For<IList<FileLink>>(cb => client.Engine.GetSyncFileLinkAsync(cb, true)));
             }
         }
 

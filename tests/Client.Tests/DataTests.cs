@@ -34,6 +34,8 @@ namespace Client.Tests
                 Assert.False(client.WaitTag<CalendarAddedTag>(TagType.CalendarAdded, p => p.Target.Key == key).IsSync);
                 var calendar = new Calendar(Wait.Success(Wait.For<IList<Calendar>>(cb => engine.GetCalendarByKeyAsync(new[] { key }, cb))).Single()) { Name = "Team B" };
                 Assert.Contains(key, Wait.Success(Wait.For<IList<Calendar>>(cb => engine.GetCalendarAsync(new CalendarFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Contains(key, Wait.Success(Wait.For<IList<Calendar>>(cb => engine.GetCalendarExAsync(new CalendarFilter(true), new CalendarSecurityFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Equal(Wait.Success(Wait.For<int>(cb => engine.GetCalendarCountAsync(new CalendarFilter(true), cb))), Wait.Success(Wait.For<int>(cb => engine.GetCalendarCountExAsync(new CalendarFilter(true), new CalendarSecurityFilter(true), cb))));
 
                 Assert.Equal(new[] { key }, Wait.Success(Wait.For<IList<int>>(cb => engine.EditCalendarAsync(new[] { calendar }, cb))));
                 client.WaitTag<CalendarChangedTag>(TagType.CalendarChanged, p => p.Target.Name == "Team B");
@@ -71,6 +73,8 @@ namespace Client.Tests
                 var real = (RealSchedule)Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetRealScheduleAsync(filter, cb))).Single();
                 Assert.Equal(new[] { 14, 21, 28 }, real.ExpandedPeriods.Select(p => p.StartDate.Value.LocalDateTime.Day));
                 Assert.Equal(key, Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetRealScheduleExAsync(filter, new ScheduleSecurityFilter(true), cb))).Single().Key);
+                Assert.Equal(key, Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetScheduleExAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, new ScheduleSecurityFilter(true), null, null, cb))).Single().Key);
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetScheduleCountExAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, new ScheduleSecurityFilter(true), cb))));
                 Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetScheduleCountAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, cb))));
 
                 var edited = new Schedule(Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetScheduleByKeyAsync(new[] { key }, cb))).Single()) { Name = "Weekly review" };
@@ -94,6 +98,8 @@ namespace Client.Tests
                 var key = Wait.Success(Wait.For<IList<int>>(cb => engine.AddTaskAsync(new[] { new Task(true) { OwnerKey = F.Bob, Content = "Report", DueDate = new DateTimeOffset(new DateTime(2030, 5, 1)) } }, cb))).Single();
                 client.WaitTag<TaskAddedTag>(TagType.TaskAdded, p => p.Target.Key == key);
                 Assert.Contains(key, Wait.Success(Wait.For<IList<Task>>(cb => engine.GetTaskAsync(new TaskFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Contains(key, Wait.Success(Wait.For<IList<Task>>(cb => engine.GetTaskExAsync(new TaskFilter(true), new TaskSecurityFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Equal(Wait.Success(Wait.For<int>(cb => engine.GetTaskCountAsync(new TaskFilter(true), cb))), Wait.Success(Wait.For<int>(cb => engine.GetTaskCountExAsync(new TaskFilter(true), new TaskSecurityFilter(true), cb))));
 
                 var task = new Task(Wait.Success(Wait.For<IList<Task>>(cb => engine.GetTaskByKeyAsync(new[] { key }, cb))).Single()) { IsCompleted = true };
                 Wait.Success(Wait.For<IList<int>>(cb => engine.EditTaskAsync(new[] { task }, cb)));
@@ -114,6 +120,8 @@ namespace Client.Tests
                 client.WaitTag<FolderAddedTag>(TagType.FolderAdded, p => p.Target.Key == parent);
                 var child = Wait.Success(Wait.For<IList<int>>(cb => engine.AddFolderAsync(new[] { new Folder(true) { OwnerKey = F.Alice, Name = "Drafts", ParentKey = parent } }, cb))).Single();
                 Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderAsync(new FolderFilter { ParentKey = parent }, null, null, cb))).Select(p => p.Key));
+                Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderExAsync(new FolderFilter { ParentKey = parent }, new FolderSecurityFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountExAsync(new FolderFilter { ParentKey = parent }, new FolderSecurityFilter(true), cb))));
 
                 var folder = new Folder(Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderByKeyAsync(new[] { child }, cb))).Single()) { Name = "Final" };
                 Wait.Success(Wait.For<IList<int>>(cb => engine.EditFolderAsync(new[] { folder }, cb)));
@@ -150,6 +158,8 @@ namespace Client.Tests
                 Assert.Equal(key, client.WaitTag<UploadedTag>(TagType.Uploaded).FileInfoKey);
                 Assert.True(Wait.Success(Wait.For<IList<FileInfo>>(cb => engine.GetFileInfoByKeyAsync(new[] { key }, cb))).Single().IsUploaded);
                 Assert.Contains(key, Wait.Success(Wait.For<IList<FileInfo>>(cb => engine.GetFileInfoAsync(new FileInfoFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Contains(key, Wait.Success(Wait.For<IList<FileInfo>>(cb => engine.GetFileInfoExAsync(new FileInfoFilter(true), new FileInfoSecurityFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Equal(Wait.Success(Wait.For<int>(cb => engine.GetFileInfoCountAsync(new FileInfoFilter(true), cb))), Wait.Success(Wait.For<int>(cb => engine.GetFileInfoCountExAsync(new FileInfoFilter(true), new FileInfoSecurityFilter(true), cb))));
 
                 Assert.Equal(Content, Download(engine, (progress, cb) => engine.EnqueueStreamDownload(key, null, progress, cb)));
                 Assert.Equal("3456", Encoding.ASCII.GetString(Download(engine, (progress, cb) => engine.EnqueueStreamDownload(key, 3, 4, null, progress, cb))));

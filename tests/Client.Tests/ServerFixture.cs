@@ -22,6 +22,7 @@ namespace Client.Tests
         public static readonly string Address = ConfigurationManager.AppSettings["Coolendar2Address_Http"];
         public const int Admin = 1, Alice = 2, Bob = 3;
         public const int Company = 10, Sales = 11, Dev = 12, Manager = 1, Staff = 2;
+        public static readonly DateTime AliceBirthday = new DateTime(1990, 6, 15);
 
         private ServiceHost coreHost;
         private ServiceHost fileStorageHost;
@@ -71,8 +72,8 @@ namespace Client.Tests
                     Execute(connection, "INSERT INTO CD_Group (K_GroupID, K_GroupID_P, GroupName, Position) VALUES (@p0, @p1, @p2, @p3)", group);
                 Execute(connection, "INSERT INTO CD_Rank (K_RankID, RankName) VALUES (@p0, @p1)", Manager, "Manager");
                 Execute(connection, "INSERT INTO CD_Rank (K_RankID, RankName) VALUES (@p0, @p1)", Staff, "Staff");
-                foreach (var member in new object[][] { new object[] { Admin, "admin", "Admin", true }, new object[] { Alice, "alice", "Alice", false }, new object[] { Bob, "bob", "Bob", false } })
-                    Execute(connection, "INSERT INTO CD_Member (K_MemberID, MemberID, MemberName, Passwd, bAdmin) VALUES (@p0, @p1, @p2, 'pw', @p3)", member);
+                foreach (var member in new object[][] { new object[] { Admin, "admin", "Admin", true, DBNull.Value }, new object[] { Alice, "alice", "Alice", false, AliceBirthday }, new object[] { Bob, "bob", "Bob", false, DBNull.Value } })
+                    Execute(connection, "INSERT INTO CD_Member (K_MemberID, MemberID, MemberName, Passwd, bAdmin, BirthDay) VALUES (@p0, @p1, @p2, 'pw', @p3, @p4)", member);
                 foreach (var relation in new[] { new[] { Company, Manager, Admin }, new[] { Sales, Manager, Alice }, new[] { Dev, Staff, Bob } })
                     Execute(connection, "INSERT INTO CD_Relation (K_GroupID, K_RankID, K_MemberID) VALUES (@p0, @p1, @p2)", relation[0], relation[1], relation[2]);
             }

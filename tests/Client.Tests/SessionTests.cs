@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
@@ -39,12 +40,24 @@ namespace Client.Tests
                 var failed = Wait.For<string>(cb => client.Engine.SignInAsync(F.Address, "alice", "wrong", false, cb));
                 Assert.IsType<FailedToAuthenticateException>(failed.Error);
                 Assert.Null(client.Engine.GetIdentity());
+                Wait.Success(Wait.For(cb => client.Engine.SignOutAsync(cb)));
 
                 var ticket = Wait.Success(Wait.For<string>(cb => client.Engine.SignInAsync(F.Address, "bob", "pw", true, cb)));
                 Wait.Success(Wait.For(cb => client.Engine.SignOutAsync(cb)));
                 Assert.True(Wait.Until(() => client.Engine.GetIdentity() == null));
                 Wait.Success(Wait.For<string>(cb => client.Engine.SignInAsync(F.Address, ticket, false, cb)));
                 Assert.Equal(F.Bob, client.Engine.GetIdentity().Key);
+            }
+        }
+
+        [Fact]
+        public void SignIn_WithSeveralAddresses_ConnectsToTheOneThatAnswers()
+        {
+            using (var client = new TestClient())
+            {
+                var addresses = new[] { "http://127.0.0.1:1/coolendar2", F.Address };
+                Wait.Success(Wait.For<string>(cb => client.Engine.SignInAsync(addresses, "alice", "pw", false, cb)));
+                Assert.Equal(F.Alice, client.Engine.GetIdentity().Key);
             }
         }
 
@@ -109,7 +122,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void Groups_Ranks_Users_AndExpandedStandings()
+        public void Groups_Ranks_Users_ExpandedStandings_AndBirthdayTopics()
         {
             using (var client = TestClient.SignedIn("alice"))
             {
@@ -129,6 +142,10 @@ namespace Client.Tests
                 Assert.Equal(F.Bob, Wait.Success(Wait.For<IList<User>>(cb => engine.GetUserAsync(filter, null, null, cb))).Single().Key);
                 Assert.True(Wait.Success(Wait.For<IList<User>>(cb => engine.GetUserByKeyAsync(new[] { F.Admin }, cb))).Single().IsAdmin);
                 Assert.Equal(F.Sales, Wait.Success(Wait.For<IList<UserStanding>>(cb => engine.GetUserStandingAsync(new[] { F.Alice }, cb))).Single().Standings.Single().GroupKey);
+
+                var year = DateTime.Today.Year;
+                var topics = Wait.Success(Wait.For<IList<Topic>>(cb => engine.GetRealTopicAsync(new RealTopicFilter { Types = TopicTypes.Birthday, StartDate = new DateTimeOffset(new DateTime(year, 6, 1)), EndDate = new DateTimeOffset(new DateTime(year, 7, 1)) }, cb)));
+                Assert.Contains(F.Alice, topics.Single().UserKeys);
 
                 var expanded = Wait.Success(Wait.For<IList<UserExpandedStanding>>(cb => engine.GetUserExpandedStandingAsync(new[] { F.Bob }, cb))).Single();
                 Assert.Equal(F.Bob, expanded.UserKey);

@@ -24,7 +24,8 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         public ServiceHostBase(Type serviceType, params Uri[] baseAddresses)
             : base(serviceType, baseAddresses) {
             if (Description.Behaviors.Find<ServiceMetadataBehavior>() == null) {
-                Description.Behaviors.Add(new ServiceMetadataBehavior());
+                // A GET on the service address answers 200, as the client's reachability probe expects.
+                Description.Behaviors.Add(new ServiceMetadataBehavior { HttpGetEnabled = Array.Exists(baseAddresses, a => a.Scheme == Uri.UriSchemeHttp) });
             }
             Description.Behaviors.Add(new FaultPassingBehavior());
         }

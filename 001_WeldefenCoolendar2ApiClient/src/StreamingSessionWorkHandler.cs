@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
 using System.Threading;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.Client.Works;
@@ -163,7 +164,12 @@ namespace Weldefen.Coolendar2Api.Client
 					// The password is encrypted with the public key fetched from the service, so
 					// it is never sent in plain text.
 					RsaStringEncrypter rsaStringEncrypter = new RsaStringEncrypter(publicKey);
-					signInResult = DoWebServiceFunc<SignInResult>(() => GetFileStorageClientEx(work).SignInByPki(identity.Id, rsaStringEncrypter.Encrypt(identity.Password), false));
+					// As in the Core sign-in, with crypt type 1 the password is sent as the Base64 of
+					// its SHA-256 over UTF-8.
+					String password = identity.Password;
+					if (DoWebServiceFunc<int>(() => GetFileStorageClientEx(work).GetCryptType()) == 1)
+						password = Convert.ToBase64String(new SHA256Managed().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password)));
+					signInResult = DoWebServiceFunc<SignInResult>(() => GetFileStorageClientEx(work).SignInByPki(identity.Id, rsaStringEncrypter.Encrypt(password), false));
 					isSignedInByPassword = true;
 				}
 

@@ -225,10 +225,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The due date of task
         /// </summary>
         DueDate,
-        /// <summary>
-        /// The name TaskKey callers use for Key.
-        /// </summary>
-        TaskKey = Key,
     }
 
     /// <summary>
@@ -269,10 +265,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The name of files
         /// </summary>
         Name,
-        /// <summary>
-        /// The name FileInfoKey callers use for Key.
-        /// </summary>
-        FileInfoKey = Key,
     }
 
     /// <summary>
@@ -556,14 +548,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// <summary>
         /// The file component
         /// </summary>
-        FileStorage,
-        /// <summary>
-        /// The name Default callers use for Core.
-        /// </summary>
-        Default = Core,
-        /// <summary>
-        /// The name CoreService callers use for Core.
-        /// </summary>
-        CoreService = Core,
+        FileStorage
     }
 }

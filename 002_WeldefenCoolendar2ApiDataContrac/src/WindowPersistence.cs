@@ -250,14 +250,12 @@ namespace Weldefen.Coolendar2Api.DataContracts
                 return false;
             }
 
-            // Doubles are compared with ==, so a NaN in any position or size field makes two
-            // instances unequal, even one instance compared with itself.
             return base.Equals(other) &&
                    TypeFullName == other.TypeFullName &&
-                   Left == other.Left &&
-                   Top == other.Top &&
-                   Width == other.Width &&
-                   Height == other.Height &&
+                   Left.Equals(other.Left) &&
+                   Top.Equals(other.Top) &&
+                   Width.Equals(other.Width) &&
+                   Height.Equals(other.Height) &&
                    Opacity == other.Opacity &&
                    State == other.State &&
                    ViewModelPersistence == other.ViewModelPersistence;

@@ -73,6 +73,8 @@ namespace System.Data.SqlServerCe
             var path = DataSource.Replace('\\', Path.DirectorySeparatorChar);
             connection.ConnectionString = new SqliteConnectionStringBuilder { DataSource = path, FailIfMissing = true }.ConnectionString;
             connection.Open();
+            // SQL CE enforces REFERENCES (e.g. a folder with a child can not be deleted); SQLite only with this.
+            using (var pragma = new SqliteCommand("PRAGMA foreign_keys = ON", connection)) pragma.ExecuteNonQuery();
         }
 
         public void Close() => connection.Close();

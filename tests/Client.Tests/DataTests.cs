@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Weldefen.Coolendar2Api.Client;
 using Weldefen.Coolendar2Api.Client.Tags;
@@ -41,6 +42,11 @@ namespace Client.Tests
                 client.WaitTag<CalendarChangedTag>(TagType.CalendarChanged, p => p.Target.Name == "Team B");
                 Assert.Equal("Team B", Wait.Success(Wait.For<IList<Calendar>>(cb => engine.GetCalendarByKeyAsync(new[] { key }, cb))).Single().Name);
 
+                Wait.Success(Wait.For(cb => engine.SetCalendarUserSettingAsync(new[] { new CalendarUserSetting(true) { CalendarKey = key, IsImportant = true } }, cb)));
+                client.WaitTag<CalendarUserSettingChangedTag>(TagType.CalendarUserSettingChanged, p => p.Target.CalendarKey == key);
+                Assert.True(Wait.Success(Wait.For<IList<CalendarUserSetting>>(cb => engine.GetCalendarUserSettingAsync(new[] { key }, cb))).Single().IsImportant);
+                Assert.Contains(key, Wait.Success(Wait.For<IList<CalendarUserSetting>>(cb => engine.GetSyncCalendarUserSettingAsync(cb, true))).Select(p => p.CalendarKey));
+
                 Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.DeleteCalendarAsync(new[] { key }, cb))));
                 client.WaitTag<CalendarDeletedTag>(TagType.CalendarDeleted, p => p.Key == key);
                 Assert.Empty(Wait.Success(Wait.For<IList<Calendar>>(cb => engine.GetCalendarByKeyAsync(new[] { key }, cb, true))));
@@ -76,6 +82,7 @@ namespace Client.Tests
                 Assert.Equal(key, Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetScheduleExAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, new ScheduleSecurityFilter(true), null, null, cb))).Single().Key);
                 Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetScheduleCountExAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, new ScheduleSecurityFilter(true), cb))));
                 Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetScheduleCountAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, cb))));
+                Assert.Equal(key, Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetScheduleAsync(new ScheduleFilter(true) { CalendarFilter = new ScheduleCalendarFilter { IncludedKeys = new[] { calendarKey } } }, null, null, cb))).Single().Key);
 
                 var edited = new Schedule(Wait.Success(Wait.For<IList<Schedule>>(cb => engine.GetScheduleByKeyAsync(new[] { key }, cb))).Single()) { Name = "Weekly review" };
                 Wait.Success(Wait.For<IList<int>>(cb => engine.EditScheduleAsync(new[] { edited }, cb)));
@@ -122,6 +129,7 @@ namespace Client.Tests
                 Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderAsync(new FolderFilter { ParentKey = parent }, null, null, cb))).Select(p => p.Key));
                 Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderExAsync(new FolderFilter { ParentKey = parent }, new FolderSecurityFilter(true), null, null, cb))).Select(p => p.Key));
                 Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountExAsync(new FolderFilter { ParentKey = parent }, new FolderSecurityFilter(true), cb))));
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountAsync(new FolderFilter { ParentKey = parent }, cb))));
 
                 var folder = new Folder(Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderByKeyAsync(new[] { child }, cb))).Single()) { Name = "Final" };
                 Wait.Success(Wait.For<IList<int>>(cb => engine.EditFolderAsync(new[] { folder }, cb)));
@@ -172,6 +180,34 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void FileUpload_FromAPath_SignsInToFileStorageByHashedPassword_WhenItsTicketIsRefused_ThenADownloadContinues()
+        {
+            F.SetCryptType(1);
+            try
+            {
+                using (var client = TestClient.SignedIn("bob"))
+                {
+                    var engine = client.Engine;
+                    var path = Path.Combine(Path.GetTempPath(), "Client.Tests.upload.txt");
+                    File.WriteAllText(path, "abcdef");
+                    var key = Wait.Success(Wait.For<IList<int>>(cb => engine.AddFileInfoAsync(new[] { new FileInfo(true) { OwnerKey = F.Bob, Name = "u.txt", Size = 6 } }, cb))).Single();
+                    // A ticket FileStorage refuses (as an expired one), so that sign-in falls back to the password.
+                    typeof(Identity).GetProperty("Ticket", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(engine.GetIdentity(), "refused");
+                    Wait.Success(Wait.For(cb => engine.EnqueueFileUpload(key, path, null, null, cb)));
+                    client.WaitTag<FileUploadedTag>(TagType.Uploaded, p => p.FileInfoKey == key);
+
+                    File.WriteAllText(path, "abc");
+                    Wait.Success(Wait.For(cb => engine.EnqueueFileDownload(key, 3, path, true, null, null, cb)));
+                    Assert.Equal("abcdef", File.ReadAllText(path));
+                }
+            }
+            finally
+            {
+                F.SetCryptType(0);
+            }
+        }
+
+        [Fact]
         public void FileLink_ToATask_IsAddedFoundAndDeleted()
         {
             using (var client = TestClient.SignedIn("alice"))
@@ -190,6 +226,12 @@ namespace Client.Tests
                 Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.DeleteFileLinkAsync(new[] { linkKey }, cb))));
                 client.WaitTag<FileLinkDeletedTag>(TagType.FileLinkDeleted);
                 Assert.Empty(Wait.Success(Wait.For<IList<FileLink>>(cb => engine.GetFileLinkByFileInfoKeyAsync(new[] { fileKey }, cb, true))));
+
+                Wait.Success(Wait.For(cb => engine.AddFileLinkAsync(new[] { new FileLink(true) { Key = linkKey, OwnerKey = F.Alice } }, cb)));
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.DeleteFileLinkByTargetAsync(new[] { target }, cb))));
+                Wait.Success(Wait.For(cb => engine.AddFileLinkAsync(new[] { new FileLink(true) { Key = linkKey, OwnerKey = F.Alice } }, cb)));
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.DeleteFileLinkByFileInfoKeyAsync(new[] { fileKey }, cb))));
+                Assert.Empty(Wait.Success(Wait.For<IList<FileLink>>(cb => engine.GetFileLinkByTargetAsync(new[] { target }, cb, true))));
             }
         }
     }

@@ -4,7 +4,10 @@ using System.Configuration;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.IO;
+using System.Security.Cryptography;
 using System.ServiceModel;
+using System.Text;
+using System.Transactions;
 using Weldefen.Coolendar2Api.Client;
 using Weldefen.Coolendar2Api.WcfServices;
 using Weldefen.CoolendarMigrationApi.Data;
@@ -76,6 +79,21 @@ namespace Client.Tests
                     Execute(connection, "INSERT INTO CD_Member (K_MemberID, MemberID, MemberName, Passwd, bAdmin, BirthDay) VALUES (@p0, @p1, @p2, 'pw', @p3, @p4)", member);
                 foreach (var relation in new[] { new[] { Company, Manager, Admin }, new[] { Sales, Manager, Alice }, new[] { Dev, Staff, Bob } })
                     Execute(connection, "INSERT INTO CD_Relation (K_GroupID, K_RankID, K_MemberID) VALUES (@p0, @p1, @p2)", relation[0], relation[1], relation[2]);
+            }
+        }
+
+        /// <summary>
+        /// Switches the community to passwords stored hashed (CryptType 1, Base64 of SHA-256) or back to plain ones.
+        /// Mono's ServiceHost.Open leaves an ambient transaction on the opening thread, which the writes must not join.
+        /// </summary>
+        public static void SetCryptType(int cryptType)
+        {
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+            using (var connection = new SqlCeConnection(ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"].ConnectionString))
+            {
+                connection.Open();
+                Execute(connection, "UPDATE CD_Server SET CryptType = @p0", cryptType);
+                Execute(connection, "UPDATE CD_Member SET Passwd = @p0", cryptType == 1 ? Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("pw"))) : "pw");
             }
         }
 

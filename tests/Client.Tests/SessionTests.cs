@@ -33,6 +33,18 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void AbortSession_EndsTheSession_AsASignOut()
+        {
+            using (var client = TestClient.SignedIn("bob"))
+            {
+                client.Engine.AbortSessionAsync();
+                Assert.Equal(F.Bob, client.WaitTag<SignedOutTag>(TagType.SignedOut).Identity.Key);
+                Assert.Null(client.Engine.GetIdentity());
+                Assert.IsType<NotAuthenticatedException>(Wait.For<CoreMetadata>(cb => client.Engine.GetMetadataAsync(cb)).Error);
+            }
+        }
+
+        [Fact]
         public void SignIn_WithAWrongPassword_FailsOnTheCallback_AndByTicket_SignsIn()
         {
             using (var client = new TestClient())

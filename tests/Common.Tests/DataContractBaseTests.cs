@@ -47,6 +47,11 @@ namespace Common.Tests
             Assert.False(left.Equals(other));
             Assert.True(DataContractBase.Equals<IList<int>>(null, null));
             Assert.False(DataContractBase.Equals<IList<int>>(new[] { 1 }, null));
+
+            // A default window's unset (NaN) position and size still equal themselves.
+            var window = new WindowPersistence(true);
+            Assert.True(window.Equals(new WindowPersistence(window)));
+            Assert.False(window.Equals(new WindowPersistence(window) { Width = 100 }));
         }
 
         [Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using Weldefen.Coolendar2Api.DataContracts;
 using Weldefen.Coolendar2Api.WcfServices;
 using Weldefen.Coolendar2Api.WcfServices.DataContracts;
@@ -83,6 +85,28 @@ namespace Server.Tests
             Assert.Throws<FaultException>(() => bob.DeleteFileLinkByTarget(new[] { target }));
             Assert.Equal(1, core.DeleteFileLink(new[] { new FileLinkKey { Target = target, FileInfoKey = key } }));
             Assert.Empty(core.GetFileLinkByFileInfoKey(new[] { key }));
+        }
+
+        [Fact]
+        public void Sweep_RemovesAnUnlinkedUploadAfterAnHour_AndKeepsALinkedOne()
+        {
+            var core = F.Core();
+            var ticket = core.SignIn("alice", "pw", false).Ticket;
+            IFileStorage fileStorage;
+            var unlinked = Upload(core, ticket, out fileStorage);
+            var linked = Upload(core, ticket, out fileStorage);
+            var task = core.AddTask(new[] { new Task(true) { OwnerKey = F.Alice, Content = "Keeps its file" } }).Single();
+            core.AddFileLink(new[] { new FileLink(true) { Key = new FileLinkKey { Target = new FileLinkTarget { Type = FileLinkTargetType.Task, Key = task }, FileInfoKey = linked }, OwnerKey = F.Alice } });
+            F.ExecuteCoolendar("UPDATE CL2_FileInfos SET CreateDate = @p0 WHERE FileInfoKey IN (@p1, @p2)", DateTime.Now.AddHours(-2), unlinked, linked);
+
+            // The sweep's first pass runs as soon as its thread starts; the static constructor starts it the same way.
+            typeof(FileStorage).GetMethod("RunUploadedFileSweepThread", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            for (var i = 0; i < 100 && core.GetFileInfoByKey(new[] { unlinked }).Any(); i++)
+                Thread.Sleep(100);
+            Thread.Sleep(1500); // the pass pauses a second after a removal before it goes on
+            Assert.Empty(core.GetFileInfoByKey(new[] { unlinked }));
+            Assert.False(File.Exists(FileHelper.GetFileMetadataFilePath(F.DataPath, unlinked)));
+            Assert.Equal(Content, Read(fileStorage.Download(linked)));
         }
     }
 }

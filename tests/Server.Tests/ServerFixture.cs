@@ -91,7 +91,18 @@ namespace Server.Tests
         /// <summary>Changes the community database as the messenger server would.</summary>
         public static void ExecuteCommunity(string sql, params object[] values)
         {
-            using (var connection = new SqlCeConnection(ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"].ConnectionString))
+            Execute("Coolendar2CommunityDb", sql, values);
+        }
+
+        /// <summary>Changes the calendar database behind the service's back.</summary>
+        public static void ExecuteCoolendar(string sql, params object[] values)
+        {
+            Execute("Coolendar2CoolendarDb", sql, values);
+        }
+
+        private static void Execute(string connectionStringName, string sql, object[] values)
+        {
+            using (var connection = new SqlCeConnection(ConfigurationManager.ConnectionStrings[connectionStringName].ConnectionString))
             {
                 connection.Open();
                 Execute(connection, sql, values);

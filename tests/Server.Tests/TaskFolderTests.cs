@@ -46,7 +46,10 @@ namespace Server.Tests
             Assert.Throws<FaultException>(() => bob.EditFolder(shared));
             Assert.Throws<FaultException>(() => bob.DeleteFolder(new[] { parent }));
             Assert.Throws<FaultException>(() => bob.AddFolder(new[] { new Folder(true) { OwnerKey = F.Bob, Name = "Inside", ParentKey = parent } }));
+            // A folder with a child stays (the parent-key table's REFERENCES), until the child goes first.
+            Assert.Throws<FaultException>(() => alice.DeleteFolder(new[] { parent }));
             Assert.Equal(1, alice.DeleteFolder(new[] { child }));
+            Assert.Equal(1, alice.DeleteFolder(new[] { parent }));
         }
     }
 }

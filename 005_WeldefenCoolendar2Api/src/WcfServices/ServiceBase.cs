@@ -50,18 +50,18 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         /// コンテキスト内で実行（戻り値あり）
         /// </summary>
         protected T RunInContext<T>(Func<T> func) {
-            if (ExecutionContext.FatalErrorMessage != null) {
-                FaultHelper.ThrowFatalErrorFaultException(ExecutionContext.FatalErrorMessage);
-            }
-            if (!ExecutionContext.IsLicensed) {
-                FaultHelper.ThrowNotLicensedFaultException();
-            }
-
             CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
             try {
+                // The preferred culture comes first, so the faults below are localized too.
                 string culture = GetCookie(CultureCookieName);
                 if (!string.IsNullOrEmpty(culture)) {
                     Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(culture);
+                }
+                if (ExecutionContext.FatalErrorMessage != null) {
+                    FaultHelper.ThrowFatalErrorFaultException(ExecutionContext.FatalErrorMessage);
+                }
+                if (!ExecutionContext.IsLicensed) {
+                    FaultHelper.ThrowNotLicensedFaultException();
                 }
                 SessionContext.Current = null;
                 SessionContext.Current = LoadSessionContext();

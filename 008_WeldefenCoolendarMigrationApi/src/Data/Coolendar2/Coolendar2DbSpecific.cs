@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Weldefen.CoolendarMigrationApi.DataContracts.Coolendar2;
 
 namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
@@ -46,24 +47,12 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 : Properties.Resources.S_TheVersionSchemaDeletionIsNotSupported);
         }
 
-        private void AddKeyGuid(string tableName, string keyName, string guidName, int key, Guid guid)
-        {
-            var command = CreateCommand();
-            command.CommandText = string.Format(@"
-    INSERT INTO {0}({1}, {2})
-        VALUES({3}, {4})
-", tableName, keyName, guidName, ToParameterName(keyName), ToParameterName(guidName));
-            command.Parameters.Add(CreateParameter(command, ToParameterName(keyName), DbType.Int32, key));
-            command.Parameters.Add(CreateParameter(command, ToParameterName(guidName), DbType.Guid, guid));
-            ExecuteNonQuery(command);
-        }
-
         public virtual void AddServerKeyGuid(ServerKeyGuid serverKeyGuid)
         {
             if (serverKeyGuid == null)
                 throw new ArgumentNullException("serverKeyGuid");
 
-            AddKeyGuid("KM_ServerKeys", "ServerKey", "K_ServerID", serverKeyGuid.ServerKey, serverKeyGuid.Guid);
+            InsertRow("KM_ServerKeys", "ServerKey", DbType.Int32, serverKeyGuid.ServerKey, "K_ServerID", DbType.Guid, serverKeyGuid.Guid);
         }
 
         public virtual void AddGroupKeyGuid(GroupKeyGuid groupKeyGuid)
@@ -71,7 +60,7 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
             if (groupKeyGuid == null)
                 throw new ArgumentNullException("groupKeyGuid");
 
-            AddKeyGuid("KM_GroupKeys", "GroupKey", "K_GroupID", groupKeyGuid.GroupKey, groupKeyGuid.Guid);
+            InsertRow("KM_GroupKeys", "GroupKey", DbType.Int32, groupKeyGuid.GroupKey, "K_GroupID", DbType.Guid, groupKeyGuid.Guid);
         }
 
         public virtual void AddRankKeyGuid(RankKeyGuid rankKeyGuid)
@@ -79,7 +68,7 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
             if (rankKeyGuid == null)
                 throw new ArgumentNullException("rankKeyGuid");
 
-            AddKeyGuid("KM_RankKeys", "RankKey", "K_RankID", rankKeyGuid.RankKey, rankKeyGuid.Guid);
+            InsertRow("KM_RankKeys", "RankKey", DbType.Int32, rankKeyGuid.RankKey, "K_RankID", DbType.Guid, rankKeyGuid.Guid);
         }
 
         public virtual void AddUserKeyGuid(UserKeyGuid userKeyGuid)
@@ -87,7 +76,7 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
             if (userKeyGuid == null)
                 throw new ArgumentNullException("userKeyGuid");
 
-            AddKeyGuid("KM_UserKeys", "UserKey", "K_MemberID", userKeyGuid.UserKey, userKeyGuid.Guid);
+            InsertRow("KM_UserKeys", "UserKey", DbType.Int32, userKeyGuid.UserKey, "K_MemberID", DbType.Guid, userKeyGuid.Guid);
         }
 
         /// <summary>
@@ -95,19 +84,21 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
         /// </summary>
         private void Insert(string tableName, int? serverKey, params object[] fields)
         {
+            // ServerKey exists only in the Elledor schema.
+            InsertRow(tableName, IsElledor ? fields.Concat(new object[] { "ServerKey", DbType.Int32, serverKey.Value }).ToArray() : fields);
+        }
+
+        /// <summary>
+        /// Inserts one row from name/type/value triples; a null value is stored as NULL.
+        /// </summary>
+        private void InsertRow(string tableName, params object[] fields)
+        {
             var command = CreateCommand();
             var names = new List<string>();
             for (int i = 0; i < fields.Length; i += 3)
             {
                 names.Add((string)fields[i]);
                 command.Parameters.Add(CreateParameter(command, ToParameterName((string)fields[i]), (DbType)fields[i + 1], fields[i + 2] ?? DBNull.Value));
-            }
-
-            // ServerKey exists only in the Elledor schema.
-            if (IsElledor)
-            {
-                names.Add("ServerKey");
-                command.Parameters.Add(CreateParameter(command, ToParameterName("ServerKey"), DbType.Int32, serverKey.Value));
             }
 
             command.CommandText = string.Format(@"
@@ -172,21 +163,15 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
             if (task == null)
                 throw new ArgumentNullException("task");
 
-            var command = CreateCommand();
-            command.CommandText = string.Format(@"
-    INSERT INTO CL2_Tasks(OwnerKey, TaskKey, Content, IsCompleted, IsImportant, Color, DueDate, CreateDate)
-        VALUES({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7})
-", ToParameterName("OwnerKey"), ToParameterName("TaskKey"), ToParameterName("Content"), ToParameterName("IsCompleted"),
-   ToParameterName("IsImportant"), ToParameterName("Color"), ToParameterName("DueDate"), ToParameterName("CreateDate"));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("OwnerKey"), DbType.Int32, task.OwnerKey));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("TaskKey"), DbType.Int32, task.TaskKey));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("Content"), DbType.String, task.Content));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("IsCompleted"), DbType.Boolean, task.IsCompleted));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("IsImportant"), DbType.Boolean, task.IsImportant));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("Color"), DbType.String, ConvertToString(task.Color) ?? (object)DBNull.Value));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("DueDate"), DbType.DateTime, (object)task.DueDate ?? DBNull.Value));
-            command.Parameters.Add(CreateParameter(command, ToParameterName("CreateDate"), DbType.DateTime, task.CreateDate));
-            ExecuteNonQuery(command);
+            InsertRow("CL2_Tasks",
+                "OwnerKey", DbType.Int32, task.OwnerKey,
+                "TaskKey", DbType.Int32, task.TaskKey,
+                "Content", DbType.String, task.Content,
+                "IsCompleted", DbType.Boolean, task.IsCompleted,
+                "IsImportant", DbType.Boolean, task.IsImportant,
+                "Color", DbType.String, ConvertToString(task.Color),
+                "DueDate", DbType.DateTime, task.DueDate,
+                "CreateDate", DbType.DateTime, task.CreateDate);
         }
 
         public abstract FolderNextKey GetFolderNextKey();

@@ -72,6 +72,10 @@ namespace Weldefen.Coolendar2Api.WcfProxies.Coolendar2FileStorage {
             return base.Channel.GetPublicKey();
         }
         
+        public int GetCryptType() {
+            return base.Channel.GetCryptType();
+        }
+        
         public Weldefen.Coolendar2Api.DataContracts.SignInResult SignIn(string userId, string password, bool isLong) {
             return base.Channel.SignIn(userId, password, isLong);
         }

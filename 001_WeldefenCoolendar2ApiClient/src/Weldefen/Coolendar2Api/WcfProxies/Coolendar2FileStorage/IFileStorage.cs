@@ -15,6 +15,9 @@ namespace Weldefen.Coolendar2Api.WcfProxies.Coolendar2FileStorage {
         [System.ServiceModel.OperationContractAttribute(Action="http://weldefen.com/WCF/Coolendar2/IServiceBase/GetPublicKey", ReplyAction="http://weldefen.com/WCF/Coolendar2/IServiceBase/GetPublicKeyResponse")]
         string GetPublicKey();
         
+        [System.ServiceModel.OperationContractAttribute(Action="http://weldefen.com/WCF/Coolendar2/IServiceBase/GetCryptType", ReplyAction="http://weldefen.com/WCF/Coolendar2/IServiceBase/GetCryptTypeResponse")]
+        int GetCryptType();
+        
         [System.ServiceModel.OperationContractAttribute(Action="http://weldefen.com/WCF/Coolendar2/IServiceBase/SignIn", ReplyAction="http://weldefen.com/WCF/Coolendar2/IServiceBase/SignInResponse")]
         Weldefen.Coolendar2Api.DataContracts.SignInResult SignIn(string userId, string password, bool isLong);
         

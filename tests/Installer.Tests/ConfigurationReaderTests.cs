@@ -85,6 +85,21 @@ namespace Installer.Tests
         }
 
         [Fact]
+        public void LoadFindsWhatTheUninstallerAndAnUpgradeNeedInTheServiceConfig()
+        {
+            // The service's own config (006 App.config, in the form the installer writes): the
+            // names the service reads are the ones the data-folder deletion and an upgrade look up.
+            InstallServer("2.0.7", File.ReadAllText(Path.Combine(
+                Path.GetDirectoryName(typeof(ConfigurationReaderTests).Assembly.Location), "ServiceApp.config")));
+
+            var info = Coolendar2ServerForCoolMessengerInfo.Load();
+
+            Assert.Equal("data", info.GetDataFolderPath());
+            Assert.True(info.GetCommunityDbConnectionString().IsSqlCe);
+            Assert.True(info.GetCoolendarDbConnectionString().IsSqlCe);
+        }
+
+        [Fact]
         public void LoadWithoutSettingsGivesNoDataFolderAndNoConnectionStrings()
         {
             InstallServer("2.0.7", "<configuration />");

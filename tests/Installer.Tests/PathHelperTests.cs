@@ -1,5 +1,6 @@
 using System.IO;
 using Weldefen.Coolendar2InstallerApi.Configuration;
+using Weldefen.CoolendarMigrationApi.Data;
 using Xunit;
 
 namespace Installer.Tests
@@ -20,6 +21,9 @@ namespace Installer.Tests
             var file = Path.Combine(dataPath, "File Database", "Coolendar2CoolendarDb.sdf");
             Assert.Equal(file, Coolendar2ServerInfoBase.GetCoolendarDbSqlCeFilePath(dataPath));
             Assert.Equal("Data Source=" + file + ";Max Database Size=4000;enlist=true", connectionString);
+            // The migration API creates or upgrades the database at that file: the one the upgrade
+            // moves a 2.0.6 database to.
+            Assert.Equal(file, SupportedDbms.SqlCe.GetFileDbFilePath(connectionString));
             Assert.Equal(Path.Combine(dataPath, "Uploaded Files"), Coolendar2ServerInfoBase.GetUploadedFilesFolderPath(dataPath));
         }
 

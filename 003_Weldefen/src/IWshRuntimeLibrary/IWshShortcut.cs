@@ -8,7 +8,7 @@ namespace IWshRuntimeLibrary
     /// Embedded interop type: the Guid and DispIds must match the COM interface, and members are
     /// bound by DispId, not by their order.
     /// </summary>
-    [ComImport, DefaultMember("FullName"), TypeIdentifier, Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [ComImport, DefaultMember("FullName"), TypeIdentifier, Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWshShortcut
     {
         string Description

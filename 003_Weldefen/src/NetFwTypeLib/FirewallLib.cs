@@ -20,7 +20,7 @@ namespace NetFwTypeLib
 
     //Exposes the methods and properties that are required to 
     //represent a system-level firewall policy.
-	[ComImport, Guid("D46D2478-9AC9-4008-9DC7-5563CE5536CC"), TypeIdentifier]
+	[ComImport, Guid("D46D2478-9AC9-4008-9DC7-5563CE5536CC"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface INetFwPolicy
     {
         //Gets the current firewall profile.
@@ -35,7 +35,7 @@ namespace NetFwTypeLib
     }
 
     //Exposes the management object that is used to add and remove an application to and from the Windows Firewall exception list.
-	[ComImport, TypeIdentifier, Guid("F7898AF5-CAC4-4632-A2EC-DA06E5111AF2")]
+	[ComImport, TypeIdentifier, Guid("F7898AF5-CAC4-4632-A2EC-DA06E5111AF2"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface INetFwMgr
     {
         //Gets the INetFwPolicy object that holds the firewall policy settings of the local computer.
@@ -49,7 +49,7 @@ namespace NetFwTypeLib
     }
 
     //Exposes an open port in the firewall.
-	[ComImport, TypeIdentifier, Guid("E0483BA0-47FF-4D9C-A6D6-7741D0B195F7")]
+	[ComImport, TypeIdentifier, Guid("E0483BA0-47FF-4D9C-A6D6-7741D0B195F7"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface INetFwOpenPort
 	{
         //Gets or sets the name of the open port.
@@ -90,7 +90,7 @@ namespace NetFwTypeLib
 	}
 
     //Exposes a collection of ports that are open in a firewall.
-	[ComImport, TypeIdentifier, Guid("C0E9D7FA-E07E-430A-B19A-090CE82D92E2")]
+	[ComImport, TypeIdentifier, Guid("C0E9D7FA-E07E-430A-B19A-090CE82D92E2"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface INetFwOpenPorts : IEnumerable
 	{
         //Adds a new port to the collection.
@@ -102,7 +102,7 @@ namespace NetFwTypeLib
 	}
 
     //Exposes the properties and methods that are required to retrieve or make changes to the firewall settings on a specified firewall profile.
-	[ComImport, Guid("174A0DDA-E9F9-449D-993B-21AB667CA456"), TypeIdentifier]
+	[ComImport, Guid("174A0DDA-E9F9-449D-993B-21AB667CA456"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwProfile
     {
         //Gets the collection of ports that are globally open for the firewall profile.

@@ -443,7 +443,7 @@ namespace Weldefen.Coolendar2ServerForCoolMessenger.Installer.ViewModels
             }
             else
             {
-                throw new InvalidOperationException(Resources.InstallationViewModel_S_UnknownDbms);
+                throw new InvalidOperationException(string.Format(Resources.InstallationViewModel_S_UnknownDbms, coolendarDbConnectionString.ProviderName));
             }
 
             CoolendarDbMetadata serverCoolendarDbMetadata =

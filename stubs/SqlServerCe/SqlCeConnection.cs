@@ -4,6 +4,7 @@
 // values back by the declared column type (INT as Int32, BIT as Boolean, DATETIME as DateTime).
 using System.Data.Common;
 using System.IO;
+using System.Transactions;
 using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -71,10 +72,18 @@ namespace System.Data.SqlServerCe
         public void Open()
         {
             var path = DataSource.Replace('\\', Path.DirectorySeparatorChar);
-            connection.ConnectionString = new SqliteConnectionStringBuilder { DataSource = path, FailIfMissing = true }.ConnectionString;
+            var sqlite = new SqliteConnectionStringBuilder { DataSource = path, FailIfMissing = true };
+            sqlite["Enlist"] = "N";
+            connection.ConnectionString = sqlite.ConnectionString;
             connection.Open();
-            // SQL CE enforces REFERENCES (e.g. a folder with a child can not be deleted); SQLite only with this.
+            // SQL CE enforces REFERENCES (e.g. a folder with a child can not be deleted); SQLite only with this,
+            // which must run before a transaction begins.
             using (var pragma = new SqliteCommand("PRAGMA foreign_keys = ON", connection)) pragma.ExecuteNonQuery();
+            // Like SQL CE, a connection whose string says enlist=true joins the ambient transaction.
+            object enlist;
+            var options = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
+            if (Transaction.Current != null && options.TryGetValue("enlist", out enlist) && Convert.ToBoolean(enlist))
+                connection.EnlistTransaction(Transaction.Current);
         }
 
         public void Close() => connection.Close();

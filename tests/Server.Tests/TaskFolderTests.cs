@@ -46,8 +46,10 @@ namespace Server.Tests
             Assert.Throws<FaultException>(() => bob.EditFolder(shared));
             Assert.Throws<FaultException>(() => bob.DeleteFolder(new[] { parent }));
             Assert.Throws<FaultException>(() => bob.AddFolder(new[] { new Folder(true) { OwnerKey = F.Bob, Name = "Inside", ParentKey = parent } }));
-            // A folder with a child stays (the parent-key table's REFERENCES), until the child goes first.
+            // A folder with a child stays (the parent-key table's REFERENCES), until the child goes first;
+            // the refused delete takes back what it removed before (its shares).
             Assert.Throws<FaultException>(() => alice.DeleteFolder(new[] { parent }));
+            Assert.Equal(F.Dev, alice.GetFolderByKey(new[] { parent }).Single().SharedGroups.Single().GroupKey);
             Assert.Equal(1, alice.DeleteFolder(new[] { child }));
             Assert.Equal(1, alice.DeleteFolder(new[] { parent }));
         }

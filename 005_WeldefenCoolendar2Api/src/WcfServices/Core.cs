@@ -5,6 +5,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
     using System.Reflection;
     using System.ServiceModel;
     using System.ServiceModel.Activation;
+    using System.Transactions;
     using Weldefen.Coolendar2Api.Data;
     using Weldefen.Coolendar2Api.DataContracts;
     using Weldefen.Coolendar2Api.Properties;
@@ -27,8 +28,13 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         private T Run<T>(Func<DbManager, T> func) {
             return RunInContext(delegate() {
                 ValidateIsAuthenticated();
-                using (DbManager dbMgr = CreateDbManager()) {
-                    return func(dbMgr);
+                // The handlers open their connections inside the scope, so the calendar database
+                // (enlist=true) commits an operation's writes together or not at all.
+                using (DbManager dbMgr = CreateDbManager())
+                using (var scope = new TransactionScope()) {
+                    var result = func(dbMgr);
+                    scope.Complete();
+                    return result;
                 }
             });
         }

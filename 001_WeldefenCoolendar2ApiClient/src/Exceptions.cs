@@ -9,10 +9,7 @@ namespace Weldefen.Coolendar2Api.Client
     public class FailedToConnectException : Exception
     {
         internal static readonly FailedToConnectException Instance = new FailedToConnectException();
-
-        private FailedToConnectException() : base(Resources.S_CanNotConnectToServer)
-        {
-        }
+        private FailedToConnectException() : base(Resources.S_CanNotConnectToServer) { }
     }
 
     /// <summary>
@@ -21,10 +18,7 @@ namespace Weldefen.Coolendar2Api.Client
     public class NotConnectedException : Exception
     {
         internal static readonly NotConnectedException Instance = new NotConnectedException();
-
-        private NotConnectedException() : base(Resources.S_NotConnectedToServer)
-        {
-        }
+        private NotConnectedException() : base(Resources.S_NotConnectedToServer) { }
     }
 
     /// <summary>
@@ -33,10 +27,7 @@ namespace Weldefen.Coolendar2Api.Client
     public class NotAuthenticatedException : Exception
     {
         internal static readonly NotAuthenticatedException Instance = new NotAuthenticatedException();
-
-        private NotAuthenticatedException() : base(Resources.S_SignInRequired)
-        {
-        }
+        private NotAuthenticatedException() : base(Resources.S_SignInRequired) { }
     }
 
     /// <summary>
@@ -45,10 +36,7 @@ namespace Weldefen.Coolendar2Api.Client
     public class SessionAbortedException : Exception
     {
         internal static readonly SessionAbortedException Instance = new SessionAbortedException();
-
-        private SessionAbortedException() : base(Resources.S_SessionAborted)
-        {
-        }
+        private SessionAbortedException() : base(Resources.S_SessionAborted) { }
     }
 
     /// <summary>
@@ -57,10 +45,7 @@ namespace Weldefen.Coolendar2Api.Client
     public class StatedThreaderEndRequestedException : Exception
     {
         internal static readonly StatedThreaderEndRequestedException Instance = new StatedThreaderEndRequestedException();
-
-        private StatedThreaderEndRequestedException() : base(Resources.S_StatedThreaderEndRequested)
-        {
-        }
+        private StatedThreaderEndRequestedException() : base(Resources.S_StatedThreaderEndRequested) { }
     }
 
     /// <summary>
@@ -69,10 +54,7 @@ namespace Weldefen.Coolendar2Api.Client
     public class UploadCanceledException : OperationCanceledException
     {
         internal static readonly UploadCanceledException Instance = new UploadCanceledException();
-
-        private UploadCanceledException() : base(Resources.S_OperationCanceledByUser)
-        {
-        }
+        private UploadCanceledException() : base(Resources.S_OperationCanceledByUser) { }
     }
 
     /// <summary>
@@ -81,9 +63,6 @@ namespace Weldefen.Coolendar2Api.Client
     public class DownloadCanceledException : OperationCanceledException
     {
         internal static readonly DownloadCanceledException Instance = new DownloadCanceledException();
-
-        private DownloadCanceledException() : base(Resources.S_OperationCanceledByUser)
-        {
-        }
+        private DownloadCanceledException() : base(Resources.S_OperationCanceledByUser) { }
     }
 }

@@ -78,10 +78,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// This target set contains the Id and, Name.
         /// </summary>
         All = 0xFFFFFFFF,
-        /// <summary>
-        /// The name UserId callers use for Id.
-        /// </summary>
-        UserId = Id,
     }
     #endregion
 
@@ -99,10 +95,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The key of calendars
         /// </summary>
         Key,
-        /// <summary>
-        /// The name CalendarKey callers use for Key.
-        /// </summary>
-        CalendarKey = Key,
     }
 
     /// <summary>
@@ -148,10 +140,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// True if default schedule is important; false, otherwise.
         /// </summary>
         DefaultIsImportant,
-        /// <summary>
-        /// The name ScheduleKey callers use for Key.
-        /// </summary>
-        ScheduleKey = Key,
     }
 
     /// <summary>
@@ -187,14 +175,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// Type of interval
         /// </summary>
         IntervalType,
-        /// <summary>
-        /// The name ScheduleKey callers use for Key.
-        /// </summary>
-        ScheduleKey = Key,
-        /// <summary>
-        /// The name Infinity callers use for IsInfinite.
-        /// </summary>
-        Infinity = IsInfinite,
     }
 
     /// <summary>
@@ -245,10 +225,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The name of folders
         /// </summary>
         Name,
-        /// <summary>
-        /// The name FolderKey callers use for Key.
-        /// </summary>
-        FolderKey = Key,
     }
 
     /// <summary>
@@ -315,10 +291,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// The names of users
         /// </summary>
         Name,
-        /// <summary>
-        /// The name UserId callers use for Id.
-        /// </summary>
-        UserId = Id,
     }
     #endregion
 
@@ -454,10 +426,9 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// </summary>
         All = 0xFFFFFFFF,
         /// <summary>
-        /// 1 &lt;&lt; (int)TopicType.Normal and 1 &lt;&lt; (int)TopicType.ElledorSchedule.
+        /// 1 &lt;&lt; (int)TopicType.ElledorSchedule.
         /// </summary>
-        SpecialDay = 0x00000040,
-        ElledorSchedule = 0x00000080,
+        ElledorSchedule = 0x00000040,
     }
 
     /// <summary>
@@ -479,10 +450,9 @@ namespace Weldefen.Coolendar2Api.DataContracts
 
         Custom,
         /// <summary>
-        /// Added after Custom so the values above keep their numbers: Normal is 6 and
-        /// ElledorSchedule 7, matching TopicTypes.SpecialDay and TopicTypes.ElledorSchedule.
+        /// Added after Custom so the values above keep their numbers: 6, matching
+        /// TopicTypes.ElledorSchedule.
         /// </summary>
-        Normal,
         ElledorSchedule,
     }
 

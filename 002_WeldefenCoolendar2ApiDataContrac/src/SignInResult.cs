@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Diagnostics.CodeAnalysis;
 using Weldefen.CoolendarCommonApi.DataContracts;
-using Weldefen.Coolendar2Api.DataContracts.ClientModel;
 using Weldefen.Coolendar2Api.DataContracts.Data;
 using Weldefen.Coolendar2Api.DataContracts.Properties;
 

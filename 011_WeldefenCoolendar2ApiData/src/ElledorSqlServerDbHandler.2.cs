@@ -573,7 +573,7 @@ namespace Weldefen.Coolendar2Api.Data
                 // The begin and end calls must wrap the add calls. If no target flag is set, only
                 // the opening and closing parts are written.
                 BeginSearchConditionsForQuery(sqlBuilder, command, searchWords);
-                if (filter.SearchTargets.HasFlag(UserSearchTargets.UserId))
+                if (filter.SearchTargets.HasFlag(UserSearchTargets.Id))
                     AddSearchConditionsForQuery(sqlBuilder, searchWords, "m.MemberID");
                 if (filter.SearchTargets.HasFlag(UserSearchTargets.Name))
                     AddSearchConditionsForQuery(sqlBuilder, searchWords, "m.MemberName");
@@ -634,7 +634,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case UserSortTarget.UserId:
+                    case UserSortTarget.Id:
                         sqlBuilder.Append(@"m.MemberID ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         // K_MemberID breaks ties so that members with equal IDs or names keep a
@@ -717,7 +717,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case UserSortTarget.UserId:
+                    case UserSortTarget.Id:
                         sqlBuilder.Append(@"m.MemberID ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         sqlBuilder.Append(@", m.K_MemberID ");

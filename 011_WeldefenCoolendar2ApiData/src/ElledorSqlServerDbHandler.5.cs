@@ -201,7 +201,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case CalendarSortTarget.CalendarKey:
+                    case CalendarSortTarget.Key:
                         sqlBuilder.Append("c.CalendarKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         break;
@@ -247,7 +247,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case CalendarSortTarget.CalendarKey:
+                    case CalendarSortTarget.Key:
                         sqlBuilder.Append("c.CalendarKey ");
                         sqlBuilder.Append(ToSqlKeyword(sort.Direction));
                         break;

@@ -58,7 +58,7 @@ namespace Weldefen.Coolendar2Api.Data
                     query.Append(ToSqlKeyword(sort.Direction));
                     query.Append(", r.ScheduleKey DESC ");
                     break;
-                case ScheduleRepeatSortTarget.Infinity:
+                case ScheduleRepeatSortTarget.IsInfinite:
                     query.Append("r.IsInfinite ");
                     query.Append(ToSqlKeyword(sort.Direction));
                     query.Append(", r.ScheduleKey DESC ");

@@ -50,7 +50,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case FolderSortTarget.FolderKey:
+                    case FolderSortTarget.Key:
                         commandText.Append("f.FolderKey ");
                         commandText.Append(ToSqlKeyword(sort.Direction));
                         break;
@@ -99,7 +99,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case FolderSortTarget.FolderKey:
+                    case FolderSortTarget.Key:
                         commandText.Append("f.FolderKey ");
                         commandText.Append(ToSqlKeyword(sort.Direction));
                         break;

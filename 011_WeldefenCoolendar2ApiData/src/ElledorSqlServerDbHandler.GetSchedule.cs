@@ -34,7 +34,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case ScheduleSortTarget.ScheduleKey:
+                    case ScheduleSortTarget.Key:
                         sqlBuilder.Append("s.ScheduleKey ");
                         sqlBuilder.Append(DbHandler.ToSqlKeyword(sort.Direction));
                         break;
@@ -540,7 +540,7 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 switch (sort.Target)
                 {
-                    case ScheduleRepeatSortTarget.ScheduleKey:
+                    case ScheduleRepeatSortTarget.Key:
                         sqlBuilder.Append("r.ScheduleKey ");
                         sqlBuilder.Append(DbHandler.ToSqlKeyword(sort.Direction));
                         break;

@@ -19,7 +19,6 @@ namespace System.Data.SqlServerCe
         public string DataSource
         {
             get { return TryGetValue("Data Source", out var value) ? (string)value : ""; }
-            set { this["Data Source"] = value; }
         }
     }
 
@@ -63,16 +62,14 @@ namespace System.Data.SqlServerCe
 
         public ConnectionState State => connection.State;
 
-        public string DataSource => new SqlCeConnectionStringBuilder(ConnectionString).DataSource;
-
         /// <summary>
         /// Like SQL CE, a missing database file is an error, not a new database. Backslashes are
         /// taken as folder separators, as MONO_IOMAP takes them for the managed file calls.
         /// </summary>
         public void Open()
         {
-            var path = DataSource.Replace('\\', Path.DirectorySeparatorChar);
-            var sqlite = new SqliteConnectionStringBuilder { DataSource = path, FailIfMissing = true };
+            var options = new SqlCeConnectionStringBuilder(ConnectionString);
+            var sqlite = new SqliteConnectionStringBuilder { DataSource = options.DataSource.Replace('\\', Path.DirectorySeparatorChar), FailIfMissing = true };
             sqlite["Enlist"] = "N";
             connection.ConnectionString = sqlite.ConnectionString;
             connection.Open();
@@ -80,9 +77,7 @@ namespace System.Data.SqlServerCe
             // which must run before a transaction begins.
             using (var pragma = new SqliteCommand("PRAGMA foreign_keys = ON", connection)) pragma.ExecuteNonQuery();
             // Like SQL CE, a connection whose string says enlist=true joins the ambient transaction.
-            object enlist;
-            var options = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
-            if (Transaction.Current != null && options.TryGetValue("enlist", out enlist) && Convert.ToBoolean(enlist))
+            if (Transaction.Current != null && options.TryGetValue("enlist", out var enlist) && Convert.ToBoolean(enlist))
                 connection.EnlistTransaction(Transaction.Current);
         }
 

@@ -55,10 +55,7 @@ namespace Weldefen.Coolendar2Api.Client.Tags
     public sealed class ConnectionRecoveryEndedTag : Tag
     {
         internal static readonly ConnectionRecoveryEndedTag Instance = new ConnectionRecoveryEndedTag();
-
-        private ConnectionRecoveryEndedTag()
-        {
-        }
+        private ConnectionRecoveryEndedTag() { }
     }
 
     /// <summary>
@@ -67,10 +64,7 @@ namespace Weldefen.Coolendar2Api.Client.Tags
     public sealed class PreferredCultureChangedTag : Tag
     {
         internal static readonly PreferredCultureChangedTag Instance = new PreferredCultureChangedTag();
-
-        private PreferredCultureChangedTag()
-        {
-        }
+        private PreferredCultureChangedTag() { }
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 namespace Weldefen.Coolendar2Api.Client.Works
 {
+#if ALTERNATIVE_CORE_WORK // session-less variants of the CoreWork classes built in CoreWork.cs and Work.cs; out of the build
     /// <summary>
     /// Core-server base that overrides none of the connection or authentication flags, so
     /// SessionlessWork's own values apply to its subclasses.
@@ -40,6 +41,7 @@ namespace Weldefen.Coolendar2Api.Client.Works
         /// </param>
         public CoreWork(Action<AsyncEndedEventArgs<TResult>> callback, bool isBackground = false) : base(callback, isBackground) { }
     }
+#endif
 
     /// <summary>
     /// GetMetadataWork is built on this class, so it runs without the IsAuthenticationRequired

@@ -23,11 +23,6 @@ namespace Weldefen.Coolendar2Api.Data
 
 		public DbManager( Func<ICommunityDbHandler> createCommunityDbHandler, Func<ICoolendarDbHandler> createCoolendarDbHandler )
 		{
-			if( createCommunityDbHandler == null )
-				throw new ArgumentNullException( "createCommunityDbHandler" );
-			if( createCoolendarDbHandler == null )
-				throw new ArgumentNullException( "createCoolendarDbHandler" );
-
 			this.createCommunityDbHandler = createCommunityDbHandler;
 			this.createCoolendarDbHandler = createCoolendarDbHandler;
 		}
@@ -55,7 +50,7 @@ namespace Weldefen.Coolendar2Api.Data
 		/// <summary>
 		/// The handlers write keys into IN (...), which must not be empty (DbHandler.ToInExpression).
 		/// </summary>
-		private static IList<T> GetByKeys<T>( IList<int> keys, Func<IList<int>, IList<T>> get )
+		internal static IList<T> GetByKeys<T>( IList<int> keys, Func<IList<int>, IList<T>> get )
 		{
 			return keys.Any() ? get( keys ) : EmptyArray<T>.Value;
 		}

@@ -31,15 +31,21 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         /// <summary>
-        /// 範囲チェック
+        /// 数値の設定値（無い場合は既定値、範囲チェックあり）
         /// </summary>
-        private static void ValidateRange<T>(string name, T value, T? min, T? max) where T : struct, IComparable<T> {
-            if (min != null && value.CompareTo(min.Value) < 0) {
+        private static T? ParseNumber<T>(string name, bool isRequired, T? min, T? max, T? defaultValue, Func<string, T> parse) where T : struct, IComparable<T> {
+            var value = GetValue(name, isRequired);
+            if (value == null) {
+                return defaultValue;
+            }
+            var result = Parse(name, value, parse);
+            if (min != null && result.CompareTo(min.Value) < 0) {
                 throw new ConfigurationErrorsException(string.Format(Resources.AppSettingsHelper_S_TheAppSettingMustBeGreaterThanOrEqualToTheValue, name, min.Value));
             }
-            if (max != null && value.CompareTo(max.Value) > 0) {
+            if (max != null && result.CompareTo(max.Value) > 0) {
                 throw new ConfigurationErrorsException(string.Format(Resources.AppSettingsHelper_S_TheAppSettingMustBeLessThanOrEqualToTheValue, name, max.Value));
             }
+            return result;
         }
 
         /// <summary>
@@ -54,26 +60,14 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         /// int の設定値（無い場合は既定値）
         /// </summary>
         public static int? ParseInt(string name, bool isRequired, int? min, int? max, int? defaultValue) {
-            var value = GetValue(name, isRequired);
-            if (value == null) {
-                return defaultValue;
-            }
-            var result = Parse(name, value, int.Parse);
-            ValidateRange(name, result, min, max);
-            return result;
+            return ParseNumber(name, isRequired, min, max, defaultValue, int.Parse);
         }
 
         /// <summary>
         /// long の設定値（無い場合は既定値）
         /// </summary>
         public static long? ParseLong(string name, bool isRequired, long? min, long? max, long? defaultValue) {
-            var value = GetValue(name, isRequired);
-            if (value == null) {
-                return defaultValue;
-            }
-            var result = Parse(name, value, long.Parse);
-            ValidateRange(name, result, min, max);
-            return result;
+            return ParseNumber(name, isRequired, min, max, defaultValue, long.Parse);
         }
     }
 }

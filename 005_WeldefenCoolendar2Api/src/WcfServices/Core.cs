@@ -72,9 +72,8 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         /// <summary>
         /// 読める予定表のキー
         /// </summary>
-        private IList<int> GetReadableCalendarKeys(DbManager dbMgr) {
-            var calendars = dbMgr.GetCalendar(new CalendarFilter(), CreateCalendarSecurityFilter(dbMgr));
-            return NullIfEmpty(Authorizer.GetViewableCalendar(dbMgr, UserKey, IsAdmin, calendars, CalendarAuthority.Read).Select(p => p.Key).ToArray());
+        private IList<int> GetReadableCalendarKeys(DbManager dbMgr, CalendarSecurityFilter securityFilter) {
+            return NullIfEmpty(GetCalendarEx(dbMgr, new CalendarFilter(), securityFilter, null, null).Select(p => p.Key).ToArray());
         }
 
         private CalendarSecurityFilter CreateCalendarSecurityFilter(DbManager dbMgr) {
@@ -82,7 +81,8 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         private ScheduleSecurityFilter CreateScheduleSecurityFilter(DbManager dbMgr) {
-            return IsAdmin ? null : new ScheduleSecurityFilter { CalendarKeys = GetReadableCalendarKeys(dbMgr), GroupKeys = GetRelatedGroupKeys(dbMgr), UserKey = UserKey };
+            var filter = CreateCalendarSecurityFilter(dbMgr);
+            return filter == null ? null : new ScheduleSecurityFilter { CalendarKeys = GetReadableCalendarKeys(dbMgr, filter), GroupKeys = filter.GroupKeys, UserKey = UserKey };
         }
 
         private TaskSecurityFilter CreateTaskSecurityFilter() {
@@ -94,7 +94,8 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         private FileInfoSecurityFilter CreateFileInfoSecurityFilter(DbManager dbMgr) {
-            return IsAdmin ? null : new FileInfoSecurityFilter { CalendarKeys = GetReadableCalendarKeys(dbMgr), GroupKeys = GetRelatedGroupKeys(dbMgr), UserKey = UserKey };
+            var filter = CreateCalendarSecurityFilter(dbMgr);
+            return filter == null ? null : new FileInfoSecurityFilter { CalendarKeys = GetReadableCalendarKeys(dbMgr, filter), GroupKeys = filter.GroupKeys, UserKey = UserKey };
         }
         #endregion
 
@@ -138,7 +139,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<Group> GetGroupByKey(IList<int> groupKeys) {
-            return Run(dbMgr => groupKeys.Any() ? dbMgr.Community.GetGroup(groupKeys) : EmptyArray<Group>.Value);
+            return Run(dbMgr => DbManager.GetByKeys(groupKeys, dbMgr.Community.GetGroup));
         }
 
         /// <summary>
@@ -174,7 +175,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<Rank> GetRankByKey(IList<int> rankKeys) {
-            return Run(dbMgr => rankKeys.Any() ? dbMgr.Community.GetRank(rankKeys) : EmptyArray<Rank>.Value);
+            return Run(dbMgr => DbManager.GetByKeys(rankKeys, dbMgr.Community.GetRank));
         }
 
         public IList<RankPath> GetRankPath(IList<int> rankKeys) {
@@ -193,11 +194,11 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         }
 
         public IList<User> GetUserByKey(IList<int> userKeys) {
-            return Run(dbMgr => userKeys.Any() ? dbMgr.Community.GetUser(userKeys) : EmptyArray<User>.Value);
+            return Run(dbMgr => DbManager.GetByKeys(userKeys, dbMgr.Community.GetUser));
         }
 
         public IList<UserStanding> GetUserStanding(IList<int> userKeys) {
-            return Run(dbMgr => (userKeys.Any() ? dbMgr.Community.GetUserStanding(userKeys) : EmptyArray<RawUserStanding>.Value).GroupBy(p => p.UserKey).Select(p => new UserStanding {
+            return Run(dbMgr => DbManager.GetByKeys(userKeys, dbMgr.Community.GetUserStanding).GroupBy(p => p.UserKey).Select(p => new UserStanding {
                 UserKey = p.Key,
                 Standings = p.Select(q => new Standing { GroupKey = q.GroupKey, RankKey = q.RankKey, Priority = q.Priority }).ToArray(),
             }).ToArray());
@@ -290,9 +291,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 var settings = dbMgr.Coolendar.GetCalendarUserSetting(calendarKeys, calendarKeys.Select(p => UserKey).ToArray()).ToDictionary(p => p.CalendarKey);
                 return calendarKeys.Select(key => {
                     RawCalendarUserSetting setting;
-                    return settings.TryGetValue(key, out setting)
-                        ? new CalendarUserSetting { CalendarKey = key, IsImportant = setting.IsImportant, Color = setting.Color, IsInUse = setting.IsInUse }
-                        : new CalendarUserSetting(true) { CalendarKey = key };
+                    return settings.TryGetValue(key, out setting) ? new CalendarUserSetting(setting) : new CalendarUserSetting(true) { CalendarKey = key };
                 }).ToArray();
             });
         }
@@ -360,9 +359,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 var settings = dbMgr.Coolendar.GetScheduleUserSetting(scheduleKeys, scheduleKeys.Select(p => UserKey).ToArray()).ToDictionary(p => p.ScheduleKey);
                 return scheduleKeys.Select(key => {
                     RawScheduleUserSetting setting;
-                    return settings.TryGetValue(key, out setting)
-                        ? new ScheduleUserSetting { ScheduleKey = key, IsImportant = setting.IsImportant, Color = setting.Color }
-                        : new ScheduleUserSetting(true) { ScheduleKey = key };
+                    return settings.TryGetValue(key, out setting) ? new ScheduleUserSetting(setting) : new ScheduleUserSetting(true) { ScheduleKey = key };
                 }).ToArray();
             });
         }
@@ -617,12 +614,8 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         #endregion
 
         #region ServerUserConfig
-        private static NameValue ToNameValue(NameValue item) {
-            return new NameValue { Name = item.Name, Value = item.Value };
-        }
-
         public IList<NameValue> GetServerUserConfig() {
-            return Run(dbMgr => dbMgr.Coolendar.GetServerUserConfig(new[] { UserKey }).Select(ToNameValue).ToArray());
+            return Run(dbMgr => dbMgr.Coolendar.GetServerUserConfig(new[] { UserKey }).Select(p => new NameValue(p)).ToArray());
         }
 
         /// <summary>
@@ -633,8 +626,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 if (names.Contains(null)) {
                     throw new FaultException(Resources.S_TheNameContainsNull);
                 }
-                var configs = dbMgr.Coolendar.GetServerUserConfig(names.Select(p => UserKey).ToArray(), names);
-                return configs.Select(ToNameValue).ToArray();
+                return dbMgr.Coolendar.GetServerUserConfig(names.Select(p => UserKey).ToArray(), names).Select(p => new NameValue(p)).ToArray();
             });
         }
 

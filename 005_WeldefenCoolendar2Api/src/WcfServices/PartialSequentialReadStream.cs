@@ -12,15 +12,6 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         private long position;
 
         public PartialSequentialReadStream(Stream innerStream, long offset, long count) {
-            if (innerStream == null) {
-                throw new ArgumentNullException("innerStream");
-            }
-            if (offset < 0) {
-                throw new ArgumentOutOfRangeException("offset");
-            }
-            if (count < 0) {
-                throw new ArgumentOutOfRangeException("count");
-            }
             this.innerStream = innerStream;
             this.count = count;
             innerStream.Seek(offset, SeekOrigin.Begin);

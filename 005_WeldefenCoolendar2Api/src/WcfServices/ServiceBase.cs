@@ -26,7 +26,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         /// サインイン中の呼び出し元
         /// </summary>
         protected SessionContext Context {
-            get { return SessionContext.Current ?? new SessionContext(); }
+            get { return SessionContext.Current; }
         }
 
         /// <summary>
@@ -63,7 +63,6 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 if (!ExecutionContext.IsLicensed) {
                     FaultHelper.ThrowNotLicensedFaultException();
                 }
-                SessionContext.Current = null;
                 SessionContext.Current = LoadSessionContext();
                 return func();
             }
@@ -83,22 +82,24 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         /// チケットのクッキーからサインイン状態を復元
         /// </summary>
         private static SessionContext LoadSessionContext() {
-            var context = new SessionContext();
-            string ticketString = GetCookie(TicketCookieName);
+            User user = GetTicketUser(GetCookie(TicketCookieName));
+            return user == null ? new SessionContext() : new SessionContext { IsAuthenticated = true, UserKey = user.Key, IsAdmin = user.IsAdmin };
+        }
+
+        /// <summary>
+        /// チケットの利用者（チケットが無効、または利用者が使えない場合は null）
+        /// </summary>
+        private static User GetTicketUser(string ticketString) {
             Ticket ticket;
-            if (!string.IsNullOrEmpty(ticketString) &&
-                Ticket.TryParse(ExecutionContext.EncryptionKey, ExecutionContext.EncryptionIv, ticketString, out ticket) &&
-                ticket.IsValid(GetClientAddress())) {
-                using (DbManager dbMgr = CreateDbManager()) {
-                    User user = dbMgr.GetUser(ticket.UserKey);
-                    if (user != null && user.IsAvailable) {
-                        context.IsAuthenticated = true;
-                        context.UserKey = user.Key;
-                        context.IsAdmin = user.IsAdmin;
-                    }
-                }
+            if (string.IsNullOrEmpty(ticketString) ||
+                !Ticket.TryParse(ExecutionContext.EncryptionKey, ExecutionContext.EncryptionIv, ticketString, out ticket) ||
+                !ticket.IsValid(GetClientAddress())) {
+                return null;
             }
-            return context;
+            using (DbManager dbMgr = CreateDbManager()) {
+                User user = dbMgr.GetUser(ticket.UserKey);
+                return user != null && user.IsAvailable ? user : null;
+            }
         }
 
         #region Validate
@@ -217,7 +218,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         public SignInResult SignIn(string userId, string password, bool isLong) {
             return RunInContext(delegate() {
                 if (userId == @"ticket") {
-                    return SignInByTicketInContext(password, isLong);
+                    return CompleteSignIn(GetTicketUser(password), isLong);
                 }
                 using (DbManager dbMgr = CreateDbManager()) {
                     // CryptType 1: passwords are stored as Base64(SHA-256(UTF-8))
@@ -242,21 +243,8 @@ namespace Weldefen.Coolendar2Api.WcfServices {
 
         public SignInResult SignInByTicket(string ticket, bool isLong) {
             return RunInContext(delegate() {
-                return SignInByTicketInContext(ticket, isLong);
+                return CompleteSignIn(GetTicketUser(ticket), isLong);
             });
-        }
-
-        private static SignInResult SignInByTicketInContext(string ticketString, bool isLong) {
-            Ticket ticket;
-            if (ticketString == null ||
-                !Ticket.TryParse(ExecutionContext.EncryptionKey, ExecutionContext.EncryptionIv, ticketString, out ticket) ||
-                !ticket.IsValid(GetClientAddress())) {
-                return CompleteSignIn(null, isLong);
-            }
-            using (DbManager dbMgr = CreateDbManager()) {
-                User user = dbMgr.GetUser(ticket.UserKey);
-                return CompleteSignIn(user != null && user.IsAvailable ? user : null, isLong);
-            }
         }
 
         /// <summary>

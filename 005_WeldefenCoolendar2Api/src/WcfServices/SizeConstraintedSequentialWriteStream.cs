@@ -13,9 +13,6 @@ namespace Weldefen.Coolendar2Api.WcfServices {
         private long position;
 
         public SizeConstraintedSequentialWriteStream(Stream innerStream, long maxSize) {
-            if (innerStream == null) {
-                throw new ArgumentNullException("innerStream");
-            }
             if (maxSize < 0) {
                 throw new ArgumentOutOfRangeException("maxSize", Resources.SizeConstraintedSequentialWriteStream_S_MaxFileSizeCanNotBeLessThanZero);
             }

@@ -1,12 +1,12 @@
 // Stand-in for the data contracts of the maker's CoolendarNotice service, which is not in this
 // repository. Only the types and members the client library (001) uses, written from its calls:
-// every type is a DataContractBase with a copy constructor (the client copies, normalizes,
-// validates and freezes each filter and caches by its value), notices are keyed by int (002's
-// NoticeConfig.ReadNoticeKeys keeps such keys), and both filters carry the user they are for.
+// every type is a DataContractBase and every filter has a copy constructor (the client copies,
+// normalizes, validates and freezes each filter and caches by its value), notices are keyed by int
+// (002's NoticeConfig.ReadNoticeKeys keeps such keys), and both filters carry the user they are
+// for.
 using System;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using System.Linq;
 using Weldefen.CoolendarCommonApi.DataContracts;
 
 namespace Weldefen.CoolendarNoticeApi.DataContracts
@@ -23,9 +23,6 @@ namespace Weldefen.CoolendarNoticeApi.DataContracts
         DateTime endDate;
         IList<int> userKeys;
 
-        public Notice() { }
-        public Notice(Notice objectToImport) { Import(objectToImport); }
-
         [DataMember] public int Key { get { return key; } set { SetProperty(ref key, value); } }
         [DataMember] public string Title { get { return title; } set { SetProperty(ref title, value); } }
         [DataMember] public string Content { get { return content; } set { SetProperty(ref content, value); } }
@@ -38,17 +35,6 @@ namespace Weldefen.CoolendarNoticeApi.DataContracts
         /// The users the notice is for; null means everyone.
         /// </summary>
         [DataMember] public IList<int> UserKeys { get { return userKeys; } set { SetProperty(ref userKeys, value); } }
-
-        public void Import(Notice objectToImport)
-        {
-            base.Import(objectToImport);
-            Key = objectToImport.Key;
-            Title = objectToImport.Title;
-            Content = objectToImport.Content;
-            StartDate = objectToImport.StartDate;
-            EndDate = objectToImport.EndDate;
-            UserKeys = objectToImport.UserKeys == null ? null : objectToImport.UserKeys.ToArray();
-        }
 
         public bool IsFor(int? userKey)
         {
@@ -131,18 +117,8 @@ namespace Weldefen.CoolendarNoticeApi.DataContracts
         int noticeKey;
         DateTime startDate;
 
-        public ThenNoticeKey() { }
-        public ThenNoticeKey(ThenNoticeKey objectToImport) { Import(objectToImport); }
-
         [DataMember] public int NoticeKey { get { return noticeKey; } set { SetProperty(ref noticeKey, value); } }
         [DataMember] public DateTime StartDate { get { return startDate; } set { SetProperty(ref startDate, value); } }
-
-        public void Import(ThenNoticeKey objectToImport)
-        {
-            base.Import(objectToImport);
-            NoticeKey = objectToImport.NoticeKey;
-            StartDate = objectToImport.StartDate;
-        }
 
         public override bool Equals(object obj) { return Equals(obj as ThenNoticeKey); }
         public bool Equals(ThenNoticeKey other) { return base.Equals(other) && NoticeKey == other.NoticeKey && StartDate == other.StartDate; }

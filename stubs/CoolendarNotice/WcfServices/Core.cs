@@ -5,15 +5,13 @@
 //     <Notice Key="1" Title="..." Content="..." StartDate="2026-01-01" EndDate="2026-02-01" UserKeys="1 2" />
 //   </NoticeData>
 // A notice without UserKeys is for everyone.
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml.Linq;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.CoolendarNoticeApi.DataContracts;
+using static Weldefen.Stubs.DataFileQuery;
 
 namespace Weldefen.CoolendarNoticeApi.WcfServices
 {
@@ -39,9 +37,9 @@ namespace Weldefen.CoolendarNoticeApi.WcfServices
                 Key = (int)e.Attribute("Key"),
                 Title = (string)e.Attribute("Title"),
                 Content = (string)e.Attribute("Content"),
-                StartDate = DateTime.Parse((string)e.Attribute("StartDate"), CultureInfo.InvariantCulture),
-                EndDate = DateTime.Parse((string)e.Attribute("EndDate"), CultureInfo.InvariantCulture),
-                UserKeys = e.Attribute("UserKeys") == null ? null : ((string)e.Attribute("UserKeys")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray(),
+                StartDate = ParseDate((string)e.Attribute("StartDate")),
+                EndDate = ParseDate((string)e.Attribute("EndDate")),
+                UserKeys = e.Attribute("UserKeys") == null ? null : ParseKeys((string)e.Attribute("UserKeys")),
             }).ToArray();
         }
 
@@ -54,15 +52,6 @@ namespace Weldefen.CoolendarNoticeApi.WcfServices
             return notices.Where(p => p.IsFor(filter.UserKey) && MatchesSearchWords(filter.SearchWords, p.Title, p.Content));
         }
 
-        /// <summary>
-        /// Every word must appear in one of the texts, ignoring case.
-        /// </summary>
-        static bool MatchesSearchWords(string searchWords, params string[] texts)
-        {
-            var words = Filter.ParseSearchWords(searchWords);
-            return words == null || words.All(w => texts.Any(t => t != null && t.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
-        }
-
         public int GetNoticeCount(NoticeFilter filter)
         {
             return Find(filter).Count();
@@ -70,22 +59,7 @@ namespace Weldefen.CoolendarNoticeApi.WcfServices
 
         public Notice[] GetNotice(NoticeFilter filter, Range range, Sort<NoticeSortTarget> sort)
         {
-            var items = Find(filter);
-            if (sort != null)
-            {
-                switch (sort.Target)
-                {
-                    case NoticeSortTarget.StartDate: items = Order(items, p => p.StartDate, sort.Direction); break;
-                    case NoticeSortTarget.Title: items = Order(items, p => p.Title, sort.Direction); break;
-                    default: items = Order(items, p => p.Key, sort.Direction); break;
-                }
-            }
-            return (range == null ? items : items.Skip(range.Index).Take(range.Count)).ToArray();
-        }
-
-        static IEnumerable<Notice> Order<TKey>(IEnumerable<Notice> items, Func<Notice, TKey> key, ListSortDirection direction)
-        {
-            return direction == ListSortDirection.Ascending ? items.OrderBy(key) : items.OrderByDescending(key);
+            return SortNPage(Find(filter), sort, range, (p, t) => t == NoticeSortTarget.StartDate ? p.StartDate : t == NoticeSortTarget.Title ? p.Title : (object)p.Key);
         }
 
         public Notice[] GetNoticeByKey(int[] noticeKeys)

@@ -1,8 +1,8 @@
 // Stand-in for the data contracts of the maker's CoolendarPublic service, which is not in this
 // repository. Only the types and members the client library (001) uses, written from its calls:
-// every type is a DataContractBase with a copy constructor (the client copies, normalizes,
-// validates and freezes each filter and caches by its value), culture codes are the keys of
-// cultures, int keys those of public calendars and schedules, and RealPublicSchedule is a
+// every type is a DataContractBase and every filter has a copy constructor (the client copies,
+// normalizes, validates and freezes each filter and caches by its value), culture codes are the
+// keys of cultures, int keys those of public calendars and schedules, and RealPublicSchedule is a
 // PublicSchedule (its array is read as IList<PublicSchedule>).
 using System;
 using System.Collections.Generic;
@@ -24,9 +24,6 @@ namespace Weldefen.CoolendarPublicApi.DataContracts
         string code;
         string name;
 
-        public Culture() { }
-        public Culture(Culture objectToImport) { Import(objectToImport); }
-
         [DataMember] public string Code { get { return code; } set { SetProperty(ref code, value); } }
         [DataMember] public string Name { get { return name; } set { SetProperty(ref name, value); } }
 
@@ -36,19 +33,6 @@ namespace Weldefen.CoolendarPublicApi.DataContracts
         public static string NormalizeCode(string code)
         {
             return string.IsNullOrWhiteSpace(code) ? null : code.Trim();
-        }
-
-        public override void Normalize()
-        {
-            base.Normalize();
-            Code = NormalizeCode(Code);
-        }
-
-        public void Import(Culture objectToImport)
-        {
-            base.Import(objectToImport);
-            Code = objectToImport.Code;
-            Name = objectToImport.Name;
         }
 
         public override bool Equals(object obj) { return Equals(obj as Culture); }
@@ -95,22 +79,10 @@ namespace Weldefen.CoolendarPublicApi.DataContracts
         string name;
         string description;
 
-        public PublicCalendar() { }
-        public PublicCalendar(PublicCalendar objectToImport) { Import(objectToImport); }
-
         [DataMember] public int Key { get { return key; } set { SetProperty(ref key, value); } }
         [DataMember] public string CultureCode { get { return cultureCode; } set { SetProperty(ref cultureCode, value); } }
         [DataMember] public string Name { get { return name; } set { SetProperty(ref name, value); } }
         [DataMember] public string Description { get { return description; } set { SetProperty(ref description, value); } }
-
-        public void Import(PublicCalendar objectToImport)
-        {
-            base.Import(objectToImport);
-            Key = objectToImport.Key;
-            CultureCode = objectToImport.CultureCode;
-            Name = objectToImport.Name;
-            Description = objectToImport.Description;
-        }
 
         public override bool Equals(object obj) { return Equals(obj as PublicCalendar); }
         public bool Equals(PublicCalendar other) { return base.Equals(other) && Key == other.Key && CultureCode == other.CultureCode && Name == other.Name && Description == other.Description; }

@@ -8,13 +8,12 @@
 //   </PublicData>
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml.Linq;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.CoolendarPublicApi.DataContracts;
+using static Weldefen.Stubs.DataFileQuery;
 
 namespace Weldefen.CoolendarPublicApi.WcfServices
 {
@@ -51,35 +50,6 @@ namespace Weldefen.CoolendarPublicApi.WcfServices
             publicSchedules = root.Elements("PublicSchedule").Select(e => new PublicSchedule { Key = (int)e.Attribute("Key"), PublicCalendarKey = (int)e.Attribute("PublicCalendarKey"), Title = (string)e.Attribute("Title"), StartDate = ParseDate((string)e.Attribute("StartDate")), EndDate = ParseDate((string)e.Attribute("EndDate")) }).ToArray();
         }
 
-        static int[] ParseKeys(string s)
-        {
-            return (s ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
-        }
-
-        static DateTime ParseDate(string s)
-        {
-            return DateTime.Parse(s, CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
-        /// Every word must appear in one of the texts, ignoring case.
-        /// </summary>
-        internal static bool MatchesSearchWords(string searchWords, params string[] texts)
-        {
-            var words = Filter.ParseSearchWords(searchWords);
-            return words == null || words.All(w => texts.Any(t => t != null && t.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
-        }
-
-        internal static T[] Page<T>(IEnumerable<T> items, Range range)
-        {
-            return (range == null ? items : items.Skip(range.Index).Take(range.Count)).ToArray();
-        }
-
-        internal static IEnumerable<T> Order<T, TKey>(IEnumerable<T> items, Func<T, TKey> key, ListSortDirection direction)
-        {
-            return direction == ListSortDirection.Ascending ? items.OrderBy(key) : items.OrderByDescending(key);
-        }
-
         public void SetPreferredCulture(string culture)
         {
         }
@@ -96,12 +66,7 @@ namespace Weldefen.CoolendarPublicApi.WcfServices
 
         public Culture[] GetCulture(CultureFilter filter, Range range, Sort<CultureSortTarget> sort)
         {
-            var items = Find(filter);
-            if (sort != null)
-            {
-                items = sort.Target == CultureSortTarget.Name ? Order(items, p => p.Name, sort.Direction) : Order(items, p => p.Code, sort.Direction);
-            }
-            return Page(items, range);
+            return SortNPage(Find(filter), sort, range, (p, t) => t == CultureSortTarget.Name ? p.Name : p.Code);
         }
 
         public Culture[] GetCultureByKey(string[] cultureCodes)
@@ -121,12 +86,7 @@ namespace Weldefen.CoolendarPublicApi.WcfServices
 
         public PublicCalendar[] GetPublicCalendar(PublicCalendarFilter filter, Range range, Sort<PublicCalendarSortTarget> sort)
         {
-            var items = Find(filter);
-            if (sort != null)
-            {
-                items = sort.Target == PublicCalendarSortTarget.Name ? Order(items, p => p.Name, sort.Direction) : Order(items, p => p.Key, sort.Direction);
-            }
-            return Page(items, range);
+            return SortNPage(Find(filter), sort, range, (p, t) => t == PublicCalendarSortTarget.Name ? p.Name : (object)p.Key);
         }
 
         public PublicCalendar[] GetPublicCalendarByKey(int[] publicCalendarKeys)
@@ -148,17 +108,7 @@ namespace Weldefen.CoolendarPublicApi.WcfServices
 
         public PublicSchedule[] GetPublicSchedule(PublicScheduleFilter filter, Range range, Sort<PublicScheduleSortTarget> sort)
         {
-            var items = Find(filter);
-            if (sort != null)
-            {
-                switch (sort.Target)
-                {
-                    case PublicScheduleSortTarget.StartDate: items = Order(items, p => p.StartDate, sort.Direction); break;
-                    case PublicScheduleSortTarget.Title: items = Order(items, p => p.Title, sort.Direction); break;
-                    default: items = Order(items, p => p.Key, sort.Direction); break;
-                }
-            }
-            return Page(items, range);
+            return SortNPage(Find(filter), sort, range, (p, t) => t == PublicScheduleSortTarget.StartDate ? p.StartDate : t == PublicScheduleSortTarget.Title ? p.Title : (object)p.Key);
         }
 
         public PublicSchedule[] GetPublicScheduleByKey(int[] publicScheduleKeys)

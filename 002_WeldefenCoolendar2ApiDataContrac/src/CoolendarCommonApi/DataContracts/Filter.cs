@@ -15,13 +15,7 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
     {
         static readonly char[] WordSeparators = { ' ', '\t', '\r', '\n', '\u3000' };
 
-        static DataConstraint SearchWordsConstraint { get; set; }
-
-        static Filter()
-        {
-            SearchWordsConstraint = new DataConstraint();
-            SearchWordsConstraint.MaximumLength = 1000;
-        }
+        static readonly DataConstraint SearchWordsConstraint = new DataConstraint { MaximumLength = 1000 };
 
         protected Filter() { }
         protected Filter(bool createDefault) : base(createDefault) { }

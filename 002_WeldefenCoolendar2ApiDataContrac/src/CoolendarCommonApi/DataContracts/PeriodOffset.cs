@@ -15,7 +15,6 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
         DateTimeOffset? endDate;
 
         public PeriodOffset() { }
-        public PeriodOffset(bool createDefault) : base(createDefault) { }
         public PeriodOffset(PeriodOffset objectToImport) { Import(objectToImport); }
 
         public override void ResetToDefaults()

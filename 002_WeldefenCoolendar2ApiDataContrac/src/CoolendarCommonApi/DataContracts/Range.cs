@@ -15,7 +15,6 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
         int count;
 
         public Range() { }
-        public Range(bool createDefault) : base(createDefault) { }
         public Range(Range objectToImport) { Import(objectToImport); }
 
         [DataMember]

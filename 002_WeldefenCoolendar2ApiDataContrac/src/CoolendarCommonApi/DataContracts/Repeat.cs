@@ -442,14 +442,7 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
         }
 
         #region Validations
-        static DataConstraint IntervalConstraint { get; set; }
-
-        static Repeat()
-        {
-            IntervalConstraint = new DataConstraint();
-            IntervalConstraint.Nullable = false;
-            IntervalConstraint.MinimumNumber = 1;
-        }
+        static readonly DataConstraint IntervalConstraint = new DataConstraint { Nullable = false, MinimumNumber = 1 };
 
         /// <summary>
         /// A weekly repeat needs a mask of seven '0'/'1' characters with at least one day set;

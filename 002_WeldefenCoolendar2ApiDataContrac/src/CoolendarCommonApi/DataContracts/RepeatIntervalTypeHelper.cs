@@ -43,10 +43,5 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
                     throw new ArgumentException("Unknown RepeatIntervalType: " + value);
             }
         }
-
-        public static string ConvertToString(RepeatIntervalType? value)
-        {
-            return value == null ? null : value.Value.ConvertToString();
-        }
     }
 }

@@ -15,7 +15,6 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
         ListSortDirection direction;
 
         public Sort() { }
-        public Sort(bool createDefault) : base(createDefault) { }
         public Sort(Sort<T> objectToImport) { Import(objectToImport); }
 
         public override void ResetToDefaults()

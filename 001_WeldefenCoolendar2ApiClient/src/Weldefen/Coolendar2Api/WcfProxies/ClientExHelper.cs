@@ -33,12 +33,6 @@ namespace Weldefen.Coolendar2Api.WcfProxies {
             return binding;
         }
 
-        /// <summary>
-        /// Mono's WCF can not read MTOM, so under Mono the server's FileStorage endpoint takes text
-        /// messages (005 FileStorageServiceHost); the client then sends text too.
-        /// </summary>
-        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
-
         public static Binding CreateFileStorageBinding(Uri serviceUri) {
             if (serviceUri == null)
                 throw new ArgumentNullException("serviceUri");
@@ -52,7 +46,8 @@ namespace Weldefen.Coolendar2Api.WcfProxies {
                 SendTimeout            = TimeSpan.FromDays(7),
                 UseDefaultWebProxy     = false,
                 AllowCookies           = true,
-                MessageEncoding        = IsMono ? WSMessageEncoding.Text : WSMessageEncoding.Mtom,
+                // Mono's WCF can not read MTOM, so there the server's FileStorage endpoint (005) takes text.
+                MessageEncoding        = Type.GetType("Mono.Runtime") != null ? WSMessageEncoding.Text : WSMessageEncoding.Mtom,
                 TransferMode           = TransferMode.Streamed,
                 MaxReceivedMessageSize = 2147483648L, // 2G
                 MaxBufferPoolSize      = 4194304 * 2,

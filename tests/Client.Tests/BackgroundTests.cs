@@ -5,7 +5,7 @@ using Weldefen.Coolendar2Api.Client;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.DataContracts;
 using Xunit;
-using F = Client.Tests.ServerFixture;
+using F = Server.Tests.ServerFixture;
 
 namespace Client.Tests
 {
@@ -13,9 +13,9 @@ namespace Client.Tests
     [Collection("Server")]
     public class BackgroundTests
     {
-        private readonly ServerFixture server;
+        private readonly F server;
 
-        public BackgroundTests(ServerFixture server)
+        public BackgroundTests(F server)
         {
             this.server = server;
         }

@@ -8,7 +8,7 @@ using Weldefen.Coolendar2Api.Client;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.DataContracts;
 using Xunit;
-using F = Client.Tests.ServerFixture;
+using F = Server.Tests.ServerFixture;
 using FileInfo = Weldefen.Coolendar2Api.DataContracts.FileInfo;
 using Task = Weldefen.Coolendar2Api.DataContracts.Task;
 

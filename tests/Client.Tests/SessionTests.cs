@@ -6,7 +6,7 @@ using Weldefen.Coolendar2Api.Client;
 using Weldefen.Coolendar2Api.Client.Tags;
 using Weldefen.Coolendar2Api.DataContracts;
 using Xunit;
-using F = Client.Tests.ServerFixture;
+using F = Server.Tests.ServerFixture;
 
 namespace Client.Tests
 {

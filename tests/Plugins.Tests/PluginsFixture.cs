@@ -1,52 +1,20 @@
 using System;
-using System.Configuration;
-using System.Data;
-using System.Data.SqlServerCe;
-using System.IO;
-using System.Linq;
+using Server.Tests;
 using Weldefen.Coolendar2Api.Data;
-using Weldefen.CoolendarMigrationApi.Data;
 using Xunit;
 
 namespace Plugins.Tests
 {
     /// <summary>
-    /// The databases of the configured connection strings, made as the installer and the messenger
-    /// make them: the calendar database by the migration API, the community database from the
-    /// stand-in schema. The plug-ins are imported by name from the DbHandlers folder beside the
-    /// test assembly.
+    /// The test databases (Server.Tests' TestDatabases), the community one seeded. The plug-ins are
+    /// imported by name from the DbHandlers folder beside the test assembly.
     /// </summary>
-    public class PluginsFixture
+    public class PluginsFixture : TestDatabases
     {
         public DbHandlerImporter Importer { get; private set; }
 
-        public PluginsFixture()
-        {
-            var folder = Path.GetDirectoryName(new SqlCeConnectionStringBuilder(CommunityConnectionString).DataSource);
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            Directory.CreateDirectory(folder);
-
-            using (var engine = new SqlCeEngine(CommunityConnectionString))
-                engine.CreateDatabase();
-            var schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CoolMessengerCommunityDb.sql"));
-            foreach (var statement in schema.Split(';'))
-                if (statement.Replace("\r", "").Split('\n').Any(line => line.Trim().Length > 0 && !line.Trim().StartsWith("--")))
-                    ExecuteCommunity(statement);
-            SeedCommunity();
-
-            SupportedDbms.SqlCe.CreateCoolendarDb(ConfigurationManager.ConnectionStrings["Coolendar2CoolendarDb"].ConnectionString, new Version(2, 0, 1));
-
-            Importer = new DbHandlerImporter("CoolMessengerSqlCe4", "SqlCe4");
-        }
-
-        private static string CommunityConnectionString
-        {
-            get { return ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"].ConnectionString; }
-        }
-
         // Groups 1 (top) > 2, 3; 4 is a guest group. Bob stands in two groups, Carol in none.
-        private static void SeedCommunity()
+        public PluginsFixture()
         {
             const string group = "INSERT INTO CD_Group (K_GroupID, K_GroupID_P, GroupName, Position, IsGuestGroup) VALUES (@p0, @p1, @p2, @p3, @p4)";
             ExecuteCommunity(group, 1, -1, "Headquarters", 0, 0);
@@ -65,26 +33,7 @@ namespace Plugins.Tests
             ExecuteCommunity(relation, 2, 2, 2);
             ExecuteCommunity(relation, 3, 2, 2);
             ExecuteCommunity(relation, 4, 2, 4);
-        }
-
-        public static void ExecuteCommunity(string sql, params object[] values)
-        {
-            using (var connection = new SqlCeConnection(CommunityConnectionString))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        var parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i];
-                        command.Parameters.Add(parameter);
-                    }
-                    command.ExecuteNonQuery();
-                }
-            }
+            Importer = new DbHandlerImporter("CoolMessengerSqlCe4", "SqlCe4");
         }
     }
 

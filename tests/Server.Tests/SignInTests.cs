@@ -1,7 +1,5 @@
 using System;
-using System.Security.Cryptography;
 using System.ServiceModel;
-using System.Text;
 using Weldefen.Coolendar2Api.WcfServices;
 using Weldefen.CoolendarCommonApi.Security;
 using Xunit;
@@ -36,9 +34,7 @@ namespace Server.Tests
         [Fact]
         public void SignIn_WhenTheCommunityHashesPasswords_HashesThePlainPassword()
         {
-            var hash = Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("pw")));
-            ServerFixture.ExecuteCommunity("UPDATE CD_Server SET CryptType = 1");
-            ServerFixture.ExecuteCommunity("UPDATE CD_Member SET Passwd = @p0 WHERE K_MemberID = @p1", hash, ServerFixture.Bob);
+            ServerFixture.SetCryptType(1);
             try
             {
                 var core = ServerFixture.Core();
@@ -47,8 +43,7 @@ namespace Server.Tests
             }
             finally
             {
-                ServerFixture.ExecuteCommunity("UPDATE CD_Server SET CryptType = 0");
-                ServerFixture.ExecuteCommunity("UPDATE CD_Member SET Passwd = 'pw' WHERE K_MemberID = @p0", ServerFixture.Bob);
+                ServerFixture.SetCryptType(0);
             }
         }
 

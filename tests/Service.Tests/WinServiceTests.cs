@@ -52,6 +52,10 @@ namespace Service.Tests
         [Fact]
         public void StartOpensCoreAndFileStorageBehindTheLicenceAndStopClosesThem()
         {
+            // mono-service runs the service in its folder (start.sh's .run/), where the relative paths of its config point.
+            var folder = Path.Combine(Path.GetTempPath(), "Coolendar2.Service.Tests");
+            Directory.CreateDirectory(folder);
+            Directory.SetCurrentDirectory(folder);
             var service = new ControlledWinService();
             service.Start();
             try

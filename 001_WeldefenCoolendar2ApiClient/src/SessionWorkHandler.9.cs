@@ -116,9 +116,6 @@ namespace Weldefen.Coolendar2Api.Client
 			} );
 		}
 
-		/// <summary>
-		/// 비공개
-		/// </summary>
 		public void DoWork( GetSyncRealScheduleWork work )
 		{
 			if ( work == null ) throw new ArgumentNullException( "work" );
@@ -193,7 +190,7 @@ namespace Weldefen.Coolendar2Api.Client
 				{
 					// 여기서 [일반 사용자 세션]으로 동기화 혹은 조회 요청시, 반대쪽(공개 혹은 비공개) 일정들까지 반환할 수 있는 여지가 남아 있다.
 					// 클라이언트에서 이를 필터링 처리해줘야 한다. (또는 클라이언트의 정책 변경이 수반되어 필터링이 불가하게 되어야 한다.)
-					// 한편으로, SessionWorkHandler.GetRealScheduleEx()의 동작 방식과 같이 CalendarFilter 값을 기준으로 안보일 수 있지만,
+					// 한편으로, SessionWorkHandler.DoWork( GetRealScheduleExWork )의 동작 방식과 같이 CalendarFilter 값을 기준으로 안보일 수 있지만,
 					// 현재의 일반 사용자 접속에서의 동기화 케이스는 보여줘선 안되는 일정을 반환한다. 즉, 이러한 필터링 방식들을 이용해야 한다.
 					scheduleList = this.DoWebServiceFunc( () => this.GetCoreClientEx( work ).GetRealSchedule( filter ) );
 

@@ -9,6 +9,10 @@ using System.Transactions;
 
 namespace Weldefen.Coolendar2Api.Data
 {
+    /// <summary>
+    /// The name "SqlServer2000" is the key under which this factory is registered. Changing it
+    /// breaks any lookup that uses the old name.
+    /// </summary>
     [CoolendarDbHandlerFactory("SqlServer2000")]
     public class SqlServer2000CoolendarDbHandlerFactory
         : CoolendarDbHandlerFactory<SqlServer2000CoolendarDbHandler>

@@ -1,12 +1,10 @@
-using System;
 using System.Data;
 using System.Data.SqlClient;
 
 namespace Weldefen.Coolendar2Api.Data
 {
     /// <summary>
-    /// SQL Server용 Coolendar 데이터 핸들러 기본 클래스. The queries are those of the shared SQL Server / SQL CE
-    /// handler (014); only the connection, identity and TOP forms of SqlServerDbHandler (007) differ.
+    /// <see cref="SqlServerCoolendarDbHandler"/>는 SQL Server 핸들러의 기본 클래스로, SQL CE 핸들러(014)의 쿼리를 그대로 쓰고 연결과 TOP 식만 SQL Server의 것으로 바꾼다.
     /// </summary>
     public abstract class SqlServerCoolendarDbHandler : SqlCeCoolendarDbHandler
     {
@@ -15,14 +13,6 @@ namespace Weldefen.Coolendar2Api.Data
         protected override IDbConnection CreateConnection()
         {
             return new SqlConnection(ConnectionString);
-        }
-
-        protected override int GetScopeIdentity()
-        {
-            IDbCommand command = CreateCommand();
-            command.CommandText = "SELECT SCOPE_IDENTITY()";
-            command.CommandType = CommandType.Text;
-            return Convert.ToInt32(command.ExecuteScalar());
         }
 
         protected override string ToTopExpression(int number)

@@ -14,12 +14,6 @@ namespace Weldefen.Coolendar2Api.Data
         #region IScheduleDbHandler 멤버
 
         /// <summary>
-        /// Each concrete handler picks one of the engine-specific variants below. Without a sort or
-        /// range, the two-pass fetch returns rows matching the where clause built with true,
-        /// followed by rows matching it built with false.
-        /// </summary>
-
-        /// <summary>
         /// Pages by asking for TOP (Index + Count) rows, then letting the reader skip Index of them
         /// and keep Count. For example, Index 20 and Count 10 fetch 30 rows and return rows 21 to
         /// 30.

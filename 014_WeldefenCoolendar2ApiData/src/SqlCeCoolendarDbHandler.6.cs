@@ -15,8 +15,6 @@ namespace Weldefen.Coolendar2Api.Data
     public abstract partial class SqlCeCoolendarDbHandler : CoolendarCommonApi.Data.SqlCeDbHandler, ICoolendarDbHandler
     {
 
-
-
         #region GetTask (common)
 
         /// <summary>

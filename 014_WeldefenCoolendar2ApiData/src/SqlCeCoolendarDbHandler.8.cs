@@ -18,7 +18,6 @@ namespace Weldefen.Coolendar2Api.Data
     {
 
         #region File
-
         /// <summary>
         /// 조회를 위한 Wherer 절을 샐성합니다. 
         /// </summary>

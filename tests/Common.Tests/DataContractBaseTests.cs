@@ -19,14 +19,13 @@ namespace Common.Tests
             var source = NewFilter();
             var frozen = source.CopyNNormalizeNValidateNFreeze();
 
-            Assert.True(frozen.IsFrozen);
             Assert.Equal(new[] { 3, 1 }, frozen.OwnerKeys);
             Assert.Equal("team plan", frozen.SearchWords);
             Assert.Throws<NotSupportedException>(() => frozen.SearchWords = "other");
             Assert.Throws<NotSupportedException>(() => frozen.Normalize());
             Assert.Throws<InvalidOperationException>(() => frozen.Freeze());
-            Assert.False(source.IsFrozen);
             Assert.Equal("  team   plan ", source.SearchWords);
+            source.SearchWords = "other";
         }
 
         [Fact]
@@ -61,7 +60,7 @@ namespace Common.Tests
             var text = source.Serialize();
             var parsed = DataContractBase.Parse<CalendarFilter>(text);
             Assert.Equal(source, parsed);
-            Assert.False(parsed.IsFrozen);
+            parsed.SearchWords = "other";
 
             // SearchTargets is written but left out here; deserialization runs ResetToDefaults
             // first, so the default (All) stays rather than the zero a constructor-less object has.

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Weldefen.Coolendar2InstallerApi.Configuration;
-using Weldefen.Coolendar2Server2p0p6ConnStringUpdater.Properties;
 
 namespace Weldefen.Coolendar2Server2p0p6ConnStringUpdater
 {

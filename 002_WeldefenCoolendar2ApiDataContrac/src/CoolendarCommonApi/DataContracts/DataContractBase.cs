@@ -31,8 +31,6 @@ namespace Weldefen.CoolendarCommonApi.DataContracts
             if (createDefault) { ResetToDefaults(); }
         }
 
-        public bool IsFrozen { get { return isFrozen; } }
-
         public virtual void ResetToDefaults() { }
 
         /// <exception cref="NotSupportedException">This instance is read-only.</exception>

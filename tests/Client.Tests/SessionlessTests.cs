@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -7,30 +8,23 @@ using Weldefen.Coolendar2Api.Client;
 using Weldefen.CoolendarCommonApi.DataContracts;
 using Weldefen.CoolendarNoticeApi.DataContracts;
 using Weldefen.CoolendarPublicApi.DataContracts;
+using Weldefen.Stubs;
 using Xunit;
-using NoticeService = Weldefen.CoolendarNoticeApi.WcfServices;
-using PublicService = Weldefen.CoolendarPublicApi.WcfServices;
 
 namespace Client.Tests
 {
     /// <summary>
-    /// The CoolendarPublic and CoolendarNotice stand-ins on 127.0.0.1, at the base address of
-    /// App.config, and one started engine with nobody signed in.
+    /// The CoolendarPublic and CoolendarNotice stand-ins, started as their program starts them, on
+    /// 127.0.0.1 at the base address of App.config over the shipped data files, and one started
+    /// engine with nobody signed in.
     /// </summary>
     public sealed class SessionlessFixture : IDisposable
     {
-        readonly ServiceHost publicHost;
-        readonly ServiceHost noticeHost;
+        readonly ServiceHost[] hosts;
 
         public SessionlessFixture()
         {
-            var data = Path.Combine(Path.GetDirectoryName(typeof(SessionlessFixture).Assembly.Location), "Data");
-            publicHost = new ServiceHost(new PublicService.Core(Path.Combine(data, "PublicData.xml")));
-            publicHost.AddServiceEndpoint(typeof(PublicService.ICore), new BasicHttpBinding(), "http://127.0.0.1:18790/public/core.svc");
-            publicHost.Open();
-            noticeHost = new ServiceHost(new NoticeService.Core(Path.Combine(data, "NoticeData.xml")));
-            noticeHost.AddServiceEndpoint(typeof(NoticeService.ICore), new BasicHttpBinding(), "http://127.0.0.1:18790/notice/core.svc");
-            noticeHost.Open();
+            hosts = SessionlessServices.Open(ConfigurationManager.AppSettings["CoolendarSessionlessServicesBaseAddress"], Path.Combine(Path.GetDirectoryName(typeof(SessionlessFixture).Assembly.Location), "Data"));
             Engine = new ClientEngine();
             Engine.StartAsync();
         }
@@ -40,8 +34,8 @@ namespace Client.Tests
         public void Dispose()
         {
             Engine.Dispose();
-            publicHost.Close();
-            noticeHost.Close();
+            foreach (var host in hosts)
+                host.Close();
         }
     }
 
@@ -94,7 +88,7 @@ namespace Client.Tests
         public void Notices_are_found_for_a_user_and_at_a_time()
         {
             Assert.Equal(2, Wait.Success(Wait.For<int>(cb => engine.GetNoticeCountAsync(new NoticeFilter(true) { UserKey = 1 }, cb))));
-            var notices = Wait.Success(Wait.For<System.Collections.Generic.IList<Notice>>(cb => engine.GetNoticeAsync(new NoticeFilter(true) { UserKey = 2 }, new Range { Index = 0, Count = 2 }, new Sort<NoticeSortTarget> { Target = NoticeSortTarget.StartDate, Direction = ListSortDirection.Descending }, cb)));
+            var notices = Wait.Success(Wait.For<System.Collections.Generic.IList<Notice>>(cb => engine.GetNoticeAsync(new NoticeFilter(true) { UserKey = 3 }, new Range { Index = 0, Count = 2 }, new Sort<NoticeSortTarget> { Target = NoticeSortTarget.StartDate, Direction = ListSortDirection.Descending }, cb)));
             Assert.Equal(new[] { 2, 3 }, notices.Select(p => p.Key));
             Assert.Equal("New version", Wait.Success(Wait.For<System.Collections.Generic.IList<Notice>>(cb => engine.GetNoticeByKeyAsync(new[] { 2 }, cb))).Single().Title);
 

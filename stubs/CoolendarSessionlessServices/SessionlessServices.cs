@@ -36,8 +36,9 @@ namespace Weldefen.Stubs
                 Console.Error.WriteLine("usage: CoolendarSessionlessServices.exe <base address, e.g. http://127.0.0.1:18790/>");
                 return 1;
             }
-            Open(args[0], Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
-            Console.WriteLine("CoolendarPublic: " + args[0].TrimEnd('/') + "/public/core.svc  CoolendarNotice: " + args[0].TrimEnd('/') + "/notice/core.svc  (Ctrl-C stops)");
+            foreach (var host in Open(args[0], Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data")))
+                Console.WriteLine(host.Description.Endpoints[0].Address);
+            Console.WriteLine("(Ctrl-C stops)");
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }

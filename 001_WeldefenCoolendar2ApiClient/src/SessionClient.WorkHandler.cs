@@ -278,7 +278,8 @@ namespace Weldefen.Coolendar2Api.Client
                                 var webException = (WebException)exception;
                                 if (webException.Status == WebExceptionStatus.ProtocolError)
                                 {
-                                    isHttpStatusCodeReturned = statusCodes.Contains((((HttpWebResponse)webException.Response)).StatusCode);
+                                    httpWebResponse = (HttpWebResponse)webException.Response;
+                                    isHttpStatusCodeReturned = statusCodes.Contains(httpWebResponse.StatusCode);
                                     return;
                                 }
                             }
@@ -288,8 +289,9 @@ namespace Weldefen.Coolendar2Api.Client
                     {
                         try
                         {
-                            // httpWebResponse is null when GetResponse threw, so Close throws here
-                            // and the empty catch absorbs it; the event must still be set below.
+                            // httpWebResponse is null when GetResponse threw without a response, so
+                            // Close throws here and the empty catch absorbs it; the event must
+                            // still be set below.
                             httpWebResponse.Close();
                         }
                         catch

@@ -471,11 +471,12 @@ namespace Weldefen.Coolendar2Api.Client
                                    CacheKey<RealScheduleFilter, Sort<RealScheduleSortTarget>> cacheKey = CacheKey.Create(filter, sort);
 
                                    var scheduleListLock = this.cacheManager.LockScheduleListCache;
+                                   bool keyRestricted = (work.ScheduleKeys != null) && work.ScheduleKeys.Any();
 
                                    if (work.ForceRefresh == false)
                                    {
                                        // Find result w. RWLock
-                                       KeyValue<CacheKey<RealScheduleFilter, Sort<RealScheduleSortTarget>>, IList<Schedule>> temp = range == null ? this.cacheManager.GetRealScheduleCache.Find(cacheKey, sortType, scheduleListLock) : null;
+                                       KeyValue<CacheKey<RealScheduleFilter, Sort<RealScheduleSortTarget>>, IList<Schedule>> temp = (range == null) && (keyRestricted == false) ? this.cacheManager.GetRealScheduleCache.Find(cacheKey, sortType, scheduleListLock) : null;
                                        if (temp != null)
                                        {
                                            result = temp.Value;
@@ -501,7 +502,7 @@ namespace Weldefen.Coolendar2Api.Client
                                                           }, -1);
 
                                        // Cache 에 등록하기
-                                       if (range == null)
+                                       if ((range == null) && (keyRestricted == false))
                                        {
                                            // The list is cached before its items are frozen, but
                                            // the cache holds the same instances, so they end up
@@ -621,8 +622,11 @@ namespace Weldefen.Coolendar2Api.Client
                                                               this.cacheManager.SyncRealScheduleCache.Value = new KeyValue<RealScheduleFilter, IList<Schedule>>(filter, result);
 
                                                               // Last Modify Date 도 넣기
-                                                              string newLastestModifyDate = result.Max(p => p.LastModifyDate).ToString();
-                                                              this.session.LastestModifyDate = newLastestModifyDate;
+                                                              if (result.Count > 0)
+                                                              {
+                                                                  string newLastestModifyDate = result.Max(p => p.LastModifyDate).ToString();
+                                                                  this.session.LastestModifyDate = newLastestModifyDate;
+                                                              }
 
                                                               foreach (Schedule item in result)
                                                               {

@@ -96,7 +96,8 @@ namespace Weldefen.Coolendar2Api.DataContracts
                                                                        });
 
             var parentPathIndex = value.IndexOf('/');
-            if (parentPathIndex != -1 && parentPathIndex == value.LastIndexOf("/coolendar2", StringComparison.OrdinalIgnoreCase))
+            if (parentPathIndex != -1 && parentPathIndex == value.LastIndexOf("/coolendar2", StringComparison.OrdinalIgnoreCase) &&
+                parentPathIndex + "/coolendar2".Length == value.Length)
                 value = value.Substring(0, value.Length - "/coolendar2".Length);
 
             return value;

@@ -40,6 +40,16 @@ namespace Weldefen.Coolendar2Api.DataContracts
             var featureName = KnownWcfServiceHostHelper.ConvertToRelativePath(serviceHost, true);
             var messengerName = KnownWcfServiceHostHelper.ConvertToRelativePath(serviceHost, false);
 
+            // An address that already carries a protocol has it removed before the prefixes below are added.
+            if (address.StartsWith(HttpsPrefix, StringComparison.OrdinalIgnoreCase))
+            {
+                address = address.Substring(HttpsPrefix.Length);
+            }
+            else if (address.StartsWith(HttpPrefix, StringComparison.OrdinalIgnoreCase))
+            {
+                address = address.Substring(HttpPrefix.Length);
+            }
+
             string[] addresses;
             // A '/' means the address already carries its service path, so DefaultServicePath is
             // not added; this test runs before the ':' test, so "host:8080/x" lands here.

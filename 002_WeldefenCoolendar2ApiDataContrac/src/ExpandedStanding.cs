@@ -64,7 +64,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
       // Empty arrays rather than null keep GroupPath non-null after a reset. ValidateGroupPath
       // rejects zero length, though, so a reset object only validates once a path is assigned.
       GroupPath = EmptyArray<Group>.Value;
-      RankPath = EmptyArray<Rank>.Value;
+      RankPath = null;
       Priority = default(int);
     }
 
@@ -72,8 +72,8 @@ namespace Weldefen.Coolendar2Api.DataContracts
     {
       base.Normalize();
 
-      // A null path becomes the shared empty array. Null items inside a path are skipped here and
-      // are only rejected by validation.
+      // A null group path becomes the shared empty array; a null rank path stays null. Null items
+      // inside a path are skipped here and are only rejected by validation.
       if (GroupPath != null)
       {
         foreach (Group group in GroupPath)
@@ -89,8 +89,6 @@ namespace Weldefen.Coolendar2Api.DataContracts
           if (rank != null)
             rank.Normalize();
       }
-      else
-        RankPath = EmptyArray<Rank>.Value;
     }
 
     public void Import(ExpandedStanding objectToImport)
@@ -100,7 +98,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
       base.Import(objectToImport);
 
       // Each item is rebuilt through its copy constructor into a new array. A null source path
-      // stays null here; Normalize later turns it into an empty array.
+      // stays null here; Normalize later turns a null group path into an empty array.
       if (objectToImport.GroupPath != null)
       {
         GroupPath = new Group[objectToImport.GroupPath.Count];
@@ -139,8 +137,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
     {
       if (other == null)
         return false;
-      // Paths are compared through object.Equals, which defers to the list's own Equals and is not
-      // an item-by-item comparison.
+      // Paths are compared through DataContractBase.Equals, item by item.
       return
         base.Equals(other) &&
         Equals(GroupPath, other.GroupPath) &&

@@ -237,8 +237,9 @@ namespace Weldefen.Coolendar2Api.DataContracts
 			if (other == null)
 				return false;
 
-			// LinkTarget and OwnerKeys go through static object.Equals, which returns true when
-			// both are null and otherwise calls the left value's Equals.
+			// LinkTarget and OwnerKeys go through DataContractBase.Equals, which returns true when
+			// both are null, compares lists element by element and otherwise calls the left value's
+			// Equals.
 			return base.Equals(other) &&
 				Equals(LinkTarget, other.LinkTarget) &&
 				IsLinked == other.IsLinked &&

@@ -175,8 +175,8 @@ namespace Weldefen.Coolendar2Api.DataContracts
 			if (other == null)
 				return false;
 
-			// The list members compare with static object.Equals: two nulls are equal, and
-			// otherwise the left list's Equals decides.
+			// The list members compare by content through DataContractBase.Equals: two nulls are
+			// equal, a null never equals a list, and otherwise the elements must match in order.
 			return base.Equals(other) &&
 				Equals(CalendarKeys, other.CalendarKeys) &&
 				Equals(GroupKeys, other.GroupKeys) &&

@@ -227,6 +227,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
         public override void Validate()
         {
             base.Validate();
+            this.ValidateSearchTargets();
             this.ValidateSearchWords();
         }
 

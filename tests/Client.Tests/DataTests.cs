@@ -126,10 +126,10 @@ namespace Client.Tests
                 var parent = Wait.Success(Wait.For<IList<int>>(cb => engine.AddFolderAsync(new[] { new Folder(true) { OwnerKey = F.Alice, Name = "Docs" } }, cb))).Single();
                 client.WaitTag<FolderAddedTag>(TagType.FolderAdded, p => p.Target.Key == parent);
                 var child = Wait.Success(Wait.For<IList<int>>(cb => engine.AddFolderAsync(new[] { new Folder(true) { OwnerKey = F.Alice, Name = "Drafts", ParentKey = parent } }, cb))).Single();
-                Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderAsync(new FolderFilter { ParentKey = parent }, null, null, cb))).Select(p => p.Key));
-                Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderExAsync(new FolderFilter { ParentKey = parent }, new FolderSecurityFilter(true), null, null, cb))).Select(p => p.Key));
-                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountExAsync(new FolderFilter { ParentKey = parent }, new FolderSecurityFilter(true), cb))));
-                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountAsync(new FolderFilter { ParentKey = parent }, cb))));
+                Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderAsync(new FolderFilter(true) { ParentKey = parent }, null, null, cb))).Select(p => p.Key));
+                Assert.Equal(new[] { child }, Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderExAsync(new FolderFilter(true) { ParentKey = parent }, new FolderSecurityFilter(true), null, null, cb))).Select(p => p.Key));
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountExAsync(new FolderFilter(true) { ParentKey = parent }, new FolderSecurityFilter(true), cb))));
+                Assert.Equal(1, Wait.Success(Wait.For<int>(cb => engine.GetFolderCountAsync(new FolderFilter(true) { ParentKey = parent }, cb))));
 
                 var folder = new Folder(Wait.Success(Wait.For<IList<Folder>>(cb => engine.GetFolderByKeyAsync(new[] { child }, cb))).Single()) { Name = "Final" };
                 Wait.Success(Wait.For<IList<int>>(cb => engine.EditFolderAsync(new[] { folder }, cb)));

@@ -88,8 +88,8 @@ namespace Weldefen.Coolendar2InstallerApi.Configuration
         }
 
         /// <summary>
-        /// The path is written unquoted and followed by the switches, so an install path with
-        /// spaces is stored as is; nothing is written when the Run key is missing.
+        /// The path is written in quotes and followed by the switches, so an install path with
+        /// spaces is kept whole; nothing is written when the Run key is missing.
         /// </summary>
         public static void WriteRunAtStartupRegistry(string exeFilePath)
         {
@@ -100,7 +100,7 @@ namespace Weldefen.Coolendar2InstallerApi.Configuration
 
                 key.SetValue(
                     RunAtStartupRegistryValueName,
-                    exeFilePath + " /NoSplashScreen /NoSignInWindow",
+                    "\"" + exeFilePath + "\" /NoSplashScreen /NoSignInWindow",
                     RegistryValueKind.String);
             }
         }

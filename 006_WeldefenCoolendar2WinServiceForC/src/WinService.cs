@@ -111,12 +111,14 @@ namespace Weldefen.Coolendar2WinServiceForCoolMessenger
                         }
                     }
                     while (!workerThreadEndRequestedEvent.WaitOne(5000));
-
-                    workerThreadEndedEvent.Set();
                 }
                 catch (Exception ex)
                 {
                     WriteEventLogEntry(ex.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                }
+                finally
+                {
+                    workerThreadEndedEvent.Set();
                 }
             }))).Start();
         }

@@ -89,6 +89,19 @@ namespace Migration.Tests
             Assert.Equal(V201, metadata.Version);
             Assert.False(metadata.IsElledor);
             Assert.True(File.Exists(SupportedDbms.SqlCe.GetFileDbFilePath(connectionString)));
+
+            // A bare file name is created in the working folder.
+            var workingFolder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(SupportedDbms.SqlCe.GetFileDbFilePath(connectionString));
+            try
+            {
+                SupportedDbms.SqlCe.CreateCoolendarDb("Data Source=Bare.sdf", V201);
+                Assert.Equal(V201, SupportedDbms.SqlCe.GetCoolendarDbMetadata("Data Source=Bare.sdf").Version);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingFolder;
+            }
         }
 
         [Fact]

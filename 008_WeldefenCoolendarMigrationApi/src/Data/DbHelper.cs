@@ -75,7 +75,9 @@ namespace Weldefen.CoolendarMigrationApi.Data
                     {
                         // The folder is created first because the engine cannot create the
                         // database file in a folder that does not exist.
-                        Directory.CreateDirectory(Path.GetDirectoryName(new SqlCeConnectionStringBuilder(connectionString).DataSource));
+                        var directory = Path.GetDirectoryName(new SqlCeConnectionStringBuilder(connectionString).DataSource);
+                        if (!string.IsNullOrEmpty(directory))
+                            Directory.CreateDirectory(directory);
                         using (var engine = new SqlCeEngine(connectionString))
                         {
                             engine.CreateDatabase();

@@ -545,9 +545,11 @@ namespace Weldefen.Coolendar2Api.Data
 
             AppendGetFileInfoGetFileInfoCountWhere(command, sqlBuilder, filter, securityFilter);
 
-            // Without a range, the numbered rows are returned as is, and no outer ORDER BY is
-            // added.
-            command.CommandText = range == null ? sqlBuilder.ToString() : CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range);
+            // Without a range, the numbered rows are returned ordered by RowNum, with no paging
+            // wrapper.
+            command.CommandText = range == null ? sqlBuilder.ToString() + @"
+    ORDER BY RowNum
+" : CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range);
 
             return ReadCommandOfGetFileInfo(command);
         }

@@ -495,6 +495,7 @@ namespace Weldefen.Coolendar2Api.Data
             command.Parameters.Add(CreateParameter(command, "@ServerKey", DbType.Int32, ServerKey));
             command.Parameters.Add(CreateParameter(command, "@UserId", DbType.String, userId));
 
+            Guid memberId;
             using (IDataReader reader = command.ExecuteReader())
             {
                 if (!reader.Read())
@@ -503,8 +504,9 @@ namespace Weldefen.Coolendar2Api.Data
                 // entry in KM_UserKeys.
                 if (!reader.IsDBNull(1))
                     return reader.GetInt32(1);
-                return CreateOrGetUserKey(reader.GetGuid(0));
+                memberId = reader.GetGuid(0);
             }
+            return CreateOrGetUserKey(memberId);
         }
 
         /// <summary>

@@ -268,7 +268,9 @@ namespace Weldefen.Coolendar2Api.Data
             AppendGetCalendarGetCalendarCountWhere(command, sqlBuilder, filter, securityFilter);
             // With a range, the numbered query is wrapped for paging on the server. The reader is
             // therefore called without index or count and takes every row it receives.
-            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString();
+            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString() + @"
+    ORDER BY RowNum
+";
 
             return ReadCommandOfGetCalendar(command);
         }

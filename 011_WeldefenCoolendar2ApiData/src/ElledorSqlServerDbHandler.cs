@@ -397,6 +397,8 @@ FROM
 	MasterRowNums
 WHERE
 	RowNum BETWEEN @RangeIndex + 1 AND @RangeIndex + @RangeCount
+ORDER BY
+	RowNum
 ";
             command.Parameters.Add(CreateParameter(command, "@RangeIndex", DbType.Int32, range.Index));
             command.Parameters.Add(CreateParameter(command, "@RangeCount", DbType.Int32, range.Count));
@@ -647,8 +649,8 @@ WHERE
 "
             );
             AppendGetGroupGetGroupCountWhere(command, builder, filter);
-            // Without a range, the inner query is used as it is and every matching row comes back.
-            command.CommandText = (range != null ? CreatePagingQueryForSqlServer2005(command, builder.ToString(), range) : builder.ToString());
+            // Without a range, the inner query is ordered by RowNum and every matching row comes back.
+            command.CommandText = (range != null ? CreatePagingQueryForSqlServer2005(command, builder.ToString(), range) : builder.ToString() + " ORDER BY RowNum ");
             var groups = new List<Group>();
             var partialParentKeys = new List<Guid?>();
             var partialTopKeys = new List<Guid?>();

@@ -134,6 +134,8 @@ FROM
 	MasterRowNums
 WHERE
 	RowNum BETWEEN @RangeIndex + 1 AND @RangeIndex + @RangeCount
+ORDER BY
+	RowNum
 ");
             command.Parameters.Add(CreateParameter(command, "@RangeIndex", DbType.Int32, range.Index));
             command.Parameters.Add(CreateParameter(command, "@RangeCount", DbType.Int32, range.Count));
@@ -350,7 +352,7 @@ WHERE
             AppendGetGroupGetGroupCountWhere(command, sqlBuilder, filter);
             command.CommandText = range != null
                 ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range)
-                : sqlBuilder.ToString();
+                : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetGroup(command);
         }
@@ -599,7 +601,7 @@ WHERE
             AppendGetRankGetRankCountWhere(command, sqlBuilder, filter);
             command.CommandText = range != null
                 ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range)
-                : sqlBuilder.ToString();
+                : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetRank(command);
         }
@@ -974,7 +976,7 @@ WHERE
             AppendGetUserGetUserCountWhere(command, sqlBuilder, filter);
             command.CommandText = range != null
                 ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range)
-                : sqlBuilder.ToString();
+                : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetUser(command);
         }

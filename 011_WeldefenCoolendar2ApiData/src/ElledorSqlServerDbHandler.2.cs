@@ -350,7 +350,7 @@ namespace Weldefen.Coolendar2Api.Data
 
             // ページング
             command.CommandText = range == null ?
-                sqlBuilder.ToString() :
+                sqlBuilder.ToString() + " ORDER BY RowNum" :
                 CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range);
             #endregion
 
@@ -746,7 +746,7 @@ namespace Weldefen.Coolendar2Api.Data
 
             // ページング
             command.CommandText = range == null ?
-                sqlBuilder.ToString() :
+                sqlBuilder.ToString() + " ORDER BY RowNum" :
                 CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range);
             #endregion
 

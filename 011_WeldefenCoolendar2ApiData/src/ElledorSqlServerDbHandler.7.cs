@@ -89,11 +89,10 @@ namespace Weldefen.Coolendar2Api.Data
             // RowNum 1 is the first match, not the first row in the table.
             AppendGetScheduleRepeatGetScheduleRepeatCountWhere(command, query, filter, securityFilter);
 
-            // With no range, the whole numbered result is returned unpaged and RowNum is just an
-            // extra column.
+            // With no range, the whole numbered result is returned unpaged, ordered by RowNum.
             command.CommandText = range != null
                                       ? CreatePagingQueryForSqlServer2005(command, query.ToString(), range)
-                                      : query.ToString();
+                                      : query.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetScheduleRepeat(command);
         }

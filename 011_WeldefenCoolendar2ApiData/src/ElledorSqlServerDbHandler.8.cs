@@ -458,7 +458,7 @@ namespace Weldefen.Coolendar2Api.Data
             AppendGetTaskGetTaskCountWhere(command, sqlBuilder, filter, securityFilter);
 
             // The page is cut in SQL, so the reader is called without an index or count.
-            command.CommandText = range == null ? sqlBuilder.ToString() : CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range);
+            command.CommandText = range == null ? sqlBuilder.ToString() + " ORDER BY RowNum" : CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range);
 
             return ReadCommandOfGetTask(command);
         }

@@ -123,9 +123,9 @@ namespace Weldefen.Coolendar2Api.Data
      FROM CL2_Folders f
 ");
             AppendGetFolderGetFolderCountWhere(command, commandText, filter, securityFilter);
-            // Without a range, RowNum is still selected, but no paging wrapper is added and every
-            // matching row is returned.
-            command.CommandText = (range is null) ? commandText.ToString() :
+            // Without a range, no paging wrapper is added and every matching row is returned,
+            // ordered by RowNum.
+            command.CommandText = (range is null) ? commandText.ToString() + " ORDER BY RowNum" :
                 CreatePagingQueryForSqlServer2005(command, commandText.ToString(), range);
 
             // The page has already been cut in SQL, so the reader gets no index or count to skip.

@@ -106,7 +106,7 @@ namespace Weldefen.Coolendar2Api.Data
 
                 // The ROW_NUMBER column aliased RowNum is what the paging wrapper uses to cut the
                 // range out.
-                command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString();
+                command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString() + " ORDER BY RowNum";
                 return ReadCommandOfGetSchedule(command);
             }
             else

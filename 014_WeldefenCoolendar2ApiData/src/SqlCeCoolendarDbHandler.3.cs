@@ -193,9 +193,9 @@ namespace Weldefen.Coolendar2Api.Data
             if (sort != null || range != null)
             {
                 AppendGetScheduleGetScheduleCountWhere(command, builder, null, filter, securityFilter);
-                // Without a range the numbered query runs as is. With a range it is wrapped so
-                // that only the rows inside the page are returned.
-                command.CommandText = range == null ? builder.ToString() : CreatePagingQueryForSqlServer2005(command, builder.ToString(), range);
+                // Without a range the numbered query runs ordered by RowNum. With a range it is
+                // wrapped so that only the rows inside the page are returned.
+                command.CommandText = range == null ? builder.ToString() + " ORDER BY RowNum" : CreatePagingQueryForSqlServer2005(command, builder.ToString(), range);
                 // Paging is already done in SQL, so the reader gets no skip or take values.
                 return ReadCommandOfGetSchedule(command, null, null);
             }

@@ -453,7 +453,7 @@ namespace Weldefen.Coolendar2Api.Data
             command.CommandText = sqlBuilder.ToString();
             // Paging wraps the whole query on RowNum, so the reader is called without index or
             // count.
-            command.CommandText = range == null ? command.CommandText : CreatePagingQueryForSqlServer2005(command, command.CommandText, range);
+            command.CommandText = range == null ? command.CommandText + " ORDER BY RowNum" : CreatePagingQueryForSqlServer2005(command, command.CommandText, range);
 
             // The RowNum column at position 8 is never read. The reader uses only columns 0 to 7.
             return ReadCommandOfGetScheduleRepeat(command);

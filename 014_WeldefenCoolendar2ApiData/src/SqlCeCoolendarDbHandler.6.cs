@@ -190,7 +190,7 @@ namespace Weldefen.Coolendar2Api.Data
             AppendGetTaskGetTaskCountWhere(command, sqlBuilder, filter, securityFilter);
             // Paging is done by the database here, so the reader is called without an index or
             // count.
-            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString();
+            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetTask(command);
         }
@@ -634,7 +634,7 @@ namespace Weldefen.Coolendar2Api.Data
             // The WHERE clause comes after FROM and outside OVER, so RowNum counts only the
             // folders that pass the filter.
             AppendGetFolderGetFolderCountWhere(command, sqlBuilder, filter, securityFilter);
-            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString();
+            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetFolder(command);
         }

@@ -599,7 +599,7 @@ namespace Weldefen.Coolendar2Api.Data
             AppendGetFileInfoGetFileInfoCountWhere(command, sqlBuilder, filter, securityFilter);
             // With a range, the paging wrapper adds the row limits. That is why the reader gets no
             // index or count here.
-            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString();
+            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetFileInfo(command);
         }

@@ -152,6 +152,8 @@ FROM
 ")\r\n\tMasterRowNums\r\n" +
 @"WHERE
 	RowNum BETWEEN @RangeIndex + 1 AND @RangeIndex + @RangeCount
+ORDER BY
+	RowNum
 ";
 
             command.Parameters.Add(CreateParameter(command, "@RangeIndex", DbType.Int32, range.Index));
@@ -444,7 +446,7 @@ FROM
             AppendGetCalendarGetCalendarCountWhere(command, sqlBuilder, filter, securityFilter);
 
             // Paging
-            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString();
+            command.CommandText = range != null ? CreatePagingQueryForSqlServer2005(command, sqlBuilder.ToString(), range) : sqlBuilder.ToString() + " ORDER BY RowNum";
 
             return ReadCommandOfGetCalendar(command);
         }

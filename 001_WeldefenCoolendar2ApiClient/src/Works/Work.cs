@@ -1,127 +1,140 @@
 using System;
-using System.Collections.Generic;
-using Weldefen.CoolendarCommonApi.DataContracts;
-using Weldefen.Coolendar2Api.DataContracts;
+using System.Diagnostics.CodeAnalysis;
 using Weldefen.Coolendar2Api.Properties;
+using Weldefen.CoolendarCommonApi.DataContracts;
 
 namespace Weldefen.Coolendar2Api.Client.Works
 {
-    /// <summary>
-    /// The callback is optional. After ClearCallback any InvokeCallback throws, so a result cannot
-    /// be delivered twice.
-    /// </summary>
-    internal abstract class Work<TResult> : IWork
-    {
-        private bool isCallbackCleared = false;
-        private Action<AsyncEndedEventArgs<TResult>> callback;
+	/// <summary>
+	/// Represents work.
+	/// </summary>
+	internal abstract class Work : IWork
+	{
+		/// <summary>
+		/// Once this is set it is never reset. A work whose callback has been cleared rejects every
+		/// later InvokeCallback call.
+		/// </summary>
+		private bool isCallbackCleared;
+		private Action<AsyncEndedEventArgs> callback;
 
-        public Work(Action<AsyncEndedEventArgs<TResult>> callback, bool isBackground = false) { this.callback = callback; this.IsBackground = isBackground; }
+		/// <summary>
+		/// Initializes a new instance of the <see cref="Work"/> class.
+		/// </summary>
+		/// <param name="callback">A callback that will execute when the work has ended.</param>
+		/// <param name="isBackground">A value indicating whether to execute background.</param>
+		public Work(Action<AsyncEndedEventArgs> callback, bool isBackground = false)
+		{
+			// A null callback is allowed. The work then ends without notifying the caller, and
+			// failures are reported only through ErrorRaiser.
+			this.callback = callback;
+			IsBackground = isBackground;
+		}
 
-        public IErrorRaiser ErrorRaiser { get; set; }
-        public object Tag { get; set; }
+		/// <summary>
+		/// Gets or sets a <see cref="IErrorRaiser"/> to raise an error event when an error occurs on.
+		/// </summary>
+		public IErrorRaiser ErrorRaiser { get; set; }
 
-        public bool IsBackground { get; private set; }
+		/// <summary>
+		/// Gets or sets an object containing data of the work.
+		/// </summary>
+		public object Tag { get; set; }
 
-        /// <summary>
-        /// A failure is raised through ErrorRaiser as a Callback error before the callback runs, so
-        /// it reaches the Error event even with no callback.
-        /// </summary>
-        public void InvokeCallback(Exception exception)
-        {
-            if (exception == null) { throw new ArgumentNullException("exception"); }
+		/// <summary>
+		/// Gets a value indicating whether the work has been executed as background task or not.
+		/// </summary>
+		public bool IsBackground { get; private set; }
 
-            this.ValidateCallback();
+		/// <summary>
+		/// Invokes callback registered to work. 
+		/// </summary>
+		/// <param name="exception">An exception that occurs while processing work.</param>
+		/// <exception cref="ArgumentNullException"><paramref name="exception"/> is null.</exception>
+		/// <exception cref="InvalidOperationException">The callback registered to the work has cleared.</exception>
+		public void InvokeCallback(Exception exception)
+		{
+			// The null check comes before ValidateCallback. A null argument therefore throws
+			// ArgumentNullException even on a cleared work.
+			if (exception == null)
+			{
+				throw new ArgumentNullException("exception");
+			}
 
-            if (this.ErrorRaiser != null) { this.ErrorRaiser.Raise(new ErrorEventArgs(ErrorType.Callback, exception)); }
-            // A failed result carries default(TResult).
-            if (this.callback != null) { this.callback(new AsyncEndedEventArgs<TResult>(exception, default(TResult), this.Tag)); }
-        }
+			// This check runs before the error is raised, so a cleared work reports nothing to
+			// ErrorRaiser either.
+			ValidateCallback();
+			if (ErrorRaiser != null)
+			{
+				// Every exception passed here is raised as a Callback error before the callback
+				// runs, whether or not a callback is registered.
+				ErrorRaiser.Raise(new ErrorEventArgs(ErrorType.Callback, exception));
+			}
 
-        public void InvokeCallback(AsyncEndedEventArgs<TResult> args)
-        {
-            if (args == null) { throw new ArgumentNullException("args"); }
+			if (callback != null)
+			{
+				// The exception is wrapped together with Tag, so the receiver gets the data that
+				// was attached to this work.
+				callback(new AsyncEndedEventArgs(exception, Tag));
+			}
+		}
 
-            this.ValidateCallback();
+		/// <summary>
+		/// Invokes callback registered to work. 
+		/// </summary>
+		/// <param name="args">A <see cref="AsyncEndedEventArgs"/> containing event information.</param>
+		/// <exception cref="ArgumentNullException"><paramref name="args"/> is null.</exception>
+		/// <exception cref="InvalidOperationException">The callback registered to the work has cleared.</exception>
+		public void InvokeCallback(AsyncEndedEventArgs args)
+		{
+			if (args == null)
+			{
+				throw new ArgumentNullException("args");
+			}
 
-            // Successful results go only to the callback; failures also go to ErrorRaiser.
-            if (args.IsSuccess == false)
-            {
-                if (this.ErrorRaiser != null) { this.ErrorRaiser.Raise(new ErrorEventArgs(ErrorType.Callback, args.Error)); }
-            }
-            if (this.callback != null) { this.callback(args); }
-        }
+			ValidateCallback();
+			// Only failed results reach ErrorRaiser. A successful result goes to the callback
+			// alone.
+			if (!args.IsSuccess && ErrorRaiser != null)
+			{
+				ErrorRaiser.Raise(new ErrorEventArgs(ErrorType.Callback, args.Error));
+			}
 
-        private void ValidateCallback()
-        {
-            if (this.isCallbackCleared) { throw new InvalidOperationException(String.Format(Resources.S_TheWorkCallbackHasCleared, this.GetType().ToString())); }
-        }
+			if (callback != null)
+			{
+				callback(args);
+			}
+		}
 
-        public void ClearCallback()
-        {
-            // Calling this again does nothing.
-            if (this.isCallbackCleared) { return; }
+		/// <summary>
+		/// Validates callback for avoiding cleared.
+		/// </summary>
+		/// <exception cref="InvalidOperationException">The callback registered to the work has cleared.</exception>
+		protected virtual void ValidateCallback()
+		{
+			// A derived class may add further checks by overriding this method. It must call this
+			// base check first so that a cleared end callback is still caught.
+			if (isCallbackCleared)
+			{
+				throw new InvalidOperationException(string.Format(Coolendar2Api.Properties.Resources.S_TheWorkCallbackHasCleared, GetType().ToString()));
+			}
+		}
 
-            this.isCallbackCleared = true;
-            this.callback = null;
-        }
-    }
+		/// <summary>
+		/// Clears callback for avoiding leaking.
+		/// </summary>
+		[SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Always clear.")]
+		public virtual void ClearCallback()
+		{
+			// This guard makes a second clear do nothing.
+			if (isCallbackCleared)
+			{
+				return;
+			}
 
-    /// <summary>
-    /// Works that run on the session thread; the flags tell the loop whether to connect or sign in
-    /// first.
-    /// </summary>
-    internal abstract class SessionWork<TResult> : Work<TResult>, ISessionWork
-    {
-        public SessionWork(Action<AsyncEndedEventArgs<TResult>> callback, bool isBackground = false) : base(callback, isBackground) { }
-
-        public virtual bool IsConnectionRequired { get { return false; } }
-        public virtual bool IsAuthenticationRequired { get { return false; } }
-    }
-
-    /// <summary>
-    /// Needs a connection but not sign-in.
-    /// </summary>
-    internal abstract class CoreWork<TResult> : SessionWork<TResult>
-    {
-        public CoreWork(Action<AsyncEndedEventArgs<TResult>> callback, bool isBackground = false) : base(callback, isBackground) { }
-
-        public override bool IsConnectionRequired { get { return true; } }
-    }
-    
-    /// <summary>
-    /// Needs both a connection and a sign-in.
-    /// </summary>
-    internal abstract class CoreAuthenticationRequiredWork<TResult> : CoreWork<TResult>
-    {
-        public CoreAuthenticationRequiredWork(Action<AsyncEndedEventArgs<TResult>> callback, bool isBackground = false) : base(callback, isBackground) { }
-
-        public override bool IsAuthenticationRequired { get { return true; } }
-    }
-
-    internal class AddTaskWork : CoreAuthenticationRequiredWork<global::System.Collections.Generic.IList<Int32>>
-    {
-        public AddTaskWork(IList<Task> tasks, Action<AsyncEndedEventArgs<IList<Int32>>> callback = null, bool isBackground = false) : base(callback, isBackground) { this.Tasks = tasks; }
-        public IList<Task> Tasks { get; private set; }
-    }
-
-    internal class AddCalendarWork : CoreAuthenticationRequiredWork<IList<Int32>>
-    {
-        public AddCalendarWork(IList<Calendar> calendars, Action<AsyncEndedEventArgs<IList<Int32>>> callback = null, bool isBackground = false) : base(callback, isBackground) { this.Calendars = calendars; }
-        public IList<Calendar> Calendars { get; private set; }
-    }
-
-    internal class AddScheduleWork : CoreAuthenticationRequiredWork<IList<Int32>>
-    {
-        public AddScheduleWork(IList<Schedule> schedules, Action<AsyncEndedEventArgs<IList<Int32>>> callback = null, bool isBackground = false) : base(callback, isBackground) { this.Schedules = schedules; }
-        public IList<Schedule> Schedules { get; private set; }
-    }
-
-    /// <summary>
-    /// Only the setup step builds this work; the session loop rejects it from the queue.
-    /// </summary>
-    internal class ConnectWork : SessionWork<string>
-    {
-        public ConnectWork(IList<string> addresses, Action<AsyncEndedEventArgs<string>> callback = null, bool isBackground = false) : base(callback, isBackground) { this.Addresses = addresses; }
-        public IList<string> Addresses { get; private set; }
-    }
+			isCallbackCleared = true;
+			// Dropping the delegate releases whatever it captured. After this, InvokeCallback
+			// throws InvalidOperationException.
+			callback = null;
+		}
+	}
 }

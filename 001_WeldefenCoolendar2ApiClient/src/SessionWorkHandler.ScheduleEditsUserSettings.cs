@@ -436,7 +436,7 @@ namespace Weldefen.Coolendar2Api.Client
                                });
         }
 
-#if ALTERNATIVE_REAL_SCHEDULE_HANDLERS // an older variant of the handlers built in SessionWorkHandler.9.cs; out of the build
+#if ALTERNATIVE_REAL_SCHEDULE_HANDLERS // an older variant of the handlers built in SessionWorkHandler.RealSchedules.cs; out of the build
         public void DoWork(GetRealScheduleExWork work)
         {
             if (work == null)

@@ -1,7 +1,7 @@
 using System;
 namespace Weldefen.Coolendar2Api.Client.Works
 {
-#if ALTERNATIVE_CORE_WORK // session-less variants of the CoreWork classes built in CoreWork.cs and Work.cs; out of the build
+#if ALTERNATIVE_CORE_WORK // session-less variants of the CoreWork classes built in CoreWork.cs and Work.generic.cs; out of the build
     /// <summary>
     /// Core-server base that overrides none of the connection or authentication flags, so
     /// SessionlessWork's own values apply to its subclasses.

@@ -5,9 +5,10 @@ using Weldefen.CoolendarCommonApi.DataContracts;
 namespace Weldefen.Coolendar2Api.Data
 {
     /// <summary>
-    /// The Elledor handler for SQL Server 2000, exported by both factories in ValtaVo.cs. Community and
-    /// Coolendar data live in the one Elledor database, so both read the Coolendar connection string; the
-    /// server key comes from the domain or IP the request was sent to.
+    /// The Elledor handler for SQL Server 2000, exported by both factories in
+    /// ElledorSqlServer2000DbHandlerFactories.cs. Community and Coolendar data live in the one Elledor
+    /// database, so both read the Coolendar connection string; the server key comes from the domain or
+    /// IP the request was sent to.
     /// </summary>
     public class ElledorSqlServer2000DbHandler : ElledorSqlServerDbHandler
     {

@@ -1280,7 +1280,7 @@ namespace Weldefen.Coolendar2Api.Client
 		/// <param name="fileLinks">The file links to confirm.</param>
 		public static bool CanDeleteFileLink(int userKey, bool isAdmin, IList<object> containers, IList<FileLink> fileLinks)
 		{
-			if (fileLinks == null) throw new ArgumentNullException("fileLInks");
+			if (fileLinks == null) throw new ArgumentNullException("fileLinks");
 
 			// The length check comes before the empty and admin checks, so mismatched lists throw
 			// even for admins. The exception is when containers is null, which means "no container

@@ -681,11 +681,11 @@ namespace Weldefen.Coolendar2Api.Client {
 
         public void EnqueueFileDownload(int fileInfoKey, long offset, string filePath, bool isContinued, object tag, Action<DownloadProgressEventArgs> progressCallback = null, Action<AsyncEndedEventArgs> callback = null) {
             // Only a start offset is given; the count is left null.
-            this.sessionWorkQueue.Enqueue(new FileDownloadWork(fileInfoKey, (long?)offset, (long?)null, filePath, isContinued, tag, progressCallback, callback, false));
+            this.sessionWorkQueue.Enqueue(new FileDownloadWork(fileInfoKey, offset, (long?)null, filePath, isContinued, tag, progressCallback, callback, false));
         }
 
         public void EnqueueFileDownload(int fileInfoKey, long offset, long count, string filePath, bool isContinued, object tag, Action<DownloadProgressEventArgs> progressCallback = null, Action<AsyncEndedEventArgs> callback = null) {
-            this.sessionWorkQueue.Enqueue(new FileDownloadWork(fileInfoKey, (long?)offset, (long?)count, filePath, isContinued, tag, progressCallback, callback, false));
+            this.sessionWorkQueue.Enqueue(new FileDownloadWork(fileInfoKey, offset, count, filePath, isContinued, tag, progressCallback, callback, false));
         }
 
         public void EnqueueStreamDownload(int fileInfoKey, object tag, Action<DownloadProgressEventArgs> progressCallback = null, Action<AsyncEndedEventArgs> callback = null) {
@@ -695,11 +695,11 @@ namespace Weldefen.Coolendar2Api.Client {
         }
 
         public void EnqueueStreamDownload(int fileInfoKey, long offset, object tag, Action<DownloadProgressEventArgs> progressCallback = null, Action<AsyncEndedEventArgs> callback = null) {
-            this.sessionWorkQueue.Enqueue(new StreamDownloadWork(fileInfoKey, (long?)offset, (long?)null, tag, progressCallback, callback, false));
+            this.sessionWorkQueue.Enqueue(new StreamDownloadWork(fileInfoKey, offset, (long?)null, tag, progressCallback, callback, false));
         }
 
         public void EnqueueStreamDownload(int fileInfoKey, long offset, long count, object tag, Action<DownloadProgressEventArgs> progressCallback = null, Action<AsyncEndedEventArgs> callback = null) {
-            this.sessionWorkQueue.Enqueue(new StreamDownloadWork(fileInfoKey, (long?)offset, (long?)count, tag, progressCallback, callback, false));
+            this.sessionWorkQueue.Enqueue(new StreamDownloadWork(fileInfoKey, offset, count, tag, progressCallback, callback, false));
         }
 
         /// <summary>

@@ -76,9 +76,9 @@ namespace Weldefen.Coolendar2Api.Client
             if (interval < minInterval)
                 return;
 
-            var transferedByteCount = ProgressByteCount - lastByteCountToCalculate;
+            var transferredByteCount = ProgressByteCount - lastByteCountToCalculate;
             // For example, 50,000 bytes over 500 ms gives 100,000 bytes per second.
-            ProgressByteCountPerSecond = (long)(transferedByteCount * 1000d / interval);
+            ProgressByteCountPerSecond = (long)(transferredByteCount * 1000d / interval);
         }
 
         #endregion

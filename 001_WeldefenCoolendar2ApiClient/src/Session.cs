@@ -211,7 +211,7 @@ namespace Weldefen.Coolendar2Api.Client
                 this.remindManager.StartAsync();
 
                 // On success the callback gets the sign-in ticket.
-                work.InvokeCallback(new AsyncEndedEventArgs<string>((Exception)null, this.Identity.Ticket));
+                work.InvokeCallback(new AsyncEndedEventArgs<string>(null, this.Identity.Ticket));
             }
             catch (Exception exception)
             {
@@ -279,8 +279,8 @@ namespace Weldefen.Coolendar2Api.Client
                         ISessionWork work;
                         while ((work = this.workQueue.Dequeue(this)) != null)
                         {
-                            IStreamingSessionWork stremingWork = work as IStreamingSessionWork;
-                            if (stremingWork == null)
+                            IStreamingSessionWork streamingWork = work as IStreamingSessionWork;
+                            if (streamingWork == null)
                             {
                                 // Connect and sign-in happen only during setup; queuing them is
                                 // rejected.
@@ -319,7 +319,7 @@ namespace Weldefen.Coolendar2Api.Client
                                     if (work is SignOutWork) { return; }
                                 }
                             }
-                            else { this.streamingSession.Enqueue(stremingWork); }
+                            else { this.streamingSession.Enqueue(streamingWork); }
 
                             // End requests are checked between works, so a long queue does not
                             // delay shutdown.

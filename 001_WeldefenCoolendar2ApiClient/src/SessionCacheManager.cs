@@ -75,15 +75,15 @@ namespace Weldefen.Coolendar2Api.Client
         {
             this.session = session;
 
-            InitalizeSyncCaches();
+            InitializeSyncCaches();
 
-            InitalizeExpiryCaches();
+            InitializeExpiryCaches();
         }
 
         /// <summary>
         /// The order of the Add calls is the order of synchronization on every pass.
         /// </summary>
-        private void InitalizeSyncCaches()
+        private void InitializeSyncCaches()
         {
             this.MetadataCache = new MetadataCache(this.session, MetadataCacheExpiryMilliseconds);
             this.syncCaches.Add(this.MetadataCache);
@@ -164,7 +164,7 @@ namespace Weldefen.Coolendar2Api.Client
         /// These caches take no session, so they cannot fetch on their own. Callers store results
         /// and the loop only sweeps them.
         /// </summary>
-        private void InitalizeExpiryCaches()
+        private void InitializeExpiryCaches()
         {
             this.InitializationConfigCache = new InitializationConfigCache(ServerUserConfigCacheExpiryMilliseconds);
             this.expiryCaches.Add(this.InitializationConfigCache);
@@ -534,7 +534,7 @@ namespace Weldefen.Coolendar2Api.Client
                     }
                     waitMilliseconds = SessionCacheManager.CacheCheckIntervalMilliseconds;
 
-                    // Caches are synchronized in the order they were added in InitalizeSyncCaches,
+                    // Caches are synchronized in the order they were added in InitializeSyncCaches,
                     // so settings are fetched before topic, calendar, schedule, task and file link
                     // data.
                     foreach (SyncCache cache in this.syncCaches)

@@ -254,18 +254,18 @@ namespace Weldefen.Coolendar2Api.Client
             // whatever the request's own timeout is.
             ThreadPool.QueueUserWorkItem(s =>
                 {
-                    var httpWebReuquest = (HttpWebRequest)WebRequest.Create(uri);
+                    var httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
                     // No proxy and no keep-alive, so the probe measures a direct, fresh connection
                     // to the host.
-                    httpWebReuquest.Proxy = null;
-                    httpWebReuquest.KeepAlive = false;
+                    httpWebRequest.Proxy = null;
+                    httpWebRequest.KeepAlive = false;
 
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
                         try
                         {
-                            httpWebResponse = (HttpWebResponse)httpWebReuquest.GetResponse();
+                            httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                             isHttpStatusCodeReturned = statusCodes.Contains(httpWebResponse.StatusCode);
                         }
                         catch (Exception exception)
@@ -504,7 +504,7 @@ namespace Weldefen.Coolendar2Api.Client
                     signInResult = this.DoWebServiceFunc<SignInResult>(() => GetCoreClientEx(work).SignInByTicket(normalizedTicket, work.IsLong));
                 }
 
-                var pki = false;
+                var isSignedInByPassword = false;
                 if (signInResult == null && work.UserId != null && work.Password != null)
                 {
                     var idPassword = new IdPassword { Id = work.UserId, Password = work.Password };
@@ -525,7 +525,7 @@ namespace Weldefen.Coolendar2Api.Client
 
                     signInResult = this.DoWebServiceFunc<SignInResult>(() => GetCoreClientEx(work).SignInByPki(idPassword.Id,
                         rsaStringEncrypter.Encrypt(idPassword.Password), work.IsLong));
-                    pki = true;
+                    isSignedInByPassword = true;
                 }
 
                 // A null result from both methods closes the session before throwing; the message
@@ -533,7 +533,7 @@ namespace Weldefen.Coolendar2Api.Client
                 if (signInResult == null)
                 {
                     session.CloseAsync();
-                    throw new FailedToAuthenticateException(pki ? Resources.S_AuthenticationFailedByIdPassword : Resources.S_AuthenticationFailedByTicket);
+                    throw new FailedToAuthenticateException(isSignedInByPassword ? Resources.S_AuthenticationFailedByIdPassword : Resources.S_AuthenticationFailedByTicket);
                 }
 
                 session.ConnectionInfo = ConnectionInfo.Connected;

@@ -254,10 +254,10 @@ namespace Weldefen.Coolendar2Api.Client
 
                 // Listeners are told about each added record only after the caches are updated, so
                 // a handler that reads back sees the new data.
-                foreach (var i in fileInfos)
+                foreach (var fileInfo in fileInfos)
                 {
                     session.Raise(new StateChangedEventArgs(StateType.File, TagType.FileInfoAdded,
-                                                            new FileInfoAddedTag(i)));
+                                                            new FileInfoAddedTag(fileInfo)));
                 }
 
                 work.InvokeCallback(new AsyncEndedEventArgs<IList<int>>(null, result));

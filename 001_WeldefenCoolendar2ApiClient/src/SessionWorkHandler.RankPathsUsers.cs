@@ -381,16 +381,16 @@ namespace Weldefen.Coolendar2Api.Client
 
                         // Group keys are collected from all standings without removing duplicates.
                         // For example, two users in group 5 pass 5 twice.
-                        var setGroupPath = new List<int>();
+                        var groupKeys = new List<int>();
                         foreach (var userStanding in userStandings)
                         {
                             foreach (var standing in userStanding.Standings)
                             {
-                                setGroupPath.Add(standing.GroupKey);
+                                groupKeys.Add(standing.GroupKey);
                             }
                         }
 
-                        DoWork(new GetGroupPathWork(setGroupPath, (e2) =>
+                        DoWork(new GetGroupPathWork(groupKeys, (e2) =>
                             {
                                 if (!e2.IsSuccess)
                                 {
@@ -400,7 +400,7 @@ namespace Weldefen.Coolendar2Api.Client
 
                                 var groupPaths = e2.Result;
 
-                                var setRankPath = new List<int>();
+                                var rankKeys = new List<int>();
                                 foreach (var userStanding in userStandings)
                                 {
                                     foreach (var standing in userStanding.Standings)
@@ -409,11 +409,11 @@ namespace Weldefen.Coolendar2Api.Client
                                         // Standings without a rank key need no rank path, so their
                                         // keys are left out of the lookup.
                                         if (rankKey != null)
-                                            setRankPath.Add(standing.RankKey.Value);
+                                            rankKeys.Add(standing.RankKey.Value);
                                     }
                                 }
 
-                                DoWork(new GetRankPathWork(setRankPath, (e3) =>
+                                DoWork(new GetRankPathWork(rankKeys, (e3) =>
                                     {
                                         if (!e3.IsSuccess)
                                         {
@@ -423,19 +423,20 @@ namespace Weldefen.Coolendar2Api.Client
 
                                         var rankPaths = e3.Result;
 
-                                        var temp = new List<UserExpandedStanding>();
+                                        var newExpandedStandings = new List<UserExpandedStanding>();
 
                                         foreach (var userStanding in userStandings)
                                         {
                                             // A user who already has an entry in result reuses
-                                            // that entry. Only users created here go into temp, so
-                                            // only they are frozen, cached and appended.
+                                            // that entry. Only users created here go into
+                                            // newExpandedStandings, so only they are frozen, cached
+                                            // and appended.
                                             UserExpandedStanding expandedStanding = result.FirstOrDefault(p => p.UserKey == userStanding.UserKey);
 
                                             if (expandedStanding == null)
                                             {
                                                 expandedStanding = new UserExpandedStanding() { UserKey = userStanding.UserKey, Standings = new List<ExpandedStanding>() };
-                                                temp.Add(expandedStanding);
+                                                newExpandedStandings.Add(expandedStanding);
                                             }
 
                                             foreach (var standing in userStanding.Standings)
@@ -469,7 +470,7 @@ namespace Weldefen.Coolendar2Api.Client
                                             }
                                         }
                                         
-                                        foreach (var item in temp)
+                                        foreach (var item in newExpandedStandings)
                                             item.Freeze();
                                         
                                         // Every requested key gets a cache entry, null when the
@@ -477,14 +478,14 @@ namespace Weldefen.Coolendar2Api.Client
                                         // fetched again.
                                         foreach (var uncachedKey in uncachedKeys)
                                         {
-                                            var userExpandedStanding = temp.FirstOrDefault(p => p.UserKey == uncachedKey);
+                                            var userExpandedStanding = newExpandedStandings.FirstOrDefault(p => p.UserKey == uncachedKey);
 
                                             // Adds to cache
                                             cacheManager.GetUserExpandedStandingCache.Add(uncachedKey, userExpandedStanding);
                                         }
 
                                         // Concat with cached items
-                                        result = result.Concat(temp);
+                                        result = result.Concat(newExpandedStandings);
                                     }, work.IsBackground, work.ForceRefresh));
 
                             }, work.IsBackground, work.ForceRefresh));

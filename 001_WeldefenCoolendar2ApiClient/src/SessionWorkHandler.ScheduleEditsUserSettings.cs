@@ -123,24 +123,24 @@ namespace Weldefen.Coolendar2Api.Client
 
                                    this.cacheManager.ClearScheduleListRelatedCache();
 
-                                   var list = new List<Schedule>();
+                                   var changedSchedules = new List<Schedule>();
                                    foreach (int key in result)
                                    {
                                        // If the service returns a key that none of the sent
-                                       // schedules carry, temp is null, and null is stored in the
-                                       // by-key cache for that key.
-                                       var temp = schedules.FirstOrDefault(p => p.Key == key);
-                                       this.cacheManager.GetScheduleByKeyCache.Add(key, temp);
-                                       if (temp != null)
+                                       // schedules carry, editedSchedule is null, and null is
+                                       // stored in the by-key cache for that key.
+                                       var editedSchedule = schedules.FirstOrDefault(p => p.Key == key);
+                                       this.cacheManager.GetScheduleByKeyCache.Add(key, editedSchedule);
+                                       if (editedSchedule != null)
                                        {
                                            // Only schedules matched to a returned key raise
                                            // ScheduleChanged. A schedule the service did not
                                            // report stays silent.
-                                           list.Add(temp);
+                                           changedSchedules.Add(editedSchedule);
                                        }
                                    }
 
-                                   foreach (Schedule schedule in list)
+                                   foreach (Schedule schedule in changedSchedules)
                                    {
                                        this.session.Raise(new StateChangedEventArgs(StateType.Schedule, TagType.ScheduleChanged, new ScheduleChangedTag(schedule)));
                                    }
@@ -215,35 +215,35 @@ namespace Weldefen.Coolendar2Api.Client
 
             IList<ScheduleUserSetting> serviceFound = DoWebServiceFunc<ScheduleUserSetting[]>(() => GetCoreClientEx(work).GetScheduleUserSetting(scheduleKeys), -1);
 
-            foreach (ScheduleUserSetting schedule in serviceFound)
+            foreach (ScheduleUserSetting foundSetting in serviceFound)
             {
-                schedule.Freeze();
+                foundSetting.Freeze();
             }
 
             // Non-existent ScheduleUserSetting are necessary also
-            var temp1 = new List<ScheduleUserSetting>();
+            var missingValueList = new List<ScheduleUserSetting>();
             foreach (int scheduleKey in scheduleKeys)
             {
                 int scheduleKey1 = scheduleKey;
                 // A linear search per key makes this O(keys × found). With 200 keys it is about
                 // 40,000 comparisons at worst.
-                ScheduleUserSetting temp = serviceFound.FirstOrDefault(p => p.ScheduleKey == scheduleKey1);
-                if (temp == null)
+                ScheduleUserSetting scheduleUserSetting = serviceFound.FirstOrDefault(p => p.ScheduleKey == scheduleKey1);
+                if (scheduleUserSetting == null)
                 {
                     // A missing setting is filled with a default instance, and that default is
                     // cached too. A later cached read then neither misses nor calls the service
                     // for that key.
-                    temp = new ScheduleUserSetting(true) {ScheduleKey = scheduleKey};
-                    temp.Freeze();
-                    temp1.Add(temp);
+                    scheduleUserSetting = new ScheduleUserSetting(true) {ScheduleKey = scheduleKey};
+                    scheduleUserSetting.Freeze();
+                    missingValueList.Add(scheduleUserSetting);
                 }
 
-                this.cacheManager.GetScheduleUserSettingCache.Add(scheduleKey, temp);
+                this.cacheManager.GetScheduleUserSettingCache.Add(scheduleKey, scheduleUserSetting);
             }
 
             // Returned order is service results first, then the defaults. For keys [1,2,3] where
             // only 2 exists, the order is 2, 1, 3.
-            return serviceFound.Concat(temp1);
+            return serviceFound.Concat(missingValueList);
         }
 
         public void DoWork(GetScheduleUserSettingWork work)
@@ -362,7 +362,6 @@ namespace Weldefen.Coolendar2Api.Client
                                        // so it can be compared against the new one below.
                                        this.cacheManager.SyncRealScheduleUserSettingCache.Value = new KeyValue<RealScheduleFilter, IList<ScheduleUserSetting>>(realScheduleFilter, result);
 
-                                       IList<ScheduleUserSetting> current = result;
                                        IList<ScheduleUserSetting> previous = prev != null ? prev.Value : null;
                                        // A setting counts as added when its schedule key was not
                                        // in the previous snapshot. It counts as updated when the
@@ -377,7 +376,7 @@ namespace Weldefen.Coolendar2Api.Client
                                        // sync set.
                                        Action<ScheduleUserSetting> removeStateChange = null;
 
-                                       FindDifference(current, previous, addCompare, updateCompare, addStateChange, updateStateChange, removeStateChange);
+                                       FindDifference(result, previous, addCompare, updateCompare, addStateChange, updateStateChange, removeStateChange);
                                    }
 
                                    work.InvokeCallback(new AsyncEndedEventArgs<IList<ScheduleUserSetting>>(null, result));

@@ -427,15 +427,15 @@ namespace Weldefen.Coolendar2Api.Client
 
                 // Deleted keys are cached as null, the same marker GetTaskByKeyWork uses for keys
                 // the server did not return, so a later lookup returns nothing for them.
-                foreach (int itask in work.TaskKeys) this.cacheManager.GetTaskByKeyCache.Add(itask, null);
+                foreach (int taskKey in work.TaskKeys) this.cacheManager.GetTaskByKeyCache.Add(taskKey, null);
 
-                foreach (int task in work.TaskKeys)
+                foreach (int taskKey in work.TaskKeys)
                 {
                     //이벤트 raise
                     this.session.Raise(new StateChangedEventArgs(
                         StateType.Task,
                         TagType.TaskDeleted,
-                        new TaskDeletedTag(task)));
+                        new TaskDeletedTag(taskKey)));
                 }
 
                 work.InvokeCallback(new AsyncEndedEventArgs<int>(null, retVal));

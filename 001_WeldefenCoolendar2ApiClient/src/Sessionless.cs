@@ -87,7 +87,7 @@ namespace Weldefen.Coolendar2Api.Client
                 // Reused across iterations to avoid allocating per work; safe only because this
                 // loop runs on one thread.
                 Type[] methodParameterTypes = new Type[1];
-                object[] objectArray = new object[1];
+                object[] parameters = new object[1];
 
                 WaitHandle[] waitHandles = this.GetEndRequestedWaitHandlesWith(this.workQueue.NotEmptyWaitHandle);
                 while (true)
@@ -177,10 +177,10 @@ namespace Weldefen.Coolendar2Api.Client
                                 throw new NotSupportedWorkException(work);
                             }
 
-                            objectArray[0] = work;
+                            parameters[0] = work;
                             // Exceptions thrown inside DoWork arrive wrapped in
                             // TargetInvocationException.
-                            methodInfo.Invoke(workHandler, objectArray);
+                            methodInfo.Invoke(workHandler, parameters);
 
                             // Checked after each work so an end request takes effect without
                             // draining the rest of the queue.

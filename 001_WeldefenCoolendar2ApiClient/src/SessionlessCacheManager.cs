@@ -45,14 +45,14 @@ namespace Weldefen.Coolendar2Api.Client
         public SessionlessCacheManager(Sessionless sessionless)
         {
             this.sessionless = sessionless;
-            this.InitalizeExpiryCaches();
+            this.InitializeExpiryCaches();
         }
 
         /// <summary>
         /// Each cache is created once here; the private setters keep the instances fixed for the
         /// manager's lifetime.
         /// </summary>
-        private void InitalizeExpiryCaches()
+        private void InitializeExpiryCaches()
         {
             this.GetCultureCountCache = new KeyedCache<CultureFilter, int>(CultureCacheExpiryMilliseconds);
             this.expiryCaches.Add(this.GetCultureCountCache);

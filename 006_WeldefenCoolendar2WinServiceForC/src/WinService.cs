@@ -34,24 +34,22 @@ namespace Weldefen.Coolendar2WinServiceForCoolMessenger
             try
             {
                 var coolServerInfo = CoolServerInfo.Load();
-                var useSqlCe  = coolServerInfo.IsUsingSqlCe;
                 // The stored connection string is maintained only when the server reports SQL
                 // Server Compact.
-                if (!useSqlCe)
+                if (!coolServerInfo.IsUsingSqlCe)
                     return;
 
-                var sqlCeConnectionString = coolServerInfo.ConnectionString;
-                var dbFilePath = ConnectionString.GetDataSourceFromSqlCeOleDbConnectionString(sqlCeConnectionString);
+                var dbFilePath = ConnectionString.GetDataSourceFromSqlCeOleDbConnectionString(coolServerInfo.ConnectionString);
 
                 // For example, a database path of C:\data\cal.sdf gives "Data
                 // Source=C:\data\cal.sdf;Max Database Size=4000".
                 var connectionString =
-                    string.Format("Data Source={0};Max Database Size={1}", dbFilePath, 4000);
+                    string.Format(Coolendar2ServerInfoBase.CommunityDbSqlCeConnectionStringFormat, dbFilePath);
 
 
-                var conmmunityDbConnectionSettings = System.Configuration.ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"];
+                var communityDbConnectionSettings = System.Configuration.ConfigurationManager.ConnectionStrings["Coolendar2CommunityDb"];
 
-                var currConnectionString = conmmunityDbConnectionSettings != null ? conmmunityDbConnectionSettings.ConnectionString : null;
+                var currConnectionString = communityDbConnectionSettings != null ? communityDbConnectionSettings.ConnectionString : null;
 
                 // Case is ignored, so a stored value differing only in letter case is left as it
                 // is. A missing entry gives null, which never equals the built string and forces a

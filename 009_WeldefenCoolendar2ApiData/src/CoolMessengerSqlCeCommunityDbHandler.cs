@@ -143,7 +143,7 @@ ORDER BY
             return builder.ToString();
         }
 
-        private void AppendPadingQueryForSqlCe4(IDbCommand command, StringBuilder sqlBuilder, Range range = null)
+        private void AppendPagingQueryForSqlCe4(IDbCommand command, StringBuilder sqlBuilder, Range range = null)
         {
             if (range == null)
             {
@@ -234,11 +234,11 @@ ORDER BY
                 }
 
                 var result = new List<Group>();
-                int readedCount = 0;
+                int readCount = 0;
                 while (reader.Read())
                 {
-                    ++readedCount;
-                    if (count != null && readedCount > count)
+                    ++readCount;
+                    if (count != null && readCount > count)
                     {
                         break;
                     }
@@ -398,7 +398,7 @@ ORDER BY
                 sqlBuilder.Append(@"K_GroupID ");
             }
 
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
             command.CommandText = sqlBuilder.ToString();
 
             return ReadCommandOfGetGroup(command);
@@ -485,11 +485,11 @@ ORDER BY
                 }
 
                 var result = new List<Rank>();
-                int readedCount = 0;
+                int readCount = 0;
                 while (reader.Read())
                 {
-                    ++readedCount;
-                    if (count != null && readedCount > count)
+                    ++readCount;
+                    if (count != null && readCount > count)
                     {
                         break;
                     }
@@ -647,7 +647,7 @@ ORDER BY
                 sqlBuilder.Append(@"K_RankID ");
             }
 
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
             command.CommandText = sqlBuilder.ToString();
 
             return ReadCommandOfGetRank(command);
@@ -824,11 +824,11 @@ ORDER BY
                     DbHandler.SkipRecord(reader, index.Value);
                 }
 
-                int readedCount = 0;
+                int readCount = 0;
                 while (reader.Read())
                 {
-                    ++readedCount;
-                    if (count != null && readedCount > count)
+                    ++readCount;
+                    if (count != null && readCount > count)
                     {
                         break;
                     }
@@ -1027,7 +1027,7 @@ ORDER BY
                 sqlBuilder.Append(@"m.K_MemberID ");
             }
 
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
             command.CommandText = sqlBuilder.ToString();
 
             return ReadCommandOfGetUser(command);
@@ -1215,26 +1215,26 @@ ORDER BY
 				WHERE K_MemberID = m.K_MemberID
         )
 ", ToTopExpression(1));
-            DateTimeOffset? calmdownStartDate = null;
+            DateTimeOffset? widenedStartDate = null;
             if (startDate.Value != startDate.Value.Date)
             {
                 startDate = new DateTimeOffset(startDate.Value.Date.AddDays(1), startDate.Value.Offset);
             }
-            calmdownStartDate = startDate.Value.AddMonths(-2);    // 평은/음력(최대 2달 후 날짜 역산)
+            widenedStartDate = startDate.Value.AddMonths(-2);    // 평은/음력(최대 2달 후 날짜 역산)
 
             if (endDate.Value != endDate.Value.Date)
             {
                 endDate = new DateTimeOffset(endDate.Value.Date.AddDays(1), endDate.Value.Offset);
             }
 
-            var isCalmdownWholeYearPeriod = (endDate.Value - calmdownStartDate.Value).Days >= 366
-                || ((endDate.Value - calmdownStartDate.Value).Days == 365 && endDate.Value.Month == calmdownStartDate.Value.Month && endDate.Value.Day == calmdownStartDate.Value.Day);
+            var isWidenedWholeYearPeriod = (endDate.Value - widenedStartDate.Value).Days >= 366
+                || ((endDate.Value - widenedStartDate.Value).Days == 365 && endDate.Value.Month == widenedStartDate.Value.Month && endDate.Value.Day == widenedStartDate.Value.Day);
 
-            var isCalmdownYearCrossing = !isCalmdownWholeYearPeriod && endDate.Value.Year != calmdownStartDate.Value.Year;
+            var isWidenedYearCrossing = !isWidenedWholeYearPeriod && endDate.Value.Year != widenedStartDate.Value.Year;
 
-            if (!isCalmdownWholeYearPeriod)
+            if (!isWidenedWholeYearPeriod)
             {
-                if (isCalmdownYearCrossing)
+                if (isWidenedYearCrossing)
                 {
                     sqlBuilder.Append(@"
         AND
@@ -1244,7 +1244,7 @@ ORDER BY
             SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) < @EndDate
         )
 ");
-                    command.Parameters.Add(CreateParameter(command, "@StartDate", DbType.String, calmdownStartDate.Value.ToString("MMdd")));
+                    command.Parameters.Add(CreateParameter(command, "@StartDate", DbType.String, widenedStartDate.Value.ToString("MMdd")));
                     command.Parameters.Add(CreateParameter(command, "@EndDate", DbType.String, endDate.Value.ToString("MMdd")));
                 }
                 else
@@ -1252,7 +1252,7 @@ ORDER BY
                     sqlBuilder.Append(@"
         AND SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) >= @StartDate
 ");
-                    command.Parameters.Add(CreateParameter(command, "@StartDate", DbType.String, calmdownStartDate.Value.ToString("MMdd")));
+                    command.Parameters.Add(CreateParameter(command, "@StartDate", DbType.String, widenedStartDate.Value.ToString("MMdd")));
                     sqlBuilder.Append(@"
         AND SUBSTRING(CONVERT(NVARCHAR, m.BirthDay, 12), LEN(CONVERT(NVARCHAR, m.BirthDay, 12)) - 3, 4) < @EndDate
 ");

@@ -649,7 +649,7 @@ namespace Weldefen.Coolendar2Api.Data
 
             // On CE 4 the range is applied in SQL after ORDER BY, so the reader again reads every
             // returned row.
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
 
             command.CommandText = sqlBuilder.ToString();
             return ReadCommandOfGetFileInfo(command);

@@ -11,7 +11,6 @@ using Weldefen.CoolendarCommonApi.Data;
 using Weldefen.CoolendarCommonApi.Security;
 using Weldefen.Coolendar2Api.DataContracts;
 
-using CommandBuilder = System.Text.StringBuilder;
 
 #endregion
 
@@ -51,7 +50,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
         {
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             // The always-false seed lets every pair be appended with a leading OR. With no pairs
             // the query matches nothing and yields an empty result instead of invalid SQL.
             sb.Append(
@@ -68,13 +67,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             {
                 // The index suffix keeps each parameter name unique within the command, for
                 // example @TargetType0, @TargetType1.
-                string formatName = "@TargetType" + i;
+                string parameterName = "@TargetType" + i;
                 sb.AppendFormat(
 @"
         OR
         (TargetType = {0} AND TargetKey = {1})
-", formatName, targetKeys[i]);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
+", parameterName, targetKeys[i]);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
             }
 
             cmd.CommandText = sb.ToString();
@@ -272,7 +271,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             1 <> 1
 ", ConvertToFileLinkXxxTargetedFilesTableName(targetType));
 
-            string formatName = ConvertToFileLinkXxxTargetedFilesXxxKeyName(targetType);
+            string keyColumnName = ConvertToFileLinkXxxTargetedFilesXxxKeyName(targetType);
 
             for(int i = 0; i < targetKeys.Count; ++i)
             {
@@ -281,7 +280,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
 @"
                 OR
                 ({0} = {1} AND FileInfoKey = {2})
-", formatName, targetKeys[i], fileInfoKeys[i]);
+", keyColumnName, targetKeys[i], fileInfoKeys[i]);
             }
 
             cmd.CommandText = sb.ToString();
@@ -387,9 +386,9 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             // nothing from one run leaks into the next.
             IDbCommand cmd = this.CreateCommand();
 
-            foreach(string formatName in CL2_FileLinkXxxTargetedFilesTableNames)
+            foreach(string tableName in CL2_FileLinkXxxTargetedFilesTableNames)
             {
-                cmd.CommandText = string.Format(sqlTemplate, formatName);
+                cmd.CommandText = string.Format(sqlTemplate, tableName);
                 cmd.ExecuteNonQuery();
             }
         }
@@ -440,7 +439,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
 
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append(
 @"
     DELETE FROM CL2_FileLinks
@@ -451,13 +450,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             // three are read by the same index.
             for(int i = 0; i < targetTypes.Count; ++i)
             {
-                string formatName = "@TargetType" + i;
+                string parameterName = "@TargetType" + i;
                 sb.AppendFormat(
 @"
             OR
             (TargetType = {0} AND TargetKey = {1} AND FileInfoKey = {2})
-", formatName, targetKeys[i], fileInfoKeys[i]);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
+", parameterName, targetKeys[i], fileInfoKeys[i]);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
             }
 
             cmd.CommandText = sb.ToString();
@@ -479,7 +478,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
 
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append(
 @"
     DELETE FROM CL2_FileLinks
@@ -488,13 +487,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
 ");
             for(int i = 0; i < targetTypes.Count; ++i)
             {
-                string formatName = "@TargetType" + i;
+                string parameterName = "@TargetType" + i;
                 sb.AppendFormat(
 @"
             OR
             (TargetType = {0} AND TargetKey = {1})
-", formatName, targetKeys[i]);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
+", parameterName, targetKeys[i]);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
             }
 
             cmd.CommandText = sb.ToString();
@@ -571,7 +570,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
         {
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append(
 @"
     SELECT Name, Value
@@ -581,13 +580,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             // Each name is a separate parameter. An empty names list returns no rows.
             for(int i = 0; i < names.Count; ++i)
             {
-                string formatName = "@Name" + i;
+                string parameterName = "@Name" + i;
                 sb.AppendFormat(
 @"
         OR
         Name = {0}
-", formatName);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, names[i]));
+", parameterName);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, names[i]));
             }
 
             cmd.CommandText = sb.ToString();
@@ -651,7 +650,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
         {
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append(
 @"
     DELETE FROM CL2_ServerConfigs
@@ -660,13 +659,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             // An empty names list deletes nothing and returns 0.
             for(int i = 0; i < names.Count; ++i)
             {
-                string formatName = "@Name" + i;
+                string parameterName = "@Name" + i;
                 sb.AppendFormat(
 @"
         OR
         Name = {0}
-", formatName);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, names[i]));
+", parameterName);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, names[i]));
             }
 
             cmd.CommandText = sb.ToString();
@@ -717,7 +716,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
         {
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append(
 @"
     SELECT UserKey, Name, Value
@@ -729,13 +728,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             // parameter.
             for(int i = 0; i < userKeys.Count; ++i)
             {
-                string formatName = "@Name" + i;
+                string parameterName = "@Name" + i;
                 sb.AppendFormat(
 @"
         OR
         (UserKey = {0} AND Name = {1})
-", userKeys[i], formatName);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, names[i]));
+", userKeys[i], parameterName);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, names[i]));
             }
 
             cmd.CommandText = sb.ToString();
@@ -823,7 +822,7 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
         {
             IDbCommand cmd = this.CreateCommand();
 
-            CommandBuilder sb = new CommandBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append(
 @"
     DELETE FROM CL2_ServerUserConfigs
@@ -832,13 +831,13 @@ public abstract partial class SqlCeCoolendarDbHandler : SqlCeDbHandler, ICoolend
             // Same pairing rule as the read: each userKeys[i] matches only names[i].
             for(int i = 0; i < userKeys.Count; ++i)
             {
-                string formatName = "@Name" + i;
+                string parameterName = "@Name" + i;
                 sb.AppendFormat(
 @"
         OR
         (UserKey = {0} AND Name = {1})
-", userKeys[i], formatName);
-                cmd.Parameters.Add(CreateParameter(cmd, formatName, DbType.String, names[i]));
+", userKeys[i], parameterName);
+                cmd.Parameters.Add(CreateParameter(cmd, parameterName, DbType.String, names[i]));
             }
 
             cmd.CommandText = sb.ToString();

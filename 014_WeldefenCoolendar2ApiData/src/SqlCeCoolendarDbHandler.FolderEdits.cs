@@ -82,7 +82,7 @@ namespace Weldefen.Coolendar2Api.Data
 ";
             // A root folder has no parent and is stored with ParentKey -1 in CL2_Folders. Only
             // non-root folders get a row in CL2_FolderParentKeysExceptRootFolder.
-            command.Parameters.Add(DbHandler.CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? -1));
+            command.Parameters.Add(DbHandler.CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? RootFolderParentKey));
             command.Parameters.Add(DbHandler.CreateParameter(command, "@FolderKey", DbType.Int32, folderKey));
             command.Parameters.Add(DbHandler.CreateParameter(command, "@OwnerKey", DbType.Int32, ownerKey));
             command.Parameters.Add(DbHandler.CreateParameter(command, "@Name", DbType.String, name));
@@ -113,7 +113,7 @@ namespace Weldefen.Coolendar2Api.Data
             Description = @Description
     WHERE FolderKey = @FolderKey
 ";
-            command.Parameters.Add(DbHandler.CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? -1));
+            command.Parameters.Add(DbHandler.CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? RootFolderParentKey));
             command.Parameters.Add(DbHandler.CreateParameter(command, "@OwnerKey", DbType.Int32, ownerKey));
             command.Parameters.Add(DbHandler.CreateParameter(command, "@Name", DbType.String, name));
             command.Parameters.Add(DbHandler.CreateParameter(command, "@Description", DbType.String, description ?? (object)DBNull.Value));

@@ -524,7 +524,7 @@ namespace Weldefen.Coolendar2Api.Data
             }
 
             // Paging is appended after ORDER BY, and the reader applies no further skip.
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
 
             command.CommandText = sqlBuilder.ToString();
 

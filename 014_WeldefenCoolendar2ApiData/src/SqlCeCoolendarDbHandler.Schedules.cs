@@ -108,7 +108,7 @@ namespace Weldefen.Coolendar2Api.Data
             // the concatenation, since no ORDER BY is appended.
             AppendGetScheduleGetScheduleCountWhere(command, builder, true, filter, securityFilter);
             command.CommandText = builder.ToString();
-            IList<RawSchedule> list1 = ReadCommandOfGetSchedule(command, null, null);
+            IList<RawSchedule> shortSchedules = ReadCommandOfGetSchedule(command, null, null);
 
             builder.Length = commonCommandStringLength;
             // The same command is reused, and the where builder adds its parameters again, so the
@@ -118,7 +118,7 @@ namespace Weldefen.Coolendar2Api.Data
             command.CommandText = builder.ToString();
 
             // Rows from the true pass always come before rows from the false pass.
-            return list1.Concat(ReadCommandOfGetSchedule(command)).ToArray();
+            return shortSchedules.Concat(ReadCommandOfGetSchedule(command)).ToArray();
         }
 
         /// <summary>
@@ -205,14 +205,14 @@ namespace Weldefen.Coolendar2Api.Data
             int commonCommandStringLength = builder.Length;
             AppendGetScheduleGetScheduleCountWhere(command, builder, true, filter, securityFilter);
             command.CommandText = builder.ToString();
-            IList<RawSchedule> list1 = ReadCommandOfGetSchedule(command, null, null);
+            IList<RawSchedule> shortSchedules = ReadCommandOfGetSchedule(command, null, null);
 
             builder.Length = commonCommandStringLength;
             command.Parameters.Clear();
             AppendGetScheduleGetScheduleCountWhere(command, builder, false, filter, securityFilter);
             command.CommandText = builder.ToString();
 
-            return list1.Concat(ReadCommandOfGetSchedule(command)).ToArray();
+            return shortSchedules.Concat(ReadCommandOfGetSchedule(command)).ToArray();
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace Weldefen.Coolendar2Api.Data
                 }
                 // The paging clause is appended after ORDER BY, which it depends on. Nothing may
                 // be added to the query after it.
-                AppendPadingQueryForSqlCe4(command, builder, range);
+                AppendPagingQueryForSqlCe4(command, builder, range);
                 command.CommandText = builder.ToString();
                 // The engine applies the range, so the reader skips and limits nothing.
                 return ReadCommandOfGetSchedule(command, null, null);
@@ -295,14 +295,14 @@ namespace Weldefen.Coolendar2Api.Data
             int commonCommandStringLength = builder.Length;
             AppendGetScheduleGetScheduleCountWhere(command, builder, true, filter, securityFilter);
             command.CommandText = builder.ToString();
-            IList<RawSchedule> list1 = ReadCommandOfGetSchedule(command, null, null);
+            IList<RawSchedule> shortSchedules = ReadCommandOfGetSchedule(command, null, null);
             
             builder.Length = commonCommandStringLength;
             command.Parameters.Clear();
             AppendGetScheduleGetScheduleCountWhere(command, builder, false, filter, securityFilter);
             command.CommandText = builder.ToString();
 
-            return list1.Concat(ReadCommandOfGetSchedule(command)).ToArray();
+            return shortSchedules.Concat(ReadCommandOfGetSchedule(command)).ToArray();
         }
 
         /// <summary>

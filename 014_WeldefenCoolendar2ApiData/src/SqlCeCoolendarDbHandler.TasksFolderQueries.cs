@@ -196,7 +196,7 @@ namespace Weldefen.Coolendar2Api.Data
         }
 
         /// <summary>
-        /// Paging is added after ORDER BY by AppendPadingQueryForSqlCe4, so the ORDER BY must be
+        /// Paging is added after ORDER BY by AppendPagingQueryForSqlCe4, so the ORDER BY must be
         /// complete before that call.
         /// </summary>
         protected IList<RawTask> GetTaskForSqlCe4(TaskFilter filter, TaskSecurityFilter securityFilter = null, Range range = null, Sort<TaskSortTarget> sort = null)
@@ -251,7 +251,7 @@ namespace Weldefen.Coolendar2Api.Data
                 sqlBuilder.Append("OwnerKey, TaskKey ");
             }
 
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
             command.CommandText = sqlBuilder.ToString();
 
             return ReadCommandOfGetTask(command);
@@ -442,7 +442,7 @@ namespace Weldefen.Coolendar2Api.Data
 ");
                 // Root folders are stored with ParentKey -1. When IsRootParentKey is set, it
                 // selects them in place of ParentKey.Value.
-                command.Parameters.Add(CoolendarCommonApi.Data.DbHandler.CreateParameter(command, "@ParentKey", System.Data.DbType.Int32, filter.IsRootParentKey ? -1 : filter.ParentKey.Value));
+                command.Parameters.Add(CoolendarCommonApi.Data.DbHandler.CreateParameter(command, "@ParentKey", System.Data.DbType.Int32, filter.IsRootParentKey ? RootFolderParentKey : filter.ParentKey.Value));
             }
 
             if (filter.OwnerKeys != null)
@@ -529,7 +529,7 @@ namespace Weldefen.Coolendar2Api.Data
 
                     list.Add(new RawFolder(true)
                     {
-                        ParentKey = (reader.GetInt32(0) != -1) ? (int?)reader.GetInt32(0) : null,
+                        ParentKey = (reader.GetInt32(0) != RootFolderParentKey) ? (int?)reader.GetInt32(0) : null,
                         Key = reader.GetInt32(1),
                         OwnerKey = reader.GetInt32(2),
                         Name = reader.GetString(3),
@@ -679,7 +679,7 @@ namespace Weldefen.Coolendar2Api.Data
             }
 
             // The paging clause has to come after ORDER BY.
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
             command.CommandText = sqlBuilder.ToString();
 
             return ReadCommandOfGetFolder(command);

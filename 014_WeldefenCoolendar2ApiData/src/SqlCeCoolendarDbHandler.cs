@@ -166,7 +166,7 @@ ORDER BY
         /// OFFSET/FETCH is valid only after an ORDER BY, so this must be appended after the sort
         /// clause. When range is null, nothing is appended and every row is returned.
         /// </summary>
-        private void AppendPadingQueryForSqlCe4(IDbCommand command, StringBuilder sqlBuilder, Range range = null)
+        private void AppendPagingQueryForSqlCe4(IDbCommand command, StringBuilder sqlBuilder, Range range = null)
         {
             if (range != null)
             {
@@ -482,7 +482,7 @@ ORDER BY
             {
                 sqlBuilder.Append("c.OwnerKey, c.CalendarKey ");
             }
-            AppendPadingQueryForSqlCe4(command, sqlBuilder, range);
+            AppendPagingQueryForSqlCe4(command, sqlBuilder, range);
             command.CommandText = sqlBuilder.ToString();
             return ReadCommandOfGetCalendar(command);
         }

@@ -112,10 +112,9 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 return true;
             }
             foreach (Group relatedGroup in relatedGroups) {
-                IList<CalendarSharedGroup> sharedGroups = calendar.SharedGroups;
 				// A group share for one group is enough. Shares held by several groups are not
 				// combined into one set of flags.
-				CalendarSharedGroup sharedGroup = sharedGroups.FirstOrDefault(p => p.GroupKey == relatedGroup.Key);
+				CalendarSharedGroup sharedGroup = calendar.SharedGroups.FirstOrDefault(p => p.GroupKey == relatedGroup.Key);
                 if (sharedGroup != null && (sharedGroup.Authority & authority) == authority) {
                     return true;
                 }
@@ -758,8 +757,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                 return true;
             }
             foreach (Group relatedGroup in relatedGroups) {
-                IList<FolderSharedGroup> sharedGroups = folder.SharedGroups;
-            	FolderSharedGroup sharedGroup = sharedGroups.FirstOrDefault(p => p.GroupKey == relatedGroup.Key);
+            	FolderSharedGroup sharedGroup = folder.SharedGroups.FirstOrDefault(p => p.GroupKey == relatedGroup.Key);
             	if (sharedGroup != null && (sharedGroup.Authority & authority) == authority) {
                     return true;
                 }
@@ -1223,7 +1221,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
             }
 
             {
-                IList<Group> relatedGroup = dbManager.GetRelatedGroup(userKey);
+                IList<Group> relatedGroups = dbManager.GetRelatedGroup(userKey);
 
                 // Each later pass keeps only links whose file is still pending, so a file cleared
                 // in an earlier pass costs no further database lookups.
@@ -1236,7 +1234,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
 								FileInfo fileInfo = fileInfos.FirstOrDefault(p => p.Key == calendarFileLink.Key.FileInfoKey);
 								if (fileInfo != null) {
 									Calendar relatedCalendar = calendars.FirstOrDefault(p => p.Key == calendarFileLink.Key.Target.Key);
-									if (relatedCalendar != null && CanViewCalendarFileInfo(userKey, relatedGroup, calendarFileLink, relatedCalendar, fileInfo)) {
+									if (relatedCalendar != null && CanViewCalendarFileInfo(userKey, relatedGroups, calendarFileLink, relatedCalendar, fileInfo)) {
 										fileInfoKeysToCheck.Remove(calendarFileLink.Key.FileInfoKey);
 										if (!fileInfoKeysToCheck.Any()) {
 											return true;
@@ -1257,7 +1255,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
 								FileInfo fileInfo = fileInfos.FirstOrDefault(p => p.Key == folderFileLink.Key.FileInfoKey);
 								if (fileInfo != null) {
 									Folder relatedFolder = folders.FirstOrDefault(p => p.Key == folderFileLink.Key.Target.Key);
-									if (relatedFolder != null && CanViewFolderFileInfo(userKey, relatedGroup, folderFileLink, relatedFolder, fileInfo)) {
+									if (relatedFolder != null && CanViewFolderFileInfo(userKey, relatedGroups, folderFileLink, relatedFolder, fileInfo)) {
 										fileInfoKeysToCheck.Remove(folderFileLink.Key.FileInfoKey);
 										if (!fileInfoKeysToCheck.Any()) {
 											return true;
@@ -1281,7 +1279,7 @@ namespace Weldefen.Coolendar2Api.WcfServices {
 								FileInfo fileInfo = fileInfos.FirstOrDefault(p => p.Key == scheduleFileLink.Key.FileInfoKey);
 								if (fileInfo != null) {
 									Schedule relatedSchedule = schedules.FirstOrDefault(p => p.Key == scheduleFileLink.Key.Target.Key);
-									if (relatedSchedule != null && CanViewScheduleFileInfo(userKey, relatedGroup, scheduleFileLink, relatedSchedule, scheduleCalendars, fileInfo)) {
+									if (relatedSchedule != null && CanViewScheduleFileInfo(userKey, relatedGroups, scheduleFileLink, relatedSchedule, scheduleCalendars, fileInfo)) {
 										fileInfoKeysToCheck.Remove(scheduleFileLink.Key.FileInfoKey);
 										if (!fileInfoKeysToCheck.Any()) {
 											return true;

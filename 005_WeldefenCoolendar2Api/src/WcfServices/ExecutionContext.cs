@@ -70,10 +70,10 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                                                     ExecutionContext.IsCustomTopicSupported;
 
                 // Defaults to 1 GiB (1073741824 bytes) when not set; the minimum accepted is 1.
-                ExecutionContext.MaxReceivedFileSize = AppSettingsHelper.ParseLong(@"Coolendar2Metadata_MaxReceivedFileSize", false, 1, null, 1 * 1024 * 1024 * 1024).Value;
+                ExecutionContext.MaxReceivedFileSize = AppSettingsHelper.ParseLong(@"Coolendar2Metadata_MaxReceivedFileSize", false, 1, null, CoreMetadata.DefaultMaxReceivedFileSize).Value;
                 CoreMetadata.ValidateMaxReceivedFileSize(ExecutionContext.MaxReceivedFileSize);
                 // Default 20 attached files per item, minimum 1.
-                ExecutionContext.MaxItemAttachedFileCount = AppSettingsHelper.ParseInt(@"Coolendar2Metadata_MaxItemAttachedFileCount", false, 1, null, 20).Value;
+                ExecutionContext.MaxItemAttachedFileCount = AppSettingsHelper.ParseInt(@"Coolendar2Metadata_MaxItemAttachedFileCount", false, 1, null, CoreMetadata.DefaultMaxItemAttachedFileCount).Value;
                 CoreMetadata.ValidateMaxItemAttachedFileCount(ExecutionContext.MaxItemAttachedFileCount);
                 ExecutionContext.IsFileReceiveSupported = AppSettingsHelper.ParseBool(@"Coolendar2Metadata_IsFileReceiveSupported", false, false).Value;
                 ExecutionContext.IsCalendarAttachedFileSupported = ExecutionContext.IsFileReceiveSupported && AppSettingsHelper.ParseBool(@"Coolendar2Metadata_IsCalendarAttachedFileSupported", false, false).Value;

@@ -55,11 +55,11 @@ namespace Weldefen.Coolendar2Api.WcfServices {
                         // A fresh DbManager per pass, disposed before the hour-long sleep, so no
                         // connection is held while idle.
                         using (DbManager dbMgr = CreateDbManager()) {
-                            foreach (string dataFileName in Directory.EnumerateFiles(ExecutionContext.UploadedFilesFolderPath, "*.xml")) {
+                            foreach (string metadataFilePath in Directory.EnumerateFiles(ExecutionContext.UploadedFilesFolderPath, "*.xml")) {
                                 int key;
                                 // Only metadata files named by an integer key are considered; any
                                 // other *.xml name is skipped.
-                                if (int.TryParse(Path.GetFileNameWithoutExtension(dataFileName), out key)) {
+                                if (int.TryParse(Path.GetFileNameWithoutExtension(metadataFilePath), out key)) {
                                     // ファイル情報の登録から１時間が経つ場合、
                                     // ファイルリンクが存在しなければ、ファイル情報もファイルも削除する
                                     FileInfo fileInfo = dbMgr.GetFileInfo(key);

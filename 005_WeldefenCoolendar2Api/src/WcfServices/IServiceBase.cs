@@ -53,7 +53,7 @@ namespace Weldefen.Coolendar2Api.WcfServices
         /// Get the server's public key for responding to public key-encrypted authentication requests.
         /// </summary>
         /// <returns>
-        /// On success: A public key in milliblock format.
+        /// On success: A public key as a Base64-encoded CSP key blob.
         /// On error: An empty string.
         /// </returns>
         [OperationContract]
@@ -80,7 +80,7 @@ namespace Weldefen.Coolendar2Api.WcfServices
         SignInResult SignIn(string userId, string password, bool isLong);
 
         /// <summary>
-        /// Sign in using a user id and milli-block format password encrypted in the Default CSP public key offer by GetPublicKey.
+        /// Sign in using a user id and a password RSA-encrypted (Base64) with the public key offered by GetPublicKey.
         /// </summary>
         /// <param name="userId">User id.</param>
         /// <param name="encryptedPassword">User password encrypted in Default CSP public key.</param>

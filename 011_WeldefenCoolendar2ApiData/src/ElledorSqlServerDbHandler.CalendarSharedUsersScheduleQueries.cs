@@ -639,7 +639,7 @@ namespace Weldefen.Coolendar2Api.Data
                 this.AppendGetScheduleGetScheduleCountWhere(command, sqlBuilder, true, filter, securityFilter);
                 command.CommandText = sqlBuilder.ToString();
 
-                IList<RawSchedule> result0 = this.ReadCommandOfGetSchedule(command, null, null);
+                IList<RawSchedule> shortResult = this.ReadCommandOfGetSchedule(command, null, null);
 
                 // Truncating to the saved length drops the short-schedule WHERE clause but keeps
                 // the SELECT, so the second query reuses the same column list. Parameters must be
@@ -653,7 +653,7 @@ namespace Weldefen.Coolendar2Api.Data
 
                 // The result lists short schedules first, then the others, with no ORDER BY in
                 // either query. The row order within each part is whatever SQL Server returns.
-                return result0.Concat(this.ReadCommandOfGetSchedule(command, null, null)).ToArray();
+                return shortResult.Concat(this.ReadCommandOfGetSchedule(command, null, null)).ToArray();
             }
         }
     }

@@ -717,16 +717,16 @@ namespace Weldefen.Coolendar2Api.Data
 
             for (int i = 0; i < targetTypes.Count; ++i)
             {
-                string parmeterName = "@TargetType" + i;
+                string parameterName = "@TargetType" + i;
 
                 // Key values are written into the SQL as integers, while the type string goes in
                 // as a numbered parameter, @TargetType0, @TargetType1 and so on.
                 sqlBuilder.AppendFormat(@"
         OR
         (TargetType = {0} AND TargetKey = {1} AND FileInfoKey = {2})
-", parmeterName, targetKeys[i], fileInfoKeys[i]);
+", parameterName, targetKeys[i], fileInfoKeys[i]);
 
-                command.Parameters.Add(DbHandler.CreateParameter(command, parmeterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
+                command.Parameters.Add(DbHandler.CreateParameter(command, parameterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
             }
 
             command.CommandText = sqlBuilder.ToString();
@@ -753,14 +753,14 @@ namespace Weldefen.Coolendar2Api.Data
 
             for (int i = 0; i < targetTypes.Count; ++i)
             {
-                string parmeterName = "@TargetType" + i;
+                string parameterName = "@TargetType" + i;
 
                 sqlBuilder.AppendFormat(@"
         OR
         (TargetType = {0} AND TargetKey = {1})
-", parmeterName, targetKeys[i]);
+", parameterName, targetKeys[i]);
 
-                command.Parameters.Add(DbHandler.CreateParameter(command, parmeterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
+                command.Parameters.Add(DbHandler.CreateParameter(command, parameterName, DbType.String, FileLinkTargetTypeHelper.ConvertToString(targetTypes[i])));
             }
 
             command.CommandText = sqlBuilder.ToString();

@@ -217,7 +217,7 @@ namespace Weldefen.Coolendar2Api.Data
 ";
             command.Parameters.Add(CreateParameter(command, "@ServerKey", DbType.Int32, ServerKey));
             // -1 marks a root folder in CL2_Folders, because the column value is never null here.
-            command.Parameters.Add(CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? -1));
+            command.Parameters.Add(CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? RootFolderParentKey));
             command.Parameters.Add(CreateParameter(command, "@FolderKey", DbType.Int32, folderKey));
             command.Parameters.Add(CreateParameter(command, "@OwnerKey", DbType.Int32, ownerKey));
             command.Parameters.Add(CreateParameter(command, "@Name", DbType.String, name));
@@ -251,7 +251,7 @@ namespace Weldefen.Coolendar2Api.Data
             Description = @Description
     WHERE FolderKey = @FolderKey
 ";
-            command.Parameters.Add(CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? -1));
+            command.Parameters.Add(CreateParameter(command, "@ParentKey", DbType.Int32, parentKey ?? RootFolderParentKey));
             command.Parameters.Add(CreateParameter(command, "@OwnerKey", DbType.Int32, ownerKey));
             command.Parameters.Add(CreateParameter(command, "@Name", DbType.String, name));
             command.Parameters.Add(CreateParameter(command, "@Description", DbType.String, description ?? (Object)DBNull.Value));

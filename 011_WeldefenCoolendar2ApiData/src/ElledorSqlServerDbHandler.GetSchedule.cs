@@ -493,13 +493,13 @@ namespace Weldefen.Coolendar2Api.Data
                     DbHandler.SkipRecord(reader, index.Value);
                 }
                 
-                int index2 = 0;
+                int loadedCount = 0;
                 while (reader.Read())
                 {
-                    index2++;
-                    // index2 is counted before the test, so with count 3 the fourth row stops the
+                    loadedCount++;
+                    // loadedCount is counted before the test, so with count 3 the fourth row stops the
                     // loop and exactly three rows are kept.
-                    if (count != null && index2 > count)
+                    if (count != null && loadedCount > count)
                     {
                         break;
                     }

@@ -255,17 +255,17 @@ namespace Weldefen.Coolendar2Api.Data
             List<Guid?> parentKeys = new List<Guid?>();
             using (IDataReader reader = command.ExecuteReader())
             {
-                // Skipping must happen before the read loop, so that limit counts only the rows
+                // Skipping must happen before the read loop, so that fetchCount counts only the rows
                 // that are returned.
                 if (range != null)
                     SkipRecord(reader, range.Index);
-                int limit = 0;
+                int fetchCount = 0;
                 while (reader.Read())
                 {
-                    limit++;
-                    // limit is raised before the check, so the loop stops at row Count + 1, and
+                    fetchCount++;
+                    // fetchCount is raised before the check, so the loop stops at row Count + 1, and
                     // exactly Count rows are kept.
-                    if (range != null && limit > range.Count)
+                    if (range != null && fetchCount > range.Count)
                         break;
 
                     #region データの読み出し
@@ -287,7 +287,7 @@ namespace Weldefen.Coolendar2Api.Data
                         parentKeys.Add(reader.IsDBNull(3) ? null : new Guid?(reader.GetGuid(3)));
                     else
                     {
-                        rank.ParentKey = new Nullable<int>(reader.GetInt32(2));
+                        rank.ParentKey = reader.GetInt32(2);
                         parentKeys.Add(null);
                     }
                     ranks.Add(rank);
@@ -382,7 +382,7 @@ namespace Weldefen.Coolendar2Api.Data
                         parentKeys.Add(reader.IsDBNull(3) ? null : new Guid?(reader.GetGuid(3)));
                     else
                     {
-                        rank.ParentKey = new Nullable<int>(reader.GetInt32(2));
+                        rank.ParentKey = reader.GetInt32(2);
                         parentKeys.Add(null);
                     }
                     ranks.Add(rank);
@@ -663,11 +663,11 @@ namespace Weldefen.Coolendar2Api.Data
             {
                 if (range != null)
                     SkipRecord(reader, range.Index);
-                int limit = 0;
+                int fetchCount = 0;
                 while (reader.Read())
                 {
-                    limit++;
-                    if (range != null && limit > range.Count)
+                    fetchCount++;
+                    if (range != null && fetchCount > range.Count)
                         break;
 
                     #region データの読み出し

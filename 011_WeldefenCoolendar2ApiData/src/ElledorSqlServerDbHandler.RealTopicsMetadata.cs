@@ -685,18 +685,18 @@ namespace Weldefen.Coolendar2Api.Data
         {
             using (var reader = command.ExecuteReader())
             {
-                var realReturn = new List<NameValue>();
+                var result = new List<NameValue>();
 
                 while (reader.Read())
                 {
-                    realReturn.Add(new NameValue(true)
+                    result.Add(new NameValue(true)
                     {
                         Name = reader.GetString(0),
                         Value = reader.GetString(1)
                     });
                 }
 
-                return realReturn;
+                return result;
             }
         }
 

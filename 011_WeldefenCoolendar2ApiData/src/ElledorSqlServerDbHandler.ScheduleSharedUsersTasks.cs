@@ -639,7 +639,7 @@ namespace Weldefen.Coolendar2Api.Data
 ");
                 // Root folders are stored with ParentKey -1 rather than NULL, so a root filter
                 // compares with -1.
-                command.Parameters.Add(CreateParameter(command, "@ParentKey", DbType.Int32, filter.IsRootParentKey ? -1 : filter.ParentKey.Value));
+                command.Parameters.Add(CreateParameter(command, "@ParentKey", DbType.Int32, filter.IsRootParentKey ? RootFolderParentKey : filter.ParentKey.Value));
             }
 
             if (filter.OwnerKeys != null)
@@ -717,7 +717,7 @@ namespace Weldefen.Coolendar2Api.Data
 
                     folderList.Add(new RawFolder(true)
                                     {
-                                        ParentKey = dataReader.GetInt32(0) == -1 ? null : new int?(dataReader.GetInt32(0)),
+                                        ParentKey = dataReader.GetInt32(0) == RootFolderParentKey ? null : new int?(dataReader.GetInt32(0)),
                                         Key = dataReader.GetInt32(1),
                                         OwnerKey = dataReader.GetInt32(2),
                                         Name = dataReader.GetString(3),

@@ -540,8 +540,8 @@ ORDER BY
             }
             command.CommandText = builder.ToString();
             var groups = new List<Group>();
-            var partialParentKeys = new List<Guid?>();
-            var partialTopKeys = new List<Guid?>();
+            var personalKeys = new List<Guid?>();
+            var parentKeys = new List<Guid?>();
             using (var reader = command.ExecuteReader())
             {
                 if (range != null)
@@ -569,22 +569,22 @@ ORDER BY
                     if (!reader.IsDBNull(0))
                     {
                         group.Key = reader.GetInt32(0);
-                        partialParentKeys.Add(null);
+                        personalKeys.Add(null);
                     }
                     else
                     {
-                        partialParentKeys.Add(reader.GetGuid(1));
+                        personalKeys.Add(reader.GetGuid(1));
                     }
                     if (!reader.IsDBNull(2))
                     {
                         group.ParentKey = reader.GetInt32(2);
-                        partialTopKeys.Add(null);
+                        parentKeys.Add(null);
                     }
                     else
                     {
                         // A null K_GroupID_P means a top-level group. It stays null so no key is
                         // created for it.
-                        partialTopKeys.Add(reader.IsDBNull(3) ? (Guid?)null : reader.GetGuid(3));
+                        parentKeys.Add(reader.IsDBNull(3) ? (Guid?)null : reader.GetGuid(3));
                     }
                     groups.Add(group);
                 }
@@ -593,11 +593,11 @@ ORDER BY
             // up as a parent, and so is created only once. These key queries run only after the
             // reader is disposed, because they use further commands.
             var createdKeys = new SortedList<Guid, int>();
-            CreateOrGetGroupKey(createdKeys, partialParentKeys, (index, key) =>
+            CreateOrGetGroupKey(createdKeys, personalKeys, (index, key) =>
             {
                 groups[index].Key = key;
             });
-            CreateOrGetGroupKey(createdKeys, partialTopKeys, (index, key) =>
+            CreateOrGetGroupKey(createdKeys, parentKeys, (index, key) =>
             {
                 groups[index].ParentKey = key;
             });
@@ -652,8 +652,8 @@ ORDER BY
             // Without a range, the inner query is ordered by RowNum and every matching row comes back.
             command.CommandText = (range != null ? CreatePagingQueryForSqlServer2005(command, builder.ToString(), range) : builder.ToString() + " ORDER BY RowNum ");
             var groups = new List<Group>();
-            var partialParentKeys = new List<Guid?>();
-            var partialTopKeys = new List<Guid?>();
+            var personalKeys = new List<Guid?>();
+            var parentKeys = new List<Guid?>();
             using (var reader = command.ExecuteReader())
             {
                 while (reader.Read())
@@ -666,30 +666,30 @@ ORDER BY
                     if (!reader.IsDBNull(0))
                     {
                         group.Key = reader.GetInt32(0);
-                        partialParentKeys.Add(null);
+                        personalKeys.Add(null);
                     }
                     else
                     {
-                        partialParentKeys.Add(reader.GetGuid(1));
+                        personalKeys.Add(reader.GetGuid(1));
                     }
                     if (!reader.IsDBNull(2))
                     {
                         group.ParentKey = reader.GetInt32(2);
-                        partialTopKeys.Add(null);
+                        parentKeys.Add(null);
                     }
                     else
                     {
-                        partialTopKeys.Add(reader.IsDBNull(3) ? (Guid?)null : reader.GetGuid(3));
+                        parentKeys.Add(reader.IsDBNull(3) ? (Guid?)null : reader.GetGuid(3));
                     }
                     groups.Add(group);
                 }
             }
             var createdKeys = new SortedList<Guid, int>();
-            CreateOrGetGroupKey(createdKeys, partialParentKeys, (index, key) =>
+            CreateOrGetGroupKey(createdKeys, personalKeys, (index, key) =>
             {
                 groups[index].Key = key;
             });
-            CreateOrGetGroupKey(createdKeys, partialTopKeys, (index, key) =>
+            CreateOrGetGroupKey(createdKeys, parentKeys, (index, key) =>
             {
                 groups[index].ParentKey = key;
             });

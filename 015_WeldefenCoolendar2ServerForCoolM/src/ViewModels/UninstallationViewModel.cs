@@ -168,21 +168,21 @@ namespace Weldefen.Coolendar2ServerForCoolMessenger.Uninstaller.ViewModels
 			{
 				var coolendar2Address_HttpAppSetting = installedServerInfo.AppSettings.FirstOrDefault(p =>
 					string.Compare(p.Name, "Coolendar2Address_Http", true) == 0);
-				Uri pUri = coolendar2Address_HttpAppSetting != null ? new Uri(coolendar2Address_HttpAppSetting.Value) : null;
+				Uri httpUri = coolendar2Address_HttpAppSetting != null ? new Uri(coolendar2Address_HttpAppSetting.Value) : null;
 				var coolendar2Address_HttpsAppSetting = installedServerInfo.AppSettings.FirstOrDefault(p =>
 					string.Compare(p.Name, "Coolendar2Address_Https", true) == 0);
-				Uri sUri = coolendar2Address_HttpsAppSetting != null ? new Uri(coolendar2Address_HttpsAppSetting.Value) : null;
+				Uri httpsUri = coolendar2Address_HttpsAppSetting != null ? new Uri(coolendar2Address_HttpsAppSetting.Value) : null;
 
 				FirewallManager manager = new FirewallManager();
-				if (pUri != null)
+				if (httpUri != null)
 				{
 					// Each port is closed only if its address setting exists; a malformed URI
 					// lands in the catch and is only written to the event log.
-					manager.RemoveGloballyOpenPort(pUri.Port);
+					manager.RemoveGloballyOpenPort(httpUri.Port);
 				}
-				if (sUri != null)
+				if (httpsUri != null)
 				{
-					manager.RemoveGloballyOpenPort(sUri.Port);
+					manager.RemoveGloballyOpenPort(httpsUri.Port);
 				}
 			}
 			catch (Exception exception)

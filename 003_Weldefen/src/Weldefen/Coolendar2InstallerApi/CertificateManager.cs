@@ -82,14 +82,14 @@ namespace Weldefen.Coolendar2InstallerApi
 
             return CallHttpApi(host, port, (ipPort) =>
             {
-                var hash = GCHandle.Alloc(certificateHash, GCHandleType.Pinned);
+                var hashHandle = GCHandle.Alloc(certificateHash, GCHandleType.Pinned);
                 try
                 {
                     var set = new HTTP_SERVICE_CONFIG_SSL_SET
                     {
                         pIpPort = ipPort,
                         SslHashLength = certificateHash.Length,
-                        pSslHash = hash.AddrOfPinnedObject(),
+                        pSslHash = hashHandle.AddrOfPinnedObject(),
                         AppId = applicationId,
                         pSslCertStoreName = "MY",
                     };
@@ -98,7 +98,7 @@ namespace Weldefen.Coolendar2InstallerApi
                 }
                 finally
                 {
-                    hash.Free();
+                    hashHandle.Free();
                 }
             }) == 0;
         }

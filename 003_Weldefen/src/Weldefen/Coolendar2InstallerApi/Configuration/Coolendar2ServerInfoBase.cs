@@ -220,12 +220,12 @@ namespace Weldefen.Coolendar2InstallerApi.Configuration
             appSettings = new List<AppSetting>();
             connectionStrings = new List<ConnectionString>();
 
-            var ecf = ConfigurationManager.OpenExeConfiguration(exeFilePath);
+            var exeConfiguration = ConfigurationManager.OpenExeConfiguration(exeFilePath);
 
-            foreach (KeyValueConfigurationElement item in ecf.AppSettings.Settings)
+            foreach (KeyValueConfigurationElement item in exeConfiguration.AppSettings.Settings)
                 appSettings.Add(new AppSetting(item.Key, item.Value));
 
-            foreach (ConnectionStringSettings item in ecf.ConnectionStrings.ConnectionStrings)
+            foreach (ConnectionStringSettings item in exeConfiguration.ConnectionStrings.ConnectionStrings)
                 connectionStrings.Add(new ConnectionString(item.Name, item.ConnectionString, item.ProviderName));
         }
 

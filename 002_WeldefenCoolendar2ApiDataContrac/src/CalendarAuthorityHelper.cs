@@ -39,7 +39,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
 				throw new ArgumentException("Unknown CalendarAuthority Character: " + value);
 			}
 
-			return (CalendarAuthority?)ConvertFrom(value[0]);
+			return ConvertFrom(value[0]);
 		}
 
 		public static char ConvertToChar(this CalendarAuthority value)

@@ -738,7 +738,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
             base.Normalize();
 
             // The calendar filter is normalized in place, not replaced.
-            if (CalendarFilter != null) ((DataContractBase)CalendarFilter).Normalize();
+            if (CalendarFilter != null) CalendarFilter.Normalize();
             // Duplicates are dropped, so [4, 4, 7] becomes two keys. The result is an array, so
             // OwnerKeys is fixed-size afterwards, and Add or Remove through IList throws
             // NotSupportedException.
@@ -921,7 +921,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
             base.Normalize();
 
             // Only the calendar filter is normalized. The dates and IsInfinite are kept as set.
-            if (CalendarFilter != null) ((DataContractBase)CalendarFilter).Normalize();
+            if (CalendarFilter != null) CalendarFilter.Normalize();
         }
 
         public void Import(ScheduleRepeatFilter objectToImport)

@@ -141,7 +141,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
             // The hash depends only on Key, and a null key gives -1. OwnerKey and CreateDate can
             // change without changing the hash.
             if (this.Key == null) { return -1; }
-            return ((object)this.Key).GetHashCode();
+            return this.Key.GetHashCode();
         }
 
         /// <summary>

@@ -78,8 +78,7 @@ namespace Weldefen.Coolendar2Api.DataContracts
         /// <returns>Returns the hash code of the key, or -1 if the key is not set.</returns>
         public override Int32 GetHashCode()
         {
-            Int32? key = Key;
-            return key ?? -1;
+            return Key ?? -1;
         }
 
         /// <overloads>Determines whether two objects are equal.</overloads>

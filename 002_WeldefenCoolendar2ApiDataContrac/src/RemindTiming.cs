@@ -84,11 +84,9 @@ namespace Weldefen.Coolendar2Api.DataContracts
         public override void ResetToDefaults()
         {
             base.ResetToDefaults();
-            // These literals repeat DefaultIsInUse, DefaultTime and DefaultTimeType, but the
-            // constants are not read here; change both together.
-            IsInUse = true;
-            Time = 0;
-            TimeType = RemindTimingTimeType.Minute;
+            IsInUse = DefaultIsInUse;
+            Time = DefaultTime;
+            TimeType = DefaultTimeType;
         }
 
         #endregion

@@ -83,12 +83,12 @@ namespace Weldefen.Coolendar2Api.DataContracts
 
 			// The path lookup sits outside the try, so its exceptions reach the caller. Only
 			// reading, parsing and checking fall back to defaults.
-			string assemblyFilePath = GetFilePathForRead(AbsoluteFilePath, out isBasePathFromAssembly);
+			string filePath = GetFilePathForRead(AbsoluteFilePath, out isBasePathFromAssembly);
 
 
 			try
 			{
-				var windowConfig = Parse<WindowConfig>(ReadFromFile(assemblyFilePath));
+				var windowConfig = Parse<WindowConfig>(ReadFromFile(filePath));
 
 				windowConfig.IsBasePathFromAssembly = isBasePathFromAssembly;
 
@@ -121,10 +121,10 @@ namespace Weldefen.Coolendar2Api.DataContracts
 			NormalizeNValidate();
 
 
-			string assemblyFilePath = GetFilePathForWrite(AbsoluteFilePath);
+			string filePath = GetFilePathForWrite(AbsoluteFilePath);
 
 
-			WriteToFile(assemblyFilePath, Serialize());
+			WriteToFile(filePath, Serialize());
 		}
 
 

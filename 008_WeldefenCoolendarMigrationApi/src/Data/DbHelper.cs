@@ -618,8 +618,7 @@ namespace Weldefen.CoolendarMigrationApi.Data
             if (version == null)
                 throw new Exception(Properties.Resources.S_NoVersionInDbMetadata);
 
-            var metadata = new CoolendarDbMetadata(version, isElledor);
-            return metadata;
+            return new CoolendarDbMetadata(version, isElledor);
         }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
             command.Parameters.Add(CreateParameter(command,
                 ToParameterName("UserKey"), DbType.Int32, calendarUserSetting.UserKey));
             command.Parameters.Add(CreateParameter(command, ToParameterName("IsImportant"),
-                DbType.Boolean, (bool?)calendarUserSetting.IsImportant ?? (object)DBNull.Value));
+                DbType.Boolean, calendarUserSetting.IsImportant ?? (object)DBNull.Value));
             command.Parameters.Add(CreateParameter(command, ToParameterName("Color"),
                 DbType.String, calendarUserSetting.Color.ConvertToString() ?? (object)DBNull.Value));
             command.Parameters.Add(CreateParameter(command,
@@ -479,7 +479,7 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
             command.Parameters.Add(CreateParameter(command, ToParameterName("UserKey"),
                 DbType.Int32, scheduleUserSetting.UserKey));
             command.Parameters.Add(CreateParameter(command, ToParameterName("IsImportant"),
-                DbType.Boolean, (bool?)scheduleUserSetting.IsImportant ?? (object)DBNull.Value));
+                DbType.Boolean, scheduleUserSetting.IsImportant ?? (object)DBNull.Value));
             command.Parameters.Add(CreateParameter(command, ToParameterName("Color"),
                 DbType.String, scheduleUserSetting.Color.ConvertToString() ?? (object)DBNull.Value));
             ExecuteNonQuery(command);

@@ -50,15 +50,15 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
         /// </summary>
         public override IEnumerable<Folder> GetFolderEnumerable()
         {
-            var reusableCommand = CreateCommand();
+            var command = CreateCommand();
             // The ServerKey column exists only in some deployments. The select list is built at
             // run time so that the same query works against both schemas, and the column order
             // must stay fixed because rows are read by ordinal.
-            reusableCommand.CommandText = string.Format(@"
+            command.CommandText = string.Format(@"
     SELECT ParentKey, FolderKey, OwnerKey, Name, Description, CreateDate{0}
         FROM CL2_Folders
 ", DbSpecific.IsElledor ? ", ServerKey" : "");
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -82,12 +82,12 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
         /// </summary>
         public override IEnumerable<FolderParentKeyExceptRootFolder> GetFolderParentKeyExceptRootFolderEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT FolderKey, ParentKey
         FROM CL2_FolderParentKeysExceptRootFolder
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -107,26 +107,26 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("folderParentKeyExceptRootFolder");
             }
 
-            var reusableCommand = CreateCommand();
+            var command = CreateCommand();
             // The placeholder names in the text and the parameter names added below must come from
             // the same ToParameterName calls, or the command fails to bind.
-            reusableCommand.CommandText = string.Format(@"
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FolderParentKeysExceptRootFolder(FolderKey, ParentKey)
         VALUES({0}, {1})
 ", ToParameterName("FolderKey"), ToParameterName("ParentKey"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FolderKey"), DbType.Int32, folderParentKeyExceptRootFolder.FolderKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("ParentKey"), DbType.Int32, folderParentKeyExceptRootFolder.ParentKey));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FolderKey"), DbType.Int32, folderParentKeyExceptRootFolder.FolderKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("ParentKey"), DbType.Int32, folderParentKeyExceptRootFolder.ParentKey));
+            ExecuteNonQuery(command);
         }
 
         public override IEnumerable<FolderSharedGroup> GetFolderSharedGroupEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT FolderKey, GroupKey, Authority
         FROM CL2_FolderSharedGroups
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -145,27 +145,27 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("folderSharedGroup");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FolderSharedGroups(FolderKey, GroupKey, Authority)
         VALUES({0}, {1}, {2})
 ", ToParameterName("FolderKey"), ToParameterName("GroupKey"), ToParameterName("Authority"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FolderKey"), DbType.Int32, folderSharedGroup.FolderKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("GroupKey"), DbType.Int32, folderSharedGroup.GroupKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FolderKey"), DbType.Int32, folderSharedGroup.FolderKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("GroupKey"), DbType.Int32, folderSharedGroup.GroupKey));
             // Authority is passed as a String parameter, so the single-character value is written
             // to the string column the reader takes its first character from.
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("Authority"), DbType.String, folderSharedGroup.Authority));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("Authority"), DbType.String, folderSharedGroup.Authority));
+            ExecuteNonQuery(command);
         }
 
         public override IEnumerable<FolderSharedUser> GetFolderSharedUserEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT FolderKey, UserKey, Authority
         FROM CL2_FolderSharedUsers
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -183,15 +183,15 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("folderSharedUser");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FolderSharedUsers(FolderKey, UserKey, Authority)
         VALUES({0}, {1}, {2})
 ", ToParameterName("FolderKey"), ToParameterName("UserKey"), ToParameterName("Authority"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FolderKey"), DbType.Int32, folderSharedUser.FolderKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("UserKey"), DbType.Int32, folderSharedUser.UserKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("Authority"), DbType.String, folderSharedUser.Authority));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FolderKey"), DbType.Int32, folderSharedUser.FolderKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("UserKey"), DbType.Int32, folderSharedUser.UserKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("Authority"), DbType.String, folderSharedUser.Authority));
+            ExecuteNonQuery(command);
         }
 
         public override FileInfoNextKey GetFileInfoNextKey()
@@ -206,14 +206,14 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
 
         public override IEnumerable<FileInfo> GetFileInfoEnumerable()
         {
-            var reusableCommand = CreateCommand();
+            var command = CreateCommand();
             // Same conditional ServerKey column as for folders. Keep it last so the other ordinals
             // stay 0 through 5 in both schemas.
-            reusableCommand.CommandText = string.Format(@"
+            command.CommandText = string.Format(@"
     SELECT FileInfoKey, OwnerKey, Name, Size, IsUploaded, CreateDate{0}
         FROM CL2_FileInfos
 ", DbSpecific.IsElledor ? ", ServerKey" : "");
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -237,12 +237,12 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
         /// </summary>
         public override IEnumerable<FileLink> GetFileLinkEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT TargetType, TargetKey, FileInfoKey, OwnerKey, CreateDate
         FROM CL2_FileLinks
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -262,17 +262,17 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("fileLink");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FileLinks(TargetType, TargetKey, FileInfoKey, OwnerKey, CreateDate)
         VALUES({0}, {1}, {2}, {3}, {4})
 ", ToParameterName("TargetType"), ToParameterName("TargetKey"), ToParameterName("FileInfoKey"), ToParameterName("OwnerKey"), ToParameterName("CreateDate"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("TargetType"), DbType.String, fileLink.TargetType));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("TargetKey"), DbType.Int32, fileLink.TargetKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FileInfoKey"), DbType.Int32, fileLink.FileInfoKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("OwnerKey"), DbType.Int32, fileLink.OwnerKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("CreateDate"), DbType.DateTime, fileLink.CreateDate));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("TargetType"), DbType.String, fileLink.TargetType));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("TargetKey"), DbType.Int32, fileLink.TargetKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FileInfoKey"), DbType.Int32, fileLink.FileInfoKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("OwnerKey"), DbType.Int32, fileLink.OwnerKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("CreateDate"), DbType.DateTime, fileLink.CreateDate));
+            ExecuteNonQuery(command);
         }
 
         /// <summary>
@@ -281,12 +281,12 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
         /// </summary>
         public override IEnumerable<FileLinkCalendarTargetedFile> GetFileLinkCalendarTargetedFileEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT CalendarKey, FileInfoKey
         FROM CL2_FileLinkCalendarTargetedFiles
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -302,24 +302,24 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("fileLinkCalendarTargetedFile");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FileLinkCalendarTargetedFiles(CalendarKey, FileInfoKey)
         VALUES({0}, {1})
 ", ToParameterName("CalendarKey"), ToParameterName("FileInfoKey"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("CalendarKey"), DbType.Int32, fileLinkCalendarTargetedFile.CalendarKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkCalendarTargetedFile.FileInfoKey));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("CalendarKey"), DbType.Int32, fileLinkCalendarTargetedFile.CalendarKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkCalendarTargetedFile.FileInfoKey));
+            ExecuteNonQuery(command);
         }
 
         public override IEnumerable<FileLinkScheduleTargetedFile> GetFileLinkScheduleTargetedFileEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT ScheduleKey, FileInfoKey
         FROM CL2_FileLinkScheduleTargetedFiles
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -335,24 +335,24 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("fileLinkScheduleTargetedFile");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FileLinkScheduleTargetedFiles(ScheduleKey, FileInfoKey)
         VALUES({0}, {1})
 ", ToParameterName("ScheduleKey"), ToParameterName("FileInfoKey"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("ScheduleKey"), DbType.Int32, fileLinkScheduleTargetedFile.ScheduleKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkScheduleTargetedFile.FileInfoKey));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("ScheduleKey"), DbType.Int32, fileLinkScheduleTargetedFile.ScheduleKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkScheduleTargetedFile.FileInfoKey));
+            ExecuteNonQuery(command);
         }
 
         public override IEnumerable<FileLinkTaskTargetedFile> GetFileLinkTaskTargetedFileEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT TaskKey, FileInfoKey
         FROM CL2_FileLinkTaskTargetedFiles
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -368,24 +368,24 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("fileLinkTaskTargetedFile");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FileLinkTaskTargetedFiles(TaskKey, FileInfoKey)
         VALUES({0}, {1})
 ", ToParameterName("TaskKey"), ToParameterName("FileInfoKey"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("TaskKey"), DbType.Int32, fileLinkTaskTargetedFile.TaskKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkTaskTargetedFile.FileInfoKey));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("TaskKey"), DbType.Int32, fileLinkTaskTargetedFile.TaskKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkTaskTargetedFile.FileInfoKey));
+            ExecuteNonQuery(command);
         }
 
         public override IEnumerable<FileLinkFolderTargetedFile> GetFileLinkFolderTargetedFileEnumerable()
         {
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = @"
+            var command = CreateCommand();
+            command.CommandText = @"
     SELECT FolderKey, FileInfoKey
         FROM CL2_FileLinkFolderTargetedFiles
 ";
-            using (var reader = ExecuteReader(reusableCommand))
+            using (var reader = ExecuteReader(command))
             {
                 while (reader.Read())
                 {
@@ -401,14 +401,14 @@ namespace Weldefen.CoolendarMigrationApi.Data.Coolendar2
                 throw new ArgumentNullException("fileLinkFolderTargetedFile");
             }
 
-            var reusableCommand = CreateCommand();
-            reusableCommand.CommandText = string.Format(@"
+            var command = CreateCommand();
+            command.CommandText = string.Format(@"
     INSERT INTO CL2_FileLinkFolderTargetedFiles(FolderKey, FileInfoKey)
         VALUES({0}, {1})
 ", ToParameterName("FolderKey"), ToParameterName("FileInfoKey"));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FolderKey"), DbType.Int32, fileLinkFolderTargetedFile.FolderKey));
-            reusableCommand.Parameters.Add(CreateParameter(reusableCommand, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkFolderTargetedFile.FileInfoKey));
-            ExecuteNonQuery(reusableCommand);
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FolderKey"), DbType.Int32, fileLinkFolderTargetedFile.FolderKey));
+            command.Parameters.Add(CreateParameter(command, ToParameterName("FileInfoKey"), DbType.Int32, fileLinkFolderTargetedFile.FileInfoKey));
+            ExecuteNonQuery(command);
         }
     }
 }
